@@ -1,0 +1,50 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using DecisionsFramework.ServiceLayer.Services.Accounts;
+using DecisionsFramework.ServiceLayer.Utilities;
+
+namespace Decisions.IPhoneWebApp
+{
+	public partial class Login : System.Web.UI.Page
+	{
+		protected void Page_Load(object sender, EventArgs e)
+		{
+			Title = "Decisions: Login Page";
+
+			if (Request.IsAuthenticated) Response.Redirect("~/IPhone/Default.aspx");
+		}
+
+		protected void btnLogin_Click(object sender, EventArgs e) {
+			if (!IsValid) return;
+
+			PasswordCredentialsUserContext user_context = new PasswordCredentialsUserContext();
+			user_context.UserID = tbUserName.Text;
+			user_context.Password = tbPassword.Text;
+			PasswordCredentialsUserContext context = user_context;
+
+			bool isFound = false;
+			try
+			{
+				AccountServiceClient client = new AccountServiceClient();
+				client.CheckUserContext(context);
+				isFound = true;
+			}
+			catch
+			{
+				lbInvalidUsername.Text = "Invalid User/Password";
+				lbInvalidUsername.Visible = true;
+			}
+
+			if (isFound)
+			{
+				string userData = string.Format("UPC\t{0}\t{1}\t{2}\t", tbUserName.Text, tbPassword.Text, string.Empty);
+				FormsAuthentication.RedirectFromLoginPage(userData, cbRememberMe.Checked);
+			}
+		}
+	}
+}

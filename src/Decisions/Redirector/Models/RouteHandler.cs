@@ -1,0 +1,32 @@
+using System.Web;
+using System.Web.Routing;
+
+namespace Decisions.Redirector.Models
+{
+    /// <summary>
+    /// Route handler that ignores the request context and returns a new RouteHandler every time.
+    /// </summary>
+    public class RouteHandlerService : IRouteHandler
+    {
+        public IHttpHandler GetHttpHandler(RequestContext requestContext)
+        {
+            var handler = System.Activator.CreateInstance(typeof(RouteHandler)) as IHttpHandler;
+            return handler;
+        }
+    }
+
+    /// <summary>
+    /// Handler whose ProcessRequest writes nothing, so a routed request gets an empty response.
+    /// </summary>
+    public class RouteHandler : IHttpHandler
+    {
+        public void ProcessRequest(HttpContext context)
+        {
+        }
+
+        public bool IsReusable
+        {
+            get; private set;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Xml.Serialization;
+using System.ServiceModel;
+using System.Web.UI.WebControls;
+using DecisionsFramework.ServiceLayer.Services.ServiceInformation;
+using DecisionsFramework.ServiceLayer.Services.ServiceManagement;
+using DecisionsFramework.ServiceLayer.Services.Context;
+using DecisionsFramework.ServiceLayer.Utilities;
+
+using DecisionsFramework.Utilities;
+using DecisionsFramework.Design.Form;
+using System.Security.Cryptography;
+
+using DecisionsFramework.ServiceLayer.Actions;
+using System.Web;
+using DecisionsFramework.Utilities.Logging;
+using DecisionsFramework.Design.Flow;
+using DecisionsFramework.Design.Report;
+using DecisionsFramework.ServiceLayer.Services.Report;
+using DecisionsFramework.ServiceLayer.Actions.Common;
+using DecisionsFramework;
+using DecisionsFramework.Data.Tagging;
+using DecisionsFramework.ServiceLayer.APIService.Reflection;
+using DecisionsFramework.Data.ORMapper;
+using DecisionsFramework.Design;
+using DecisionsFramework.ServiceLayer.DataServices;
+using DecisionsFramework.ServiceLayer.Services.History;
+using DecisionsFramework.Utilities.Encryption;
+using DecisionsFramework.Utilities.ORMapper;
+using DecisionsFramework.Data.Aggregation;
+using System.Web.UI;
+using DecisionsFramework.ServiceLayer.Services.Session;
+using DecisionsFramework.ServiceLayer.Services.Membership;
+using RenriZa.UserHandler;
+using RenriZa;
+using DecisionsFramework.ServiceLayer.Services.ORM;
+using DecisionsFramework.ServiceLayer.DynamicWhereBuilder;
+using SventonApi;

@@ -1,0 +1,61 @@
+using System;
+using System.Web;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI;
+
+namespace RenriZa.Actions.UI.Abstract
+{
+    public partial class ShowInformationDialogUserControl : System.Web.UI.UserControl
+    {
+
+        protected string lblTitle;
+        protected string label;
+
+        protected void Page_Load(object sender, EventArgs args)
+        {
+            btnClose.Click += new EventHandler(btnClose_Click);
+        }
+
+
+        /// <summary>
+        /// The close button text defaults to "Close".
+        /// </summary>
+        public void SetupDialog(string title, string label)
+        {
+
+            SetupDialog(title, label, "Close");
+        }
+        public void SetupDialog(string title, string label, string CloseButtonText)
+        {
+            this.lblTitle = title;
+            this.label = label;
+            btnClose.Text = CloseButtonText;
+        }
+        public delegate void DialogStateDelegate();
+
+        // Accept
+        public event DialogStateDelegate OnClose;
+        /// <summary>
+        /// Despite its name, this raises OnClose once BeforeClose allows it.
+        /// </summary>
+        private void DoAccept()
+        {
+           
+            if (BeforeClose() == false)
+                return;
+
+            if (this.OnClose != null)
+                this.OnClose();
+        }
+        protected virtual bool BeforeClose()
+        {
+            return true;
+        }
+        protected void btnClose_Click(object sender, EventArgs e)
+        {
+            DoAccept();
+        }
+
+
+    }
+}

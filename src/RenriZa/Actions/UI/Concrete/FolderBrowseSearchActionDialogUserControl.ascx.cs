@@ -1,0 +1,71 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+using RenriZa.Actions.Handlers.Concrete;
+using RenriZa.Actions.UI.Abstract;
+
+using DecisionsFramework.Data.ORMapper;
+
+namespace RenriZa.Actions.UI.Concrete
+{
+    public class FolderBrowseSearchActionDialogUserControl : OkCancelDialogUserControl
+    {
+        protected TextBox tbSearch;
+        protected Button btnSearch;
+        protected RadioButtonList rbListFoundItems;
+        protected FolderBrowseSearchActionHandler _handler;        
+
+        public void SetupDialog(string title, FolderBrowseSearchActionHandler handler)
+        {
+            SetupDialog(title, "");
+            // The click handler is added every time the dialog is set up. That must happen on each
+            // request for postback events to fire.
+            btnSearch.Click += new EventHandler(btnSearch_Click);
+            _handler = handler;
+            // Results are bound only on postback, so the list is empty on the first load.
+            if (Page.IsPostBack)
+                BindList();
+        }
+
+        void btnSearch_Click(object sender, EventArgs e)
+        {
+            // After a search, the first result is selected by default.
+            if (rbListFoundItems.Items.Count > 0)
+                rbListFoundItems.SelectedIndex = 0;
+        }
+
+        public string GetPickedFolder()
+        {
+            if (rbListFoundItems.SelectedItem == null)
+                return string.Empty;
+
+            return rbListFoundItems.SelectedItem.Value;
+        }
+
+        private void BindList()
+        {
+            // The search text is read by its raw posted control name, so this depends on the
+            // control's generated ID.
+            string search = Page.Request["ctl04$tbSearch"] ?? string.Empty;
+            EntityHeaderData[] headers = _handler.Search(search);
+            for (int i = 0; i < headers.Length; i++)
+            {
+                headers[i].EntityName = ShortenName(headers[i].EntityName, 20);
+            }
+
+            rbListFoundItems.DataTextField = "EntityName";
+            rbListFoundItems.DataValueField = "Id";
+            rbListFoundItems.DataSource = headers;
+            rbListFoundItems.DataBind();
+        }
+
+        private string ShortenName(string name, int maxLength)
+        {
+            if (name.Length > maxLength)
+                return name.Substring(0, maxLength - 1) + "&#8230";
+
+            return name;
+        }
+    }
+}

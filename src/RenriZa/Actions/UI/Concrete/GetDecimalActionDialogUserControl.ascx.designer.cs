@@ -1,0 +1,8 @@
+namespace RenriZa.Actions.UI.Concrete
+{
+    public partial class GetDecimalActionDialogUserControl
+    {
+        protected global::System.Web.UI.WebControls.TextBox textBox;
+        protected global::System.Web.UI.WebControls.CustomValidator ccvalDate;
+    }
+}

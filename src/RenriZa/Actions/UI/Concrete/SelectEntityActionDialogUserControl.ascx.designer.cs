@@ -1,0 +1,7 @@
+namespace RenriZa.Actions.UI.Concrete
+{
+    public partial class SelectEntityActionDialogUserControl
+    {
+        protected global::System.Web.UI.WebControls.DropDownList ddFoldersTree;
+    }
+}

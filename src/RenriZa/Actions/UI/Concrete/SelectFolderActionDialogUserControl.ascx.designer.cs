@@ -1,0 +1,7 @@
+namespace RenriZa.Actions.UI.Concrete
+{
+    public partial class SelectFolderActionDialogUserControl
+    {
+        protected global::System.Web.UI.WebControls.DropDownList ddFoldersTree;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace RenriZa.Controls
+{
+    /// <summary>
+    /// Marker attribute with no members, allowed on classes only.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class DoNotPersistChildrenAttribute
+        : Attribute
+    {           
+    }
+}

@@ -1,0 +1,51 @@
+namespace RenriZa
+{
+	using System;
+	using System.Web;
+	using RenriZa.Code;
+	using DecisionsFramework;
+
+	public class DecisionsURLRewriteModule : IHttpModule
+	{
+		Log log = new Log("DecisionsURLRewriteModule");
+
+		RewriteEngine rewriteEngine = new RewriteEngine();
+		public void Dispose()
+		{
+
+		}
+
+		public void Init(HttpApplication context)
+		{
+			context.PostAuthenticateRequest += new EventHandler(this.ContextOnPostAuthenticateRequest);
+		}
+
+		/// <summary>
+		/// Skips content requests and sets up service clients before rewriting; rewrite errors are
+		/// logged, then rethrown so the request still fails.
+		/// </summary>
+		void ContextOnPostAuthenticateRequest(object sender, EventArgs eventArgs)
+		{
+			if (!Helper.IsContentRequest())
+			{
+				ServiceClientsAspNetHelper.Setup();
+
+				try
+				{
+					rewriteEngine.Rewrite();
+				}
+				catch (Exception ex)
+				{
+					log.LogException(null, ex);
+					throw;
+				}
+			}
+
+		}
+
+		void OnBeginRequest(object sender, EventArgs eventArgs)
+		{
+		}
+
+	}
+}

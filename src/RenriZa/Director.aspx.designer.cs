@@ -1,0 +1,7 @@
+namespace RenriZa
+{
+    public partial class Director
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using RenriZa.Code;
+using DecisionsFramework;
+using DecisionsFramework.ServiceLayer.Services.ServiceManagement;
+using Ionic.Zip;
+using Ionic.Zlib;
+using System.Text;
+
+namespace RenriZa
+{
+    public class DllsHandler : System.Web.IHttpHandler
+    {
+        public void ProcessRequest(System.Web.HttpContext context)
+        {
+            ServiceClientsAspNetHelper.Setup();
+
+            context.Response.Cache.SetCacheability(System.Web.HttpCacheability.Public);
+            context.Response.Cache.SetMaxAge(TimeSpan.FromDays(30));
+            context.Response.Cache.SetETag("\"static\"");
+
+            var dllName = context.Request.QueryString["dllName"];
+            MemoryStream memStreamSource = null;
+
+            // no Dll name, sent back all of the dll names
+            if (String.IsNullOrEmpty(dllName))
+            {
+                var fileData = DecisionsFramework.ServiceClientFactory.GetInstance().GetServiceFetcherClient().GetDLLList(InstallType.Web);
+                XmlSerializer serializer = new XmlSerializer(typeof(DecisionsFramework.Data.DataTypes.FileInfoData[]));
+                StringWriter sw = new StringWriter();
+                XmlWriter writer = new XmlTextWriter(sw);
+                serializer.Serialize(writer, fileData);
+
+                context.Response.Write(sw.ToString());
+            }
+            else
+            {
+                var timespan = context.Request.QueryString["timespan"];
+                if (String.IsNullOrEmpty(timespan))
+                    throw new Exception("timespan is not passed to load Dlls");
+
+                // get the loaded dlls timespan
+                // the name is partially based upon the timespan, so different users get the right version from the cache
+                var key = String.Format("{0}{1}.comps", dllName, timespan);
+                if (context.Application[key] != null)
+                {
+                    memStreamSource = context.Application[key] as MemoryStream;
+                }
+
+                if (memStreamSource == null)
+                {
+                    var fileData = DecisionsFramework.ServiceClientFactory.GetInstance().GetServiceFetcherClient().GetDLL(dllName, InstallType.Web);
+
+                    XmlSerializer serializer = new XmlSerializer(typeof(DecisionsFramework.Data.DataTypes.FileData));
+                    StringWriter sw = new StringWriter();
+                    XmlWriter writer = new XmlTextWriter(sw);
+                    serializer.Serialize(writer, fileData);
+
+                    memStreamSource = new MemoryStream();
+                    using (ZipFile zip1 = new ZipFile())
+                    {
+                        zip1.CompressionLevel = CompressionLevel.BestSpeed;
+                        zip1.AddEntry(key, sw.ToString(), Encoding.Default);
+                        zip1.Save(memStreamSource);
+                    }
+                }
+
+                // cache the results
+                context.Application.Lock();
+                context.Application[key] = memStreamSource;
+                context.Application.UnLock();
+
+                // send it to the UI
+                context.Response.BufferOutput = false;
+                context.Response.ContentType = "application/octet-stream";
+                context.Response.AddHeader("content-disposition: attachement", string.Format("filename={0}", key));
+                context.Response.AddHeader("content-transfer-encoding", "binary");
+                context.Response.AddHeader("Content-Length", memStreamSource.Length.ToString());
+                memStreamSource.WriteTo(context.Response.OutputStream);
+            }
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

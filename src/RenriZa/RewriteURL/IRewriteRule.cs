@@ -1,0 +1,20 @@
+namespace RenriZa.RewriteURL
+{
+    public enum Processing
+    {
+        Continue,
+        Stop,
+        Restart
+    }
+
+    public interface IRewriteRule
+    {
+        string Name { get; }
+
+        int Order { get; }
+
+        Processing GetProcessingInstruction(RewriteContext context);
+
+        bool IsMatch(RewriteContext context);
+    }
+}
