@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
 using DecisionsFramework.ServiceLayer.Services.Connection;
-using DataType;
 using System.Drawing;
 
 namespace RenriZa

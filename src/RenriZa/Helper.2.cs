@@ -14,10 +14,7 @@ using System.Security.Principal;
 using RenriZa.ServerConfiguration;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Utilities;
-using RenriZa.UserHandler;
 using DecisionsFramework.ServiceLayer.Utilities;
-using SventonApi.Bean;
-using SventonApi.Common;
 
 namespace RenriZa
 {

@@ -6,10 +6,7 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Serialization;
 using RenriZa.Code;
-using RenriZa.ConfigurationFetcher;
-using RenriZa.FlowPageHandler;
 using RenriZa.ServerConfiguration;
-using RenriZa.StaticFileHandler;
 using DecisionsFramework;
 using DecisionsFramework.Data.DataTypes;
 using DecisionsFramework.Design;
@@ -31,6 +28,8 @@ namespace RenriZa
 {
     public class Helper
     {
+        public const string UI_SILVERLIGHT = "SLUI";
+        public const string UI_HTML = "HUI";
         public const string FORCE_SL_PARAMETER = "ForceSL";
         public const string FORCE_MOBILE_PARAMETER = "ForceMobile";
         public const string FORCE_TABLET_PARAMETER = "ForceTablet";
@@ -272,7 +271,7 @@ namespace RenriZa
             if (userContext != null)
             {
                 GroupServiceClient groupService = new GroupServiceClient();
-                Group[] groups = groupService.GetGroupsForAccount(userContext, ServicesHolder.AccountServiceClient.GetCurrentAccountID(userContext));
+                var groups = groupService.GetGroupsForAccount(userContext, ServicesHolder.AccountServiceClient.GetCurrentAccountID(userContext));
                 return groups.Any(gp => gp.GroupId == "DESIGNERS GROUP" || gp.GroupId == "ADMINISTRATORS GROUP");
             }
             return false;
@@ -349,7 +348,7 @@ namespace RenriZa
         public static bool ShowUnSupportedBrowserPage()
         {
             GroupServiceClient groupService = new GroupServiceClient();
-            Group[] groups = groupService.GetMyGroups(UserContextHolder.GetCurrentUserContext());
+            var groups = groupService.GetMyGroups(UserContextHolder.GetCurrentUserContext());
             if (groups.Any(g => g.GroupId == "DESIGNERS GROUP"))
                 return true;
             else

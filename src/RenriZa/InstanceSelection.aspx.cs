@@ -9,7 +9,6 @@ using DecisionsFramework.Utilities;
 using RenriZa.ServerConfiguration;
 
 using ServerClient = RenriZa.ServerConfiguration.ServerConfigurationClient;
-using RenriZa.SSO;
 using System.ServiceModel;
 
 namespace RenriZa
@@ -123,7 +122,7 @@ namespace RenriZa
         {
             string instanceName = null;
 
-            ServerConfiguration.ServerConfiguration serverConfiguration = ServerClient.GetServerConfiguration(forceWebSvcUrl: true, printExceptionStackTrace: true);
+            ServerConfiguration.ServerConfiguration serverConfiguration = ServerClient.GetServerConfiguration(true, true);
             if (serverConfiguration.IsMultiInstances)
             {
                 var returnURl = Request.QueryString["ReturnUrl"];

@@ -373,7 +373,7 @@ namespace RenriZa
                 //check permissions 1st
 
                 GroupServiceClient groupsClient = new GroupServiceClient();
-                Group[] groups = groupsClient.GetMyGroups(userContext);
+                var groups = groupsClient.GetMyGroups(userContext);
                 bool hasBuildPermission = groups.Any(g => (g.GroupId == "DESIGNERS GROUP" || g.GroupId == "ADMINISTRATORS GROUP"));
 
 

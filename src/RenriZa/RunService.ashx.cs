@@ -15,3 +15,35 @@ namespace RenriZa {
         }
    }
 }
+
+namespace RenriZa
+{
+    /// <summary>
+    /// Runs the flow or rule named by the route's symbol ("Folder/Name") for API callers.
+    /// </summary>
+    public class RunService : IHttpHandler
+    {
+        public RouteData RouteData { get; set; }
+
+        public bool IsReusable
+        {
+            get { return false; }
+        }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            throw new NotImplementedException("RunService is joined by its own issue.");
+        }
+
+        /// <summary>Every query-string pair of the current request as a DataPair.</summary>
+        public static DecisionsFramework.ServiceLayer.Services.ContextData.DataPair[] GetDataPairFromQueryString()
+        {
+            var query = HttpContext.Current.Request.QueryString;
+            var pairs = new System.Collections.Generic.List<DecisionsFramework.ServiceLayer.Services.ContextData.DataPair>();
+            foreach (string key in query.AllKeys)
+                if (key != null)
+                    pairs.Add(new DecisionsFramework.ServiceLayer.Services.ContextData.DataPair(key, query[key]));
+            return pairs.ToArray();
+        }
+    }
+}

@@ -16,7 +16,6 @@ using DecisionsFramework.Design.Flow.Service.Execution;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
-using Decisions.SessionStorageProvider;
 using DecisionsFramework.ServiceLayer;
 using RenriZa.Code;
 using ServerConf = RenriZa.ServerConfiguration.ServerConfiguration;

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.SessionState;
 using RenriZa.Code;
 using DecisionsFramework.ServiceLayer.Utilities;
-using Decisions.Messaging;
 using DecisionsFramework.Utilities;
 
 namespace Decisions.IPhoneWebApp

@@ -10,7 +10,6 @@ using DecisionsFramework.ServiceLayer.Actions.ConnectionProvider;
 using DecisionsFramework.ServiceLayer.Services.Connection;
 using DecisionsFramework.ServiceLayer.Services.Portal;
 using DecisionsFramework.ServiceLayer.Utilities;
-using DataType;
 using RenriZa.Code;
 using RenriZa;
 using RenriZa.ServerConfiguration;

@@ -50,7 +50,7 @@ namespace Decisions.Web
             if (Context.Handler is System.Web.SessionState.IRequiresSessionState || Context.Handler is System.Web.SessionState.IReadOnlySessionState)
             {
                 //Have to load portal settings
-                Host.ServerConfiguration.ServerConfigurationClient.GetServerConfiguration();
+                RenriZa.ServerConfiguration.ServerConfigurationClient.GetServerConfiguration();
 
                 //Need to set up client factory as this file is executed before Session_AcquireRequestState
                 ServiceClientsAspNetHelper.Setup();
@@ -78,7 +78,7 @@ namespace Decisions.Web
 
         protected void Application_Start(object sender, EventArgs e)
         {
-            HostingEnvironment.RegisterVirtualPathProvider(new AssemblyResourceProvider());
+            HostingEnvironment.RegisterVirtualPathProvider(new RenriZa.AssemblyResourceProvider());
 
             RegisterRoutes(System.Web.Routing.RouteTable.Routes);
 
@@ -187,7 +187,7 @@ namespace Decisions.Web
 
                 if ((Request.IsAuthenticated == false))
                 {
-                    if ((Host.ServerConfiguration.ServerConfigurationClient.GetServerConfiguration().EnableGuestAccount))
+                    if ((RenriZa.ServerConfiguration.ServerConfigurationClient.GetServerConfiguration().EnableGuestAccount))
                     {
 
                         if ((Request.Url.AbsoluteUri.IndexOf("assignmentrun.aspx", StringComparison.OrdinalIgnoreCase) > -1))

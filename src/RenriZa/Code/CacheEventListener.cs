@@ -84,7 +84,7 @@ namespace RenriZa.Code
             string currentInstance = null;
             // With no server configuration the thread ends. The flag stays unset, so a later
             // RegisterEventListeners call starts another attempt.
-            var currentConfiguration = ServerConfigurationClient.GetServerConfiguration(mockOnNotFound: false, failOnNotFound: false);
+            var currentConfiguration = ServerConfigurationClient.GetServerConfiguration(false, false);
 
             if (currentConfiguration != null)
             {
@@ -176,7 +176,7 @@ namespace RenriZa.Code
         {
             try
             {
-                var currentConfiguration = ServerConfigurationClient.GetServerConfiguration(mockOnNotFound: false, failOnNotFound: false);
+                var currentConfiguration = ServerConfigurationClient.GetServerConfiguration(false, false);
                 if (currentConfiguration != null)
                 {
                     string currentInstance = currentConfiguration.DefaultInstanceName;

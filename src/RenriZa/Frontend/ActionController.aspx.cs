@@ -10,7 +10,6 @@ using DecisionsFramework;
 using DecisionsFramework.Design.Service.Context;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Utilities;
-using FBoxRuntime;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Entity;
 

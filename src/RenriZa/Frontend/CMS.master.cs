@@ -6,7 +6,6 @@ using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Xml.Serialization;
 using RenriZa.CMSRouting;
-using RenriZa.CMSRouting.JSInterop;
 using RenriZa.Code;
 using DecisionsFramework;
 using DecisionsFramework.ServiceLayer;

@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Xml.Serialization;
 using RenriZa.CMSRouting;
-using RenriZa.CMSRouting.JSInterop;
 using RenriZa.Code;
 using DecisionsFramework;
 using DecisionsFramework.ServiceLayer.Services.CMS.Content;

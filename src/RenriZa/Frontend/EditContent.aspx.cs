@@ -22,6 +22,7 @@ using DecisionsFramework.ServiceLayer;
 
 namespace RenriZa.Frontend
 {
+    using Editor = CuteEditor.Editor;
     public partial class EditContent : Page
     {
         protected static SnippetData _snippetData

@@ -4,8 +4,6 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Decisions.IPhoneWebApp;
-using Decisions.Web.App;
-using RenriZa.Api;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using System.Web.UI.WebControls;
 using DecisionsFramework.Design.Report.Service;

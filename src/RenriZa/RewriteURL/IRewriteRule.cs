@@ -17,4 +17,9 @@ namespace RenriZa.RewriteURL
 
         bool IsMatch(RewriteContext context);
     }
+
+    /// <summary>A rule that runs once per request before the ordered rules.</summary>
+    public interface IStartupRewriteRule : IRewriteRule
+    {
+    }
 }

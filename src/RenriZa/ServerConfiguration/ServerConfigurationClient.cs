@@ -7,14 +7,14 @@ using DecisionsFramework.ServiceLayer.Services.ServerManagement;
 namespace RenriZa.ServerConfiguration {
 	public class ServerConfigurationClient {
 		private static IChannelFactory<IServerConfigurationService> factory;
-		private static DecisionsFramework.ServiceLayer.Services.ServerConfiguration.ServerConfiguration serverConfig;
+		private static ServerConfiguration serverConfig;
 		private static object serverConfigLock = new object();
 		private static Log log = new Log(typeof(ServerConfigurationClient));
 
-		public static DecisionsFramework.ServiceLayer.Services.ServerConfiguration.ServerConfiguration GetServerConfiguration() {
+		public static ServerConfiguration GetServerConfiguration() {
 			return GetServerConfiguration(false);
 		}
-		public static DecisionsFramework.ServiceLayer.Services.ServerConfiguration.ServerConfiguration GetServerConfiguration(bool ignoreCache, bool throwIfError = true) {
+		public static ServerConfiguration GetServerConfiguration(bool ignoreCache, bool throwIfError = true) {
 			// The cached value is returned without taking the lock. The check is repeated inside
 			// the lock so only one thread fetches.
 			if (!ignoreCache && serverConfig != null)

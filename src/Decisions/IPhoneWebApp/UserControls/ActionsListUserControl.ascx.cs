@@ -12,6 +12,8 @@ using RenriZa.Code;
 
 namespace Decisions.IPhoneWebApp.UserControls
 {
+    using Folder = DecisionsFramework.ServiceLayer.Services.Folder.Folder;
+
     public class ActionsListUserControl : UserControl
     {
         protected MultiView mwActionsList;

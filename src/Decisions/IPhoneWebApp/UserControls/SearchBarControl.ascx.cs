@@ -5,7 +5,6 @@ namespace Decisions.IPhoneWebApp.UserControls
     using DecisionsFramework;
     using DecisionsFramework.ServiceLayer.Utilities;
     using RenriZa.Repositories;
-    using Page = DecisionsFramework.Page;
     using DecisionsFramework.ServiceLayer.Services.Folder;
     using System.Web.UI.WebControls;
 

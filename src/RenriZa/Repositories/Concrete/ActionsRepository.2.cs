@@ -18,7 +18,6 @@ using System.Xml.XPath;
 using DecisionsFramework.ServiceLayer.DynamicWhereBuilder;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using RenriZa.Repositories.Abstract;
-using RenriZa.Extensions;
 using Newtonsoft.Json;
 
 namespace RenriZa.Repositories.Concrete

@@ -117,4 +117,9 @@ namespace RenriZa.RewriteURL.Config
             return lookForRegex.Match(requestedPath).Groups[number].ToString();
         }
     }
+
+    [Serializable]
+    public class RewriterRuleCollection : System.Collections.Generic.List<RewriterRule>
+    {
+    }
 }

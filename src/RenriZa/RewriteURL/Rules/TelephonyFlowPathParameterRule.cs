@@ -1,5 +1,3 @@
-using Decisions.Glossary;
-using Decisions.Glossary.Model;
 using System;
 using System.Linq;
 using System.Web;

@@ -3,11 +3,14 @@ using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Actions.Common.Editor;
+using Decisions.IPhoneWebApp.AppCode.Concrete;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Utilities;
 
 namespace Decisions.IPhoneWebApp.AppCode.Abstract
 {
+    using Folder = DecisionsFramework.ServiceLayer.Services.Folder.Folder;
+
     /// <summary>
     /// Folder and search access for the web front end, each call made on behalf of the given user
     /// context.
@@ -52,15 +55,15 @@ namespace Decisions.IPhoneWebApp.AppCode.Abstract
         /// <summary>
         /// pageNo is 1-based; totalItemsFound counts all matches before paging.
         /// </summary>
-        EntityHeaderData[] DoSearch(AbstractUserContext context, string textToSearch, out int totalItemsFound, int pageNo, int itemsOnPage);
+        EntityHeaderData[] DoSearch(AbstractUserContext context, string textToSearch, out int totalItemsFound, int pageNo = 1, int itemsOnPage = 10);
         /// <summary>
         /// An empty or null type searches across all types; createdBy and modifiedBy are accepted
         /// but not passed to the search.
         /// </summary>
         EntityHeaderData[] DoAdvancedSearch(AbstractUserContext context, string textToSearch, string type, string createdBy,
             string modifiedBy,
-            System.DateTime? createdInValue, System.DateTime? updatedInValue, out int totalItemsFound, int pageNo,
-            int itemsOnPage);
+            System.DateTime? createdInValue, System.DateTime? updatedInValue, out int totalItemsFound, int pageNo = 1,
+            int itemsOnPage = 10);
 
         /// <summary>
         /// Returns a relative page link, Folder.aspx for a folder and Item.aspx for any other

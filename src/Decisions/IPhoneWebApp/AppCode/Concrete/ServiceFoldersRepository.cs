@@ -19,6 +19,8 @@ using DecisionsFramework.ServiceLayer.Utilities;
 
 namespace Decisions.IPhoneWebApp.AppCode.Concrete
 {
+    using Folder = DecisionsFramework.ServiceLayer.Services.Folder.Folder;
+
     /// <summary>
     /// IFoldersRepository backed by the folder and data structure WCF service clients; each
     /// instance opens its own clients.

@@ -8,6 +8,11 @@ using RenriZa.Repositories;
 
 namespace RenriZa.Actions.Handlers.Abstract
 {
+    /// <summary>Marks the handlers that show a dialog, so the portal opens them in a dialog.</summary>
+    public interface IContainerActionHandler
+    {
+    }
+
     /// <summary>
     /// Loads the dialog user control for D into the container and sets it up before subclasses hook
     /// up its events.

@@ -1,0 +1,378 @@
+// Stand-in for the DecisionsFramework platform library: the service clients the web application
+// calls. They run in-process against the stand-in server (StandInServer.cs) instead of calling the
+// platform over HTTP; members whose job is not joined yet end in StandInServer.NotJoined().
+using System;
+using System.Collections.Generic;
+using DecisionsFramework.Data.DataTypes;
+using DecisionsFramework.Data.ORMapper;
+using DecisionsFramework.ServiceLayer.Actions;
+using DecisionsFramework.ServiceLayer.Services.ContextData;
+using DecisionsFramework.ServiceLayer.Utilities;
+
+namespace DecisionsFramework
+{
+    public partial class ServiceFetcherClient
+    {
+        public FileInfoData[] GetDLLList(ServiceLayer.Services.ServiceManagement.InstallType type) { throw StandInServer.NotJoined(); }
+        public FileData GetDLL(string name, ServiceLayer.Services.ServiceManagement.InstallType type) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Accounts
+{
+    public partial class AccountServiceClient
+    {
+        public void CheckUserContext(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
+        public void CheckUserContextWithIpAddress(AbstractUserContext userContext, AbstractUserContext checkedContext, string ipAddress) { throw StandInServer.NotJoined(); }
+        public void CheckUserContextWithIpAddressWithoutLogin(string ipAddress, AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
+        public SessionUserContext LoginUser(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
+        public SessionUserContext LoginUserWithIP(AbstractUserContext userContext, string ipAddress) { throw StandInServer.NotJoined(); }
+        public void Logout(SessionUserContext userContext) { throw StandInServer.NotJoined(); }
+        public Account GetCurrentAccount(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
+        public string GetCurrentAccountID(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
+        public AbstractUserContext GetContextFromJWTToken(string token) { throw StandInServer.NotJoined(); }
+        public bool IsValidPassword(string password) { throw StandInServer.NotJoined(); }
+        public void ChangeUserPassword(string userId, string oldPassword, string newPassword) { throw StandInServer.NotJoined(); }
+        public void ChangePassword(AbstractUserContext userContext, string oldPassword, string newPassword) { throw StandInServer.NotJoined(); }
+        public void ConfirmAccount(string confirmationCode) { throw StandInServer.NotJoined(); }
+        public Account GetAccountByConfirmationCode(string confirmationCode) { throw StandInServer.NotJoined(); }
+        public string GetSecurityQuestionForAccount(string userId) { throw StandInServer.NotJoined(); }
+        public bool ConfirmSecurityAnswerForAccount(string userId, string answer) { throw StandInServer.NotJoined(); }
+        public void CheckSecurityAnswerAndSetPassword(string userId, string answer, string newPassword) { throw StandInServer.NotJoined(); }
+        public void SendResetPasswordLink(string userId) { throw StandInServer.NotJoined(); }
+        public void AddNewAccountWihtoutUserContext(Account account, string[] groups, string password, Address address, string company, string phone) { throw StandInServer.NotJoined(); }
+        public void SendConfirmationEmailToAccount(string emailAddress) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Accounts.ActiveDirectory
+{
+    public partial class ActiveDirectoryServicesClient
+    {
+        public ActiveDirectoryServerRegistration GetActiveDirectoryServerRegistationForUser(string accountName) { throw StandInServer.NotJoined(); }
+        public void AddActiveDirectoryAccount(string accountName) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Folder
+{
+    public partial class FolderServiceClient
+    {
+        public BaseActionType GetActionByUniqueName(AbstractUserContext ctx, string actionUniqueName) { throw StandInServer.NotJoined(); }
+        public EntityHeaderData GetEntityByID(AbstractUserContext ctx, string entityId) { throw StandInServer.NotJoined(); }
+        public EntityHeaderData[] GetAllEntities(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public EntityHeaderData[] SearchEntities(AbstractUserContext ctx, string text, EntityTypeInfo[] types, bool includeSubFolders, bool includeHidden,
+            string createdBy, DateTime? createdAfter, bool exactMatch, bool searchDescription, DateTime? modifiedAfter,
+            string modifiedBy, string folderId, int? start, int? count) { throw StandInServer.NotJoined(); }
+        public Folder[] GetMyFavorites(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public FolderForTree[] GetMyRootFoldersForTree(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public FolderForTree[] GetMyRecentFoldersForTree(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public FolderForTree[] GetSubFoldersForTree(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public bool HasSubFoldersInTree(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public void AddFolderToFavorites(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public void RemoveFolderFromFavorites(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public Folder GetFolderByPath(AbstractUserContext ctx, string path) { throw StandInServer.NotJoined(); }
+        public void GetFolderViewData(AbstractUserContext ctx, string folderId, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
+        public BaseActionType[] GetGlobalActions(AbstractUserContext ctx, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
+        public BaseActionType[] GetActionsForAnyEntity(AbstractUserContext ctx, EntityActionType[] actionTypes, string entityType, string entityId) { throw StandInServer.NotJoined(); }
+        public string GetDescriptionForAnyEntity(AbstractUserContext ctx, string entityType, string entityId) { throw StandInServer.NotJoined(); }
+        public FolderPermission GetAccountEffectivePermission(AbstractUserContext ctx, string folderId, string accountId) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Actions.Common
+{
+    using DecisionsFramework.Design.Report.Service.Comunication;
+    using DecisionsFramework.ServiceLayer.Services.Groups;
+    using DecisionsFramework.ServiceLayer.Workflow;
+
+    public partial class CommonActionServiceClient
+    {
+        public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { throw StandInServer.NotJoined(); }
+        public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
+        public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
+        public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { throw StandInServer.NotJoined(); }
+        public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer) { throw StandInServer.NotJoined(); }
+        public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { throw StandInServer.NotJoined(); }
+        public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { throw StandInServer.NotJoined(); }
+        public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { throw StandInServer.NotJoined(); }
+        public void ProcessNullableDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal? answer) { throw StandInServer.NotJoined(); }
+        public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { throw StandInServer.NotJoined(); }
+        public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { throw StandInServer.NotJoined(); }
+        public string ProcessDisplayMethodReturnAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void ProcessRejectAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
+        public void ProcessApproveAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
+        public void ProcessMakeSelectionAction(AbstractUserContext ctx, string action, string entityId, string selectionId) { throw StandInServer.NotJoined(); }
+        public void ProcessMakeMultiSelectionAction(AbstractUserContext ctx, string action, string entityId, string[] selectionIds) { throw StandInServer.NotJoined(); }
+        public void ProcessEditListAction(AbstractUserContext ctx, string action, string entityId, string[] items) { throw StandInServer.NotJoined(); }
+        public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void DeleteEntityAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public ResultData GetEntityBrowseData(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void PickEntity(AbstractUserContext ctx, string action, string entityId, FolderEntityData data) { throw StandInServer.NotJoined(); }
+        public void ProcessMakeSelectionSearchAction(AbstractUserContext ctx, string action, string entityId, string value) { throw StandInServer.NotJoined(); }
+        public void PickGroups(AbstractUserContext ctx, string action, string entityId, Group[] groups) { throw StandInServer.NotJoined(); }
+        public void ProcessSendEmailAction(AbstractUserContext ctx, string action, string entityId, SimpleEmail email) { throw StandInServer.NotJoined(); }
+        public void ProcessSimpleAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Portal
+{
+    using DecisionsFramework.Design;
+
+    public partial class PortalSettingsServiceClient
+    {
+        public PortalSettings GetPortalSettings(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public DesignerSettings GetDesignerSettings(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public BasicSetupInfo GetBasicSetupInfo(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public string GetDefaultThemeFromUserOrGroup(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
+{
+    public partial class ConfigurationStorageServiceClient
+    {
+        public string FindConfigurationIdByFullPath(AbstractUserContext ctx, string fullPath) { throw StandInServer.NotJoined(); }
+        public string GetFlowIdByAlias(AbstractUserContext ctx, string alias) { throw StandInServer.NotJoined(); }
+        public ElementType[] GetElementAttributesByDesignerId(AbstractUserContext ctx, string designerId) { throw StandInServer.NotJoined(); }
+        public ElementRegistration[] FindConfigurationsInFolderByName(AbstractUserContext ctx, string folderId, string name) { throw StandInServer.NotJoined(); }
+        public ElementRegistration GetByID(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
+        public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
+        public bool Exists(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
+        public string CreateElement(AbstractUserContext ctx, string folderId, string name, string templateId, ElementType type, string behavior, string id) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Theme
+{
+    public partial class ThemeServiceClient
+    {
+        public byte[] GetDocumentData(string documentId) { throw StandInServer.NotJoined(); }
+        public string GetSplashScreenSource(string themeName) { throw StandInServer.NotJoined(); }
+        public ThemeCss GetThemeCss(string themeName) { throw StandInServer.NotJoined(); }
+        public ThemeNameAndId[] GetThemeNameAndIds(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public ThemeData GetThemeDataByName(AbstractUserContext ctx, string themeName) { throw StandInServer.NotJoined(); }
+        public string GetThemeTimestamp(string themeName) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.Design.Flow.Service.Execution
+{
+    using DecisionsFramework.Design.Flow;
+    using DecisionsFramework.Design.Flow.Mapping;
+
+    public partial class FlowExecutionServiceClient
+    {
+        public DataDescription[] GetFlowInputs(AbstractUserContext ctx, string flowId) { throw StandInServer.NotJoined(); }
+        public FlowExecutionStateInstruction StartFlowWithIdAndPostData(string flowId, HttpPostData data) { throw StandInServer.NotJoined(); }
+        public FlowExecutionStateInstruction StartFlowWithPostData(string folder, string flowName, HttpPostData data) { throw StandInServer.NotJoined(); }
+    }
+
+    public partial class RuleExecutionServiceClient
+    {
+        public DataDescription[] GetRuleInputs(AbstractUserContext ctx, string ruleId) { throw StandInServer.NotJoined(); }
+    }
+
+    public partial class CustomFormBaseServiceClient
+    {
+        public FlowExecutionStateInstruction CompleteStep(AbstractUserContext ctx, string flowTrackingId, string stepTrackingId, string outcomePath, DataPair[] data) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Assignments
+{
+    using DecisionsFramework.ServiceLayer.Actions.Common;
+
+    public partial class AssignmentServiceClient
+    {
+        public bool IsAccountEffectivelyAssignedTo(AbstractUserContext ctx, string accountId, string assignmentId) { throw StandInServer.NotJoined(); }
+        public void AddSimpleAssignment(AbstractUserContext ctx, string pageId, TitleAndDescription assignment) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Support
+{
+    public partial class SupportServiceClient
+    {
+        public FSHealthCheckData GetFSHealth() { throw StandInServer.NotJoined(); }
+        public DBHealthCheckData GetDBHealth() { throw StandInServer.NotJoined(); }
+        public bool IsSimulatedOutageActive() { throw StandInServer.NotJoined(); }
+        public void SimulateOutageOnHealthCheckPage(int seconds) { throw StandInServer.NotJoined(); }
+        public void SendSupportData() { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.Design.Report.Service
+{
+    using DecisionsFramework.Design.Report.Service.Comunication;
+
+    public partial class ReportViewServiceClient
+    {
+        public ReportTextOutput[] GetReportTextOutput(AbstractUserContext ctx, string reportId, string filter, ReportTextOutputType type) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Groups
+{
+    public partial class GroupServiceClient
+    {
+        public Group[] GetAll(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public Group[] GetMyGroups(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public Group[] GetGroupsForAccount(AbstractUserContext ctx, string accountId) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.Utilities.FrameworkUnitTests
+{
+    public partial class FrameworkUnitTestServiceClient
+    {
+        public void AddToken(AbstractUserContext ctx, string testContextId, string token, string value) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Document
+{
+    using DecisionsFramework.ServiceLayer.Actions.Common;
+
+    public partial class DocumentServiceClient
+    {
+        public Document[] GetDocumentsByTypeAndPath(AbstractUserContext ctx, string path, string extension) { throw StandInServer.NotJoined(); }
+        public void AddDocumentInFolderPath(AbstractUserContext ctx, string path, TitleDescriptionAndFile document, DocumentExistsBehavior behavior) { throw StandInServer.NotJoined(); }
+        public void AddDocument(AbstractUserContext ctx, string folderId, TitleDescriptionAndFile document) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.CMS.Content
+{
+    using DecisionsFramework.ServiceLayer.Services.CMS.Editing;
+    using DecisionsFramework.ServiceLayer.Services.CMS.Snippet;
+    using DecisionsFramework.ServiceLayer.Services.CMS.Templates;
+
+    public partial class ContentServiceClient
+    {
+        public PageTemplate[] GetAllTemplates(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public PageEditContext GetEditContext(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
+        public string GetPageIDFromSitePath(AbstractUserContext ctx, string sitePath) { throw StandInServer.NotJoined(); }
+        public string CreatePage(AbstractUserContext ctx, string parentId, string name, string description, string templateId, string[] keywords) { throw StandInServer.NotJoined(); }
+        public string GetSitePathFromPageID(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
+        public SnippetData GetSnippetByName(AbstractUserContext ctx, string name) { throw StandInServer.NotJoined(); }
+        public SnippetData[] GetSnippet(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public void UpdateSnippet(AbstractUserContext ctx, SnippetData snippet) { throw StandInServer.NotJoined(); }
+        public void PageEditCompleted(AbstractUserContext ctx, string pageId, PageEditCompletedData data) { throw StandInServer.NotJoined(); }
+        public string GetCssContent(AbstractUserContext ctx, string cssName) { throw StandInServer.NotJoined(); }
+        public string GetContentData(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
+        public FileData GetFileContent(AbstractUserContext ctx, string pageId, string name) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Comment
+{
+    public partial class CommentServiceClient
+    {
+        public void AddComment(AbstractUserContext ctx, string entityId, Comment comment) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
+{
+    public partial class ClientEventsServiceClient
+    {
+        public void RegisterSession(AbstractUserContext ctx, string sessionId) { throw StandInServer.NotJoined(); }
+        public void RegisterForEvents(AbstractUserContext ctx, string sessionId, string[] eventIds) { throw StandInServer.NotJoined(); }
+        public void UnRegisterForEvents(AbstractUserContext ctx, string sessionId, string[] eventIds) { throw StandInServer.NotJoined(); }
+        public void UnRegisterSession(AbstractUserContext ctx, string sessionId) { throw StandInServer.NotJoined(); }
+    }
+
+    public partial class WaitForEventServiceClient
+    {
+        public DataPair[] WaitForEvents(AbstractUserContext ctx, string sessionId, string[] additionalEvents, string[] eventIds, int waitTimeSecs) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.PortalLock
+{
+    public partial class PortalLockUtilsServiceClient
+    {
+        public bool IsPortalLocked(AbstractUserContext ctx, string sessionId) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.Design.DataStructure
+{
+    public partial class DataStructureServiceClient
+    {
+        public string[] GetAllFolderEntityTypes(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.ServiceInformation
+{
+    public class TypeNodeInfo { public string FullTypeName { get; set; } }
+    public class TypeInfoData { public TypeNodeInfo NodeInfo { get; set; } }
+    public class MethodParameterInfo { public string Name { get; set; } public TypeInfoData TypeInfo { get; set; } }
+    public class ServiceMethodInfo { public MethodParameterInfo[] MethodParameters { get; set; } }
+
+    public partial class ServiceInformationServiceClient
+    {
+        public ServiceMethodInfo GetMethodInfo(AbstractUserContext ctx, string methodName, string methodUniqueId) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.APIService
+{
+    public partial class RestAPIExecutionServiceClient
+    {
+        public string ExecuteServiceMethod(AbstractUserContext ctx, string outputType, string methodName, string methodUniqueId, string inputRaw, DataPair[] queryData) { throw StandInServer.NotJoined(); }
+    }
+
+    public partial class FlowRuleExecutionAPIServiceClient
+    {
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.LocalDecisionsSystem
+{
+    public partial class LocalDecisionsSystemServiceClient
+    {
+        public string GetDecisionsSystemUrl(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Image
+{
+    public partial class ImageServiceClient
+    {
+        public byte[] GetStoredImageByIdWithSize(AbstractUserContext ctx, string imageId, int width, int height) { throw StandInServer.NotJoined(); }
+        public byte[] GetImageFromDocument(AbstractUserContext ctx, string documentId) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.FileReference
+{
+    public partial class FileReferenceServiceClient
+    {
+        public FileReference GetFile(AbstractUserContext ctx, string fileReferenceId) { throw StandInServer.NotJoined(); }
+        public FileData GetData(AbstractUserContext ctx, FileReference file, int offset, int count) { throw StandInServer.NotJoined(); }
+    }
+}
+
+namespace Decisions.OAuth
+{
+    public partial class OAuthTokenServiceClient
+    {
+        public void ProcessTokenResponse(string url) { throw DecisionsFramework.StandInServer.NotJoined(); }
+    }
+
+    /// <summary>The single sign-on handler the platform is set up with; here none is, so no request is an SSO logout.</summary>
+    public static class SSOHandlerHolder
+    {
+        public static SSOHandler Handler = new SSOHandler();
+    }
+
+    public class SSOHandler
+    {
+        public virtual bool HandleLogoutRequest(System.Web.HttpRequest request) { return false; }
+    }
+}
