@@ -478,7 +478,7 @@ namespace RenriZa
 
             Response.TrySkipIisCustomErrors = true;
 
-            Server.Transfer(Request.ApplicationPath + "/Error.aspx");
+            Server.Transfer(Request.ApplicationPath.TrimEnd('/') + "/Error.aspx");
 
         }
 

@@ -70,9 +70,9 @@ namespace RenriZa
 					var checkReturnUrl = Request["ReturnUrl"];
 					if (stb.Length > 0)
 					{
-						if (!checkReturnUrl.Contains("?")) checkReturnUrl = checkReturnUrl = "?";
+						if (!checkReturnUrl.Contains("?")) checkReturnUrl += "?";
 					}
-					var target = string.Format("{0}&ReturnUrl={1}{2}", "~/Login.aspx?AutoSignIn=false", Request["ReturnUrl"], Server.UrlEncode(stb.ToString()));
+					var target = string.Format("{0}&ReturnUrl={1}", "~/Login.aspx?AutoSignIn=false", Server.UrlEncode(checkReturnUrl + stb.ToString()));
                     
 					if (!string.IsNullOrEmpty(addUserID))
 						target += addUserID;
@@ -93,7 +93,7 @@ namespace RenriZa
             string[] keys = request.Cookies.AllKeys;
             foreach (string key in keys)
             {
-                request.Cookies[key].Expires = DateTime.Now.AddDays(-1);
+                Response.Cookies.Add(new HttpCookie(key, "") { Expires = DateTime.Now.AddDays(-1) });
             }
             Response.Cookies.Add(new HttpCookie("ImpersonationKey", null));
         }

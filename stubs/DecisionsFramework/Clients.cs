@@ -22,14 +22,14 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
 {
     public partial class AccountServiceClient
     {
-        public void CheckUserContext(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
-        public void CheckUserContextWithIpAddress(AbstractUserContext userContext, AbstractUserContext checkedContext, string ipAddress) { throw StandInServer.NotJoined(); }
-        public void CheckUserContextWithIpAddressWithoutLogin(string ipAddress, AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
-        public SessionUserContext LoginUser(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
-        public SessionUserContext LoginUserWithIP(AbstractUserContext userContext, string ipAddress) { throw StandInServer.NotJoined(); }
-        public void Logout(SessionUserContext userContext) { throw StandInServer.NotJoined(); }
-        public Account GetCurrentAccount(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
-        public string GetCurrentAccountID(AbstractUserContext userContext) { throw StandInServer.NotJoined(); }
+        public void CheckUserContext(AbstractUserContext userContext) { StandInServer.ResolveAccountId(userContext); }
+        public void CheckUserContextWithIpAddress(AbstractUserContext userContext, AbstractUserContext checkedContext, string ipAddress) { StandInServer.ResolveAccountId(checkedContext); }
+        public void CheckUserContextWithIpAddressWithoutLogin(string ipAddress, AbstractUserContext userContext) { StandInServer.ResolveAccountId(userContext); }
+        public SessionUserContext LoginUser(AbstractUserContext userContext) { return StandInServer.StartSession(userContext); }
+        public SessionUserContext LoginUserWithIP(AbstractUserContext userContext, string ipAddress) { return StandInServer.StartSession(userContext); }
+        public void Logout(SessionUserContext userContext) { StandInServer.EndSession(userContext.SessionValue); }
+        public Account GetCurrentAccount(AbstractUserContext userContext) { return StandInServer.ToAccount(StandInServer.ResolveAccountId(userContext)); }
+        public string GetCurrentAccountID(AbstractUserContext userContext) { return StandInServer.ResolveAccountId(userContext); }
         public AbstractUserContext GetContextFromJWTToken(string token) { throw StandInServer.NotJoined(); }
         public bool IsValidPassword(string password) { throw StandInServer.NotJoined(); }
         public void ChangeUserPassword(string userId, string oldPassword, string newPassword) { throw StandInServer.NotJoined(); }
@@ -76,7 +76,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public BaseActionType[] GetGlobalActions(AbstractUserContext ctx, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
         public BaseActionType[] GetActionsForAnyEntity(AbstractUserContext ctx, EntityActionType[] actionTypes, string entityType, string entityId) { throw StandInServer.NotJoined(); }
         public string GetDescriptionForAnyEntity(AbstractUserContext ctx, string entityType, string entityId) { throw StandInServer.NotJoined(); }
-        public FolderPermission GetAccountEffectivePermission(AbstractUserContext ctx, string folderId, string accountId) { throw StandInServer.NotJoined(); }
+        public FolderPermission GetAccountEffectivePermission(AbstractUserContext ctx, string folderId, string accountId) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFolderPermission(folderId, accountId); }
     }
 }
 
@@ -123,7 +123,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
 
     public partial class PortalSettingsServiceClient
     {
-        public PortalSettings GetPortalSettings(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public PortalSettings GetPortalSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetPortalSettings(); }
         public DesignerSettings GetDesignerSettings(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
         public BasicSetupInfo GetBasicSetupInfo(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
         public string GetDefaultThemeFromUserOrGroup(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
@@ -187,7 +187,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Assignments
 
     public partial class AssignmentServiceClient
     {
-        public bool IsAccountEffectivelyAssignedTo(AbstractUserContext ctx, string accountId, string assignmentId) { throw StandInServer.NotJoined(); }
+        public bool IsAccountEffectivelyAssignedTo(AbstractUserContext ctx, string accountId, string assignmentId) { StandInServer.ResolveAccountId(ctx); return StandInServer.IsAssigned(accountId, assignmentId); }
         public void AddSimpleAssignment(AbstractUserContext ctx, string pageId, TitleAndDescription assignment) { throw StandInServer.NotJoined(); }
     }
 }
@@ -218,9 +218,9 @@ namespace DecisionsFramework.ServiceLayer.Services.Groups
 {
     public partial class GroupServiceClient
     {
-        public Group[] GetAll(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public Group[] GetMyGroups(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public Group[] GetGroupsForAccount(AbstractUserContext ctx, string accountId) { throw StandInServer.NotJoined(); }
+        public Group[] GetAll(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.AllGroups(); }
+        public Group[] GetMyGroups(AbstractUserContext ctx) { return StandInServer.GroupsOf(StandInServer.ResolveAccountId(ctx)); }
+        public Group[] GetGroupsForAccount(AbstractUserContext ctx, string accountId) { StandInServer.ResolveAccountId(ctx); return StandInServer.GroupsOf(accountId); }
     }
 }
 
@@ -279,15 +279,15 @@ namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
 {
     public partial class ClientEventsServiceClient
     {
-        public void RegisterSession(AbstractUserContext ctx, string sessionId) { throw StandInServer.NotJoined(); }
-        public void RegisterForEvents(AbstractUserContext ctx, string sessionId, string[] eventIds) { throw StandInServer.NotJoined(); }
-        public void UnRegisterForEvents(AbstractUserContext ctx, string sessionId, string[] eventIds) { throw StandInServer.NotJoined(); }
-        public void UnRegisterSession(AbstractUserContext ctx, string sessionId) { throw StandInServer.NotJoined(); }
+        public void RegisterSession(AbstractUserContext ctx, string sessionId) { StandInServer.ResolveAccountId(ctx); StandInServer.RegisterEventSession(sessionId); }
+        public void RegisterForEvents(AbstractUserContext ctx, string sessionId, string[] eventIds) { StandInServer.Subscribe(sessionId, eventIds, true); }
+        public void UnRegisterForEvents(AbstractUserContext ctx, string sessionId, string[] eventIds) { StandInServer.Subscribe(sessionId, eventIds, false); }
+        public void UnRegisterSession(AbstractUserContext ctx, string sessionId) { StandInServer.UnregisterEventSession(sessionId); }
     }
 
     public partial class WaitForEventServiceClient
     {
-        public DataPair[] WaitForEvents(AbstractUserContext ctx, string sessionId, string[] additionalEvents, string[] eventIds, int waitTimeSecs) { throw StandInServer.NotJoined(); }
+        public DataPair[] WaitForEvents(AbstractUserContext ctx, string sessionId, string[] additionalEvents, string[] eventIds, int waitTimeSecs) { return StandInServer.WaitForEvents(sessionId, waitTimeSecs); }
     }
 }
 
@@ -295,7 +295,7 @@ namespace DecisionsFramework.ServiceLayer.Services.PortalLock
 {
     public partial class PortalLockUtilsServiceClient
     {
-        public bool IsPortalLocked(AbstractUserContext ctx, string sessionId) { throw StandInServer.NotJoined(); }
+        public bool IsPortalLocked(AbstractUserContext ctx, string sessionId) { return StandInServer.IsPortalLocked(StandInServer.ResolveAccountId(ctx)); }
     }
 }
 

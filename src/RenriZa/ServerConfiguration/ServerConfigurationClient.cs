@@ -6,7 +6,7 @@ using DecisionsFramework.ServiceLayer.Services.ServerManagement;
 
 namespace RenriZa.ServerConfiguration {
 	public class ServerConfigurationClient {
-		private static IChannelFactory<IServerConfigurationService> factory;
+		private static ChannelFactory<IServerConfigurationService> factory;
 		private static ServerConfiguration serverConfig;
 		private static object serverConfigLock = new object();
 		private static Log log = new Log(typeof(ServerConfigurationClient));
@@ -56,7 +56,7 @@ namespace RenriZa.ServerConfiguration {
 		/// <summary>
 		/// Each call gets its own channel, which HandleProxyState closes or aborts afterwards.
 		/// </summary>
-		private static IServerConfigurationService CreateProxy() => GetFactory().CreateChannel(new EndpointAddress("net.pipe://localhost/decisions/ServiceConfiguration"));
+		private static IServerConfigurationService CreateProxy() => GetFactory().CreateChannel();
 		public static bool CheckAccountIsInstanceUser(string userEmail) {
 			var proxy = CreateProxy();
 			try {
@@ -124,12 +124,12 @@ namespace RenriZa.ServerConfiguration {
 
 
 		/// <summary>
-		/// One factory is built lazily and shared by all calls. The named-pipe binding uses no
-		/// transport security.
+		/// One factory is built lazily and shared by all calls. Its binding and address are the
+		/// "ServiceHostManager" client endpoint of Web.config.
 		/// </summary>
-		private static IChannelFactory<IServerConfigurationService> GetFactory() {
+		private static ChannelFactory<IServerConfigurationService> GetFactory() {
 			if (factory == null)
-				factory = new ChannelFactory<IServerConfigurationService>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None));
+				factory = new ChannelFactory<IServerConfigurationService>("ServiceHostManager");
 			return factory;
 		}
 		/// <summary>
