@@ -52,7 +52,7 @@ echo "Site on http://127.0.0.1:$PORT/ (Login.aspx answered $code)"
 if [ "$MODE" = test ]; then
   RUNNER=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
   set +e
-  SITE_URL="http://127.0.0.1:$PORT" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
+  SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
   status=${PIPESTATUS[0]}
   set -e
   summary=$(grep -E "Total: [0-9]+" "$WORK/xunit.log" | tail -1)

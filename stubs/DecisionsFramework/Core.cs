@@ -111,7 +111,6 @@ namespace DecisionsFramework
         }
 
         public string DefaultDecryptString(byte[] data, SymetricalCryptographyTypes type) { return DecryptString(DefaultKey, data, type); }
-        public byte[] DefaultEncryptString(string text, SymetricalCryptographyTypes type) { return EncryptString(DefaultKey, text, type); }
 
         public static byte[] FromHexString(string hex)
         {

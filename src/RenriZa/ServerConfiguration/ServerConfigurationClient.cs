@@ -17,8 +17,9 @@ namespace RenriZa.ServerConfiguration {
 		public static ServerConfiguration GetServerConfiguration(bool ignoreCache, bool throwIfError = true) {
 			// The cached value is returned without taking the lock. The check is repeated inside
 			// the lock so only one thread fetches.
-			if (!ignoreCache && serverConfig != null)
-				return serverConfig;
+			var cached = serverConfig;
+			if (!ignoreCache && cached != null)
+				return cached;
 			lock (serverConfigLock){
 				// Dropping the cache here forces a new fetch even if another thread has just
 				// filled it.
@@ -45,9 +46,9 @@ namespace RenriZa.ServerConfiguration {
 					if (serverConfig == null & throwIfError)
 						throw new Exception("GetServerConfiguration api returned null");
 				}
+				// Returned under the lock: another caller that ignores the cache empties it.
+				return serverConfig;
 			}
-
-			return serverConfig;
 		}
 
 		public static void ClearServerConfigurationCache() => serverConfig = null;

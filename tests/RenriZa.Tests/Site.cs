@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace RenriZa.Tests
+{
+    /// <summary>A browser session against the started site (SITE_URL): keeps cookies, follows no redirects.</summary>
+    public class Site
+    {
+        public static readonly string Url = (Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080").TrimEnd('/');
+        public readonly CookieContainer Cookies = new CookieContainer();
+        private readonly HttpClient client;
+
+        public Site()
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
+        }
+
+        public HttpResponseMessage Get(string path)
+        {
+            return client.GetAsync(Url + path).Result;
+        }
+
+        public static string Text(HttpResponseMessage response)
+        {
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Loads the page, then posts its form back with its hidden fields and the given fields.</summary>
+        public HttpResponseMessage PostForm(string path, params string[] fields)
+        {
+            string page = Text(Get(path));
+            var values = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
+                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+            for (int i = 0; i < fields.Length; i += 2) values[fields[i]] = fields[i + 1];
+            return client.PostAsync(Url + path, new FormUrlEncodedContent(values)).Result;
+        }
+
+        public HttpResponseMessage SignIn(string user, string password, string path = "/Login.aspx", params string[] fields)
+        {
+            return PostForm(path, new[] { "txt_login_username", user, "txt_Password", password, "btn_login_submit", "Sign in" }.Concat(fields).ToArray());
+        }
+
+        public string Cookie(string name)
+        {
+            Cookie cookie = Cookies.GetCookies(new Uri(Url))[name];
+            return cookie == null ? null : cookie.Value;
+        }
+
+        /// <summary>True when forms authentication sent the request to the sign-in page.</summary>
+        public static bool SentToLogin(HttpResponseMessage response)
+        {
+            return response.StatusCode == HttpStatusCode.Found && response.Headers.Location.OriginalString.Contains("Login.aspx");
+        }
+
+        public static string Location(HttpResponseMessage response)
+        {
+            return response.Headers.Location == null ? null : response.Headers.Location.OriginalString;
+        }
+
+        public static IEnumerable<string> SetCookies(HttpResponseMessage response)
+        {
+            IEnumerable<string> values;
+            return response.Headers.TryGetValues("Set-Cookie", out values) ? values : new string[0];
+        }
+    }
+}
