@@ -14,12 +14,13 @@ free_port() { python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",
 
 dotnet build "$ROOT/RenriZa.sln" -nologo -v q -clp:ErrorsOnly
 
-WEB="$ROOT/src/RenriZa"; PORT=8080; SHM_PORT=8731; FCGI_PORT=$(free_port)
+WEB="$ROOT/src/RenriZa"; PORT=8080; SHM_PORT=8731; FCGI_PORT=$(free_port); MAIL_DIR=/tmp/renriza-mail
 if [ "$MODE" = test ]; then
-  PORT=$(free_port); SHM_PORT=$(free_port)
+  PORT=$(free_port); SHM_PORT=$(free_port); MAIL_DIR="$WORK/mail"
   cp -r "$WEB" "$WORK/web"; WEB="$WORK/web"
-  sed -i "s#127.0.0.1:8731/#127.0.0.1:$SHM_PORT/#" "$WEB/Web.config"
+  sed -i "s#127.0.0.1:8731/#127.0.0.1:$SHM_PORT/#; s#/tmp/renriza-mail#$MAIL_DIR#" "$WEB/Web.config"
 fi
+mkdir -p "$MAIL_DIR"
 sed "s#127.0.0.1:8080/#127.0.0.1:$PORT/#g" "$ROOT/stubs/ServiceHostManager/settings.xml" > "$WORK/shm-settings.xml"
 mono "$ROOT/stubs/ServiceHostManager/bin/Debug/net48/ServiceHostManager.exe" "$SHM_PORT" "$WORK/shm-settings.xml" > "$WORK/shm.log" 2>&1 & PIDS+=($!)
 fastcgi-mono-server4 --applications=/:"$WEB" --socket=tcp:127.0.0.1:$FCGI_PORT > "$WORK/fastcgi.log" 2>&1 & PIDS+=($!)
@@ -47,12 +48,12 @@ for i in $(seq 1 120); do
   code=$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$PORT/Login.aspx" || true)
   [ "$code" = 200 ] && break; sleep 1
 done
-echo "Site on http://127.0.0.1:$PORT/ (Login.aspx answered $code)"
+echo "Site on http://127.0.0.1:$PORT/ (Login.aspx answered $code); e-mails land in $MAIL_DIR"
 
 if [ "$MODE" = test ]; then
   RUNNER=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
   set +e
-  SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
+  MAIL_DIR="$MAIL_DIR" SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
   status=${PIPESTATUS[0]}
   set -e
   summary=$(grep -E "Total: [0-9]+" "$WORK/xunit.log" | tail -1)

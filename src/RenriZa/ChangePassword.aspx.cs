@@ -40,6 +40,12 @@ namespace RenriZa
                 try
                 {
                     AccountServiceClient service = new AccountServiceClient();
+                    if (!service.IsValidPassword(this.txt_NewPassword.Text))
+                    {
+                        this.lbl_error.Visible = true;
+                        this.lbl_error.Text = "The new password does not meet the password rules";
+                        return;
+                    }
                     // With an email in the query string the change goes by username and old
                     // password; without one it uses a credentials context built from the form.
                     if (this.changePasswordOfEmailAddress && service.IsValidPassword(this.txt_NewPassword.Text))
@@ -48,8 +54,6 @@ namespace RenriZa
                     }
                     else
                     {
-                        // When the new password fails IsValidPassword nothing is changed, yet the
-                        // success message below is still shown.
                         if (service.IsValidPassword(this.txt_NewPassword.Text) == true)
                         {
                             DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext passwordCredentialsUserContext

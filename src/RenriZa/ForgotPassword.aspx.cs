@@ -84,12 +84,12 @@ namespace RenriZa
             {
                 try
                 {
-                    // If the password fails this check, nothing is changed, yet the success
-                    // message below is still shown.
-                    if (accountServiceClient.IsValidPassword(this.txt_NewPassword.Text))
+                    // A password that fails this check changes nothing and ends in the error below.
+                    if (!accountServiceClient.IsValidPassword(this.txt_NewPassword.Text))
                     {
-                        accountServiceClient.CheckSecurityAnswerAndSetPassword(this.txt_login_username.Text, this.txt_security_answer.Text, this.txt_NewPassword.Text);
+                        throw new ArgumentException("The new password does not meet the password rules");
                     }
+                    accountServiceClient.CheckSecurityAnswerAndSetPassword(this.txt_login_username.Text, this.txt_security_answer.Text, this.txt_NewPassword.Text);
 
                     passwordDiv.Visible = false;
                     btn_Submit_Password.Visible = false;

@@ -31,17 +31,21 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
         public Account GetCurrentAccount(AbstractUserContext userContext) { return StandInServer.ToAccount(StandInServer.ResolveAccountId(userContext)); }
         public string GetCurrentAccountID(AbstractUserContext userContext) { return StandInServer.ResolveAccountId(userContext); }
         public AbstractUserContext GetContextFromJWTToken(string token) { throw StandInServer.NotJoined(); }
-        public bool IsValidPassword(string password) { throw StandInServer.NotJoined(); }
-        public void ChangeUserPassword(string userId, string oldPassword, string newPassword) { throw StandInServer.NotJoined(); }
-        public void ChangePassword(AbstractUserContext userContext, string oldPassword, string newPassword) { throw StandInServer.NotJoined(); }
-        public void ConfirmAccount(string confirmationCode) { throw StandInServer.NotJoined(); }
-        public Account GetAccountByConfirmationCode(string confirmationCode) { throw StandInServer.NotJoined(); }
-        public string GetSecurityQuestionForAccount(string userId) { throw StandInServer.NotJoined(); }
-        public bool ConfirmSecurityAnswerForAccount(string userId, string answer) { throw StandInServer.NotJoined(); }
-        public void CheckSecurityAnswerAndSetPassword(string userId, string answer, string newPassword) { throw StandInServer.NotJoined(); }
-        public void SendResetPasswordLink(string userId) { throw StandInServer.NotJoined(); }
-        public void AddNewAccountWihtoutUserContext(Account account, string[] groups, string password, Address address, string company, string phone) { throw StandInServer.NotJoined(); }
-        public void SendConfirmationEmailToAccount(string emailAddress) { throw StandInServer.NotJoined(); }
+        public bool IsValidPassword(string password) { return StandInServer.IsValidPassword(password); }
+        public void ChangeUserPassword(string userId, string oldPassword, string newPassword) { ChangePassword(new PasswordCredentialsUserContext { UserID = userId, Password = oldPassword }, oldPassword, newPassword); }
+        public void ChangePassword(AbstractUserContext userContext, string oldPassword, string newPassword) { StandInServer.SetPassword(StandInServer.ResolveAccountId(userContext), newPassword); }
+        public void ConfirmAccount(string confirmationCode) { StandInServer.ConfirmAccount(confirmationCode); }
+        public Account GetAccountByConfirmationCode(string confirmationCode) { return StandInServer.GetAccountByConfirmationCode(confirmationCode); }
+        public string GetSecurityQuestionForAccount(string userId) { return StandInServer.GetSecurityQuestion(userId); }
+        public bool ConfirmSecurityAnswerForAccount(string userId, string answer) { return StandInServer.IsSecurityAnswer(userId, answer); }
+        public void CheckSecurityAnswerAndSetPassword(string userId, string answer, string newPassword)
+        {
+            if (!StandInServer.IsSecurityAnswer(userId, answer)) throw StandInServer.Fault(30012, "Incorrect security answer");
+            StandInServer.SetPassword(userId, newPassword);
+        }
+        public void SendResetPasswordLink(string userId) { StandInServer.SendResetPasswordLink(userId); }
+        public void AddNewAccountWihtoutUserContext(Account account, string[] groups, string password, Address address, string company, string phone) { StandInServer.AddAccount(account, groups, password, address, phone); }
+        public void SendConfirmationEmailToAccount(string emailAddress) { StandInServer.SendConfirmationEmail(emailAddress); }
     }
 }
 
@@ -49,8 +53,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts.ActiveDirectory
 {
     public partial class ActiveDirectoryServicesClient
     {
-        public ActiveDirectoryServerRegistration GetActiveDirectoryServerRegistationForUser(string accountName) { throw StandInServer.NotJoined(); }
-        public void AddActiveDirectoryAccount(string accountName) { throw StandInServer.NotJoined(); }
+        public ActiveDirectoryServerRegistration GetActiveDirectoryServerRegistationForUser(string accountName) { return null; } // no Active Directory server is registered here
+        public void AddActiveDirectoryAccount(string accountName) { throw StandInServer.Fault(30013, "No Active Directory server is registered"); }
     }
 }
 
@@ -196,11 +200,11 @@ namespace DecisionsFramework.ServiceLayer.Services.Support
 {
     public partial class SupportServiceClient
     {
-        public FSHealthCheckData GetFSHealth() { throw StandInServer.NotJoined(); }
-        public DBHealthCheckData GetDBHealth() { throw StandInServer.NotJoined(); }
-        public bool IsSimulatedOutageActive() { throw StandInServer.NotJoined(); }
-        public void SimulateOutageOnHealthCheckPage(int seconds) { throw StandInServer.NotJoined(); }
-        public void SendSupportData() { throw StandInServer.NotJoined(); }
+        public FSHealthCheckData GetFSHealth() { return StandInServer.GetFSHealth(); }
+        public DBHealthCheckData GetDBHealth() { return StandInServer.GetDBHealth(); }
+        public bool IsSimulatedOutageActive() { return StandInServer.IsSimulatedOutageActive; }
+        public void SimulateOutageOnHealthCheckPage(int seconds) { StandInServer.SimulateOutage(seconds); }
+        public void SendSupportData() { StandInServer.SendSupportData(); }
     }
 }
 

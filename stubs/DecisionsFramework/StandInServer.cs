@@ -82,6 +82,8 @@ namespace DecisionsFramework
                 var account = FindAccount(password.UserID);
                 if (account == null || (string)account.Attribute("password") != password.Password || (string)account.Attribute("password") == null)
                     throw Fault(30002, "Invalid user name or password");
+                if ((bool?)account.Attribute("IsConfirmed") == false || (bool?)account.Attribute("IsActive") == false)
+                    throw Fault(30011, "The account is not confirmed or not active");
                 return (string)account.Attribute("id");
             }
             var session = context as SessionUserContext;

@@ -24,6 +24,11 @@ namespace RenriZa.Tests
             return client.GetAsync(Url + path).Result;
         }
 
+        public HttpResponseMessage Send(HttpRequestMessage request)
+        {
+            return client.SendAsync(request).Result;
+        }
+
         public static string Text(HttpResponseMessage response)
         {
             return response.Content.ReadAsStringAsync().Result;
@@ -32,11 +37,30 @@ namespace RenriZa.Tests
         /// <summary>Loads the page, then posts its form back with its hidden fields and the given fields.</summary>
         public HttpResponseMessage PostForm(string path, params string[] fields)
         {
-            string page = Text(Get(path));
+            return PostBack(Text(Get(path)), path, fields);
+        }
+
+        /// <summary>Posts the form of a page already loaded (its view state carries the step it is on).</summary>
+        public HttpResponseMessage PostBack(string page, string path, params string[] fields)
+        {
             var values = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
             for (int i = 0; i < fields.Length; i += 2) values[fields[i]] = fields[i + 1];
             return client.PostAsync(Url + path, new FormUrlEncodedContent(values)).Result;
+        }
+
+        /// <summary>Calls a page method (ScriptManager EnablePageMethods) as its script does.</summary>
+        public HttpResponseMessage PostJson(string path, string json)
+        {
+            return client.PostAsync(Url + path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+        }
+
+        /// <summary>The newest e-mail the site sent to the address (the mail pickup folder, MAIL_DIR).</summary>
+        public static string LastMailTo(string address)
+        {
+            return System.IO.Directory.GetFiles(Environment.GetEnvironmentVariable("MAIL_DIR") ?? "/tmp/renriza-mail", "*.eml")
+                .OrderByDescending(System.IO.File.GetLastWriteTimeUtc).Select(System.IO.File.ReadAllText)
+                .FirstOrDefault(m => m.Contains("To: " + address + "\r\n"));
         }
 
         public HttpResponseMessage SignIn(string user, string password, string path = "/Login.aspx", params string[] fields)
