@@ -12,16 +12,20 @@ namespace RenriZa.Tests
     {
         public static readonly string Url = (Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080").TrimEnd('/');
         public readonly CookieContainer Cookies = new CookieContainer();
+        /// <summary>The test run's second site, whose server hosts the instances Primary and Second.</summary>
+        public static readonly string MultiInstanceUrl = (Environment.GetEnvironmentVariable("MULTI_SITE_URL") ?? "").TrimEnd('/');
         private readonly HttpClient client;
+        private readonly string baseUrl;
 
-        public Site()
+        public Site(string baseUrl = null)
         {
+            this.baseUrl = baseUrl ?? Url;
             client = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false });
         }
 
         public HttpResponseMessage Get(string path)
         {
-            return client.GetAsync(Url + path).Result;
+            return client.GetAsync(baseUrl + path).Result;
         }
 
         public HttpResponseMessage Send(HttpRequestMessage request)
@@ -46,13 +50,13 @@ namespace RenriZa.Tests
             var values = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
             for (int i = 0; i < fields.Length; i += 2) values[fields[i]] = fields[i + 1];
-            return client.PostAsync(Url + path, new FormUrlEncodedContent(values)).Result;
+            return client.PostAsync(baseUrl + path, new FormUrlEncodedContent(values)).Result;
         }
 
         /// <summary>Calls a page method (ScriptManager EnablePageMethods) as its script does.</summary>
         public HttpResponseMessage PostJson(string path, string json)
         {
-            return client.PostAsync(Url + path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+            return client.PostAsync(baseUrl + path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
         }
 
         /// <summary>The newest e-mail the site sent to the address (the mail pickup folder, MAIL_DIR).</summary>
@@ -70,7 +74,7 @@ namespace RenriZa.Tests
 
         public string Cookie(string name)
         {
-            Cookie cookie = Cookies.GetCookies(new Uri(Url))[name];
+            Cookie cookie = Cookies.GetCookies(new Uri(baseUrl))[name];
             return cookie == null ? null : cookie.Value;
         }
 
