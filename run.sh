@@ -14,7 +14,7 @@ free_port() { python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",
 
 dotnet build "$ROOT/RenriZa.sln" -nologo -v q -clp:ErrorsOnly
 
-# site NAME PORT SHM_PORT SHM_SETTINGS: the Service Host Manager stand-in and FastCGI for one copy of the web root,
+# site NAME PORT SHM_PORT [SHM_SETTINGS]: the Service Host Manager stand-in (none without settings) and FastCGI for one copy of the web root,
 # and its nginx server block (in test mode the web root is copied, so its Web.config can name its own ports).
 SERVERS=""
 site() {
@@ -23,8 +23,10 @@ site() {
     web="$WORK/$1"; cp -r "$ROOT/src/RenriZa" "$web"
     sed -i "s#127.0.0.1:8731/#127.0.0.1:$3/#; s#/tmp/renriza-mail#$MAIL_DIR#" "$web/Web.config"
   fi
-  sed "s#127.0.0.1:8080/#127.0.0.1:$2/#g" "$4" > "$WORK/$1-shm.xml"
-  mono "$ROOT/stubs/ServiceHostManager/bin/Debug/net48/ServiceHostManager.exe" "$3" "$WORK/$1-shm.xml" > "$WORK/$1-shm.log" 2>&1 & PIDS+=($!)
+  if [ -n "${4:-}" ]; then
+    sed "s#127.0.0.1:8080/#127.0.0.1:$2/#g" "$4" > "$WORK/$1-shm.xml"
+    mono "$ROOT/stubs/ServiceHostManager/bin/Debug/net48/ServiceHostManager.exe" "$3" "$WORK/$1-shm.xml" > "$WORK/$1-shm.log" 2>&1 & PIDS+=($!)
+  fi
   fastcgi-mono-server4 --applications=/:"$web" --socket=tcp:127.0.0.1:$fcgi > "$WORK/$1-fastcgi.log" 2>&1 & PIDS+=($!)
   SERVERS="$SERVERS
   server {
@@ -49,8 +51,12 @@ PORT=8080; SHM_PORT=8731; MAIL_DIR=/tmp/renriza-mail
 [ "$MODE" = test ] && { PORT=$(free_port); SHM_PORT=$(free_port); MAIL_DIR="$WORK/mail"; }
 mkdir -p "$MAIL_DIR"
 site web "$PORT" "$SHM_PORT" "$ROOT/stubs/ServiceHostManager/settings.xml"
-# The test run adds a multi-instance site (instances Primary and Second) for the instance selection.
-[ "$MODE" = test ] && { PORT2=$(free_port); site multi "$PORT2" "$(free_port)" "$ROOT/stubs/ServiceHostManager/settings-multi.xml"; }
+# The test run adds a multi-instance site (instances Primary and Second) for the instance selection,
+# and a site whose Service Host Manager is not running.
+if [ "$MODE" = test ]; then
+  PORT2=$(free_port); site multi "$PORT2" "$(free_port)" "$ROOT/stubs/ServiceHostManager/settings-multi.xml"
+  PORT3=$(free_port); site noshm "$PORT3" "$(free_port)"
+fi
 cat > "$WORK/nginx.conf" <<CONF
 pid $WORK/nginx.pid;
 error_log $WORK/nginx-error.log;
@@ -69,7 +75,7 @@ if [ "$MODE" = test ]; then
   RUNNER=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
   set +e
   wait_for "$PORT2"
-  MAIL_DIR="$MAIL_DIR" MULTI_SITE_URL="http://127.0.0.1:$PORT2" SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
+  MAIL_DIR="$MAIL_DIR" MULTI_SITE_URL="http://127.0.0.1:$PORT2" NO_SHM_SITE_URL="http://127.0.0.1:$PORT3" SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
   status=${PIPESTATUS[0]}
   set -e
   summary=$(grep -E "Total: [0-9]+" "$WORK/xunit.log" | tail -1)

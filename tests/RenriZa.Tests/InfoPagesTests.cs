@@ -69,6 +69,15 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void ErrorPageOffersARetryWhenTheServiceHostManagerIsDown()
+        {
+            string page = Site.Text(new Site(Environment.GetEnvironmentVariable("NO_SHM_SITE_URL")).Get("/Login.aspx"));
+            Assert.Contains("<span id=\"lblMessageTitle\">UNABLE TO CONNECT TO SERVICE HOST MANAGER</span>", page);
+            Assert.Contains("id=\"RetryButton\"", page);
+            Assert.DoesNotContain("id=\"LoginButton\"", page);
+        }
+
+        [Fact]
         public void HealthCheckReportsAuthenticationFileSystemDatabaseAndMemory()
         {
             string page = Site.Text(new Site().Get("/HealthCheck.aspx"));
