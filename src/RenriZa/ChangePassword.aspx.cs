@@ -48,22 +48,19 @@ namespace RenriZa
                     }
                     // With an email in the query string the change goes by username and old
                     // password; without one it uses a credentials context built from the form.
-                    if (this.changePasswordOfEmailAddress && service.IsValidPassword(this.txt_NewPassword.Text))
+                    if (this.changePasswordOfEmailAddress)
                     {
                         service.ChangeUserPassword(this.txt_login_username.Text, this.txt_Password.Text, this.txt_NewPassword.Text);
                     }
                     else
                     {
-                        if (service.IsValidPassword(this.txt_NewPassword.Text) == true)
+                        DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext passwordCredentialsUserContext
+                            = new DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext()
                         {
-                            DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext passwordCredentialsUserContext
-                                = new DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext()
-                            {
-                                UserID = this.txt_login_username.Text,
-                                Password = this.txt_Password.Text 
-                            };
-                            service.ChangePassword(passwordCredentialsUserContext, this.txt_Password.Text, this.txt_NewPassword.Text);
-                        }
+                            UserID = this.txt_login_username.Text,
+                            Password = this.txt_Password.Text 
+                        };
+                        service.ChangePassword(passwordCredentialsUserContext, this.txt_Password.Text, this.txt_NewPassword.Text);
                     }
 
                     this.lbl_error.Visible = true;

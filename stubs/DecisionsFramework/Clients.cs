@@ -44,7 +44,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
             StandInServer.SetPassword(userId, newPassword);
         }
         public void SendResetPasswordLink(string userId) { StandInServer.SendResetPasswordLink(userId); }
-        public void AddNewAccountWihtoutUserContext(Account account, string[] groups, string password, Address address, string company, string phone) { StandInServer.AddAccount(account, groups, password, address, phone); }
+        public void AddNewAccountWihtoutUserContext(Account account, string[] groups, string password, Address address, string company, string phone) { StandInServer.AddAccount(account, groups, password); }
         public void SendConfirmationEmailToAccount(string emailAddress) { StandInServer.SendConfirmationEmail(emailAddress); }
     }
 }

@@ -20,7 +20,7 @@ namespace DecisionsFramework
     {
         private static DateTime simulatedOutageUntil = DateTime.MinValue;
 
-        internal static void AddAccount(Account account, string[] groups, string password, Address address, string phone)
+        internal static void AddAccount(Account account, string[] groups, string password)
         {
             lock (sync)
             {
