@@ -138,8 +138,7 @@ namespace DecisionsFramework
 
         internal static Account ToAccount(string accountId)
         {
-            var element = FindAccount(accountId);
-            if (element == null) throw Fault(30004, "No account was found with userid " + accountId);
+            var element = AccountElement(accountId);
             var account = new Account { AccountID = accountId, EmailAddress = accountId, AuthenticationType = UserAuthenticationType.UsernameandPassword, CanUsePortal = true, IsActive = true, IsConfirmed = true };
             Fill(account, element);
             return account;
