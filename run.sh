@@ -24,7 +24,7 @@ site() {
     sed -i "s#127.0.0.1:8731/#127.0.0.1:$3/#; s#/tmp/renriza-mail#$MAIL_DIR#" "$web/Web.config"
   fi
   if [ -n "${4:-}" ]; then
-    sed "s#127.0.0.1:8080/#127.0.0.1:$2/#g" "$4" > "$WORK/$1-shm.xml"
+    sed "s#127.0.0.1:8080/#127.0.0.1:$2/#g; s#>8080<#>$2<#" "$4" > "$WORK/$1-shm.xml"
     mono "$ROOT/stubs/ServiceHostManager/bin/Debug/net48/ServiceHostManager.exe" "$3" "$WORK/$1-shm.xml" > "$WORK/$1-shm.log" 2>&1 & PIDS+=($!)
   fi
   fastcgi-mono-server4 --applications=/:"$web" --socket=tcp:127.0.0.1:$fcgi > "$WORK/$1-fastcgi.log" 2>&1 & PIDS+=($!)

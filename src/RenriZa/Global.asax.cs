@@ -163,6 +163,8 @@ namespace RenriZa
             routes.Add(new Route("PostDataToFlow", new RoutePostDataToFlow()));
             routes.Add(new Route("LoginUserAndGetSessionId", new RouteLoginUserAndGetSessionId()));            
             routes.Add(new Route("PostCustomFormDataToFlow/{*symbol}", new PostCustomFormDataToFlow()));
+            routes.Add(new Route("DescribeService/{*symbol}", new RouteDescribeService()));
+            routes.Add(new Route("HandleToken.aspx", new OAuthTokenResponseRouter()));
         }
 
         protected void Session_Start(object sender, EventArgs e)

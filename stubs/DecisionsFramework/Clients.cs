@@ -75,7 +75,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public bool HasSubFoldersInTree(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
         public void AddFolderToFavorites(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
         public void RemoveFolderFromFavorites(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
-        public Folder GetFolderByPath(AbstractUserContext ctx, string path) { throw StandInServer.NotJoined(); }
+        public Folder GetFolderByPath(AbstractUserContext ctx, string path) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFolderByPath(path); }
         public void GetFolderViewData(AbstractUserContext ctx, string folderId, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
         public BaseActionType[] GetGlobalActions(AbstractUserContext ctx, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
         public BaseActionType[] GetActionsForAnyEntity(AbstractUserContext ctx, EntityActionType[] actionTypes, string entityType, string entityId) { throw StandInServer.NotJoined(); }
@@ -139,9 +139,9 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
     public partial class ConfigurationStorageServiceClient
     {
         public string FindConfigurationIdByFullPath(AbstractUserContext ctx, string fullPath) { throw StandInServer.NotJoined(); }
-        public string GetFlowIdByAlias(AbstractUserContext ctx, string alias) { throw StandInServer.NotJoined(); }
+        public string GetFlowIdByAlias(AbstractUserContext ctx, string alias) { StandInServer.ResolveAccountId(ctx); return StandInServer.FlowIdByAlias(alias); }
         public ElementType[] GetElementAttributesByDesignerId(AbstractUserContext ctx, string designerId) { throw StandInServer.NotJoined(); }
-        public ElementRegistration[] FindConfigurationsInFolderByName(AbstractUserContext ctx, string folderId, string name) { throw StandInServer.NotJoined(); }
+        public ElementRegistration[] FindConfigurationsInFolderByName(AbstractUserContext ctx, string folderId, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.FindElements(folderId, name); }
         public ElementRegistration GetByID(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
         public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
         public bool Exists(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
@@ -166,22 +166,23 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
 {
     using DecisionsFramework.Design.Flow;
     using DecisionsFramework.Design.Flow.Mapping;
+    using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 
     public partial class FlowExecutionServiceClient
     {
-        public DataDescription[] GetFlowInputs(AbstractUserContext ctx, string flowId) { throw StandInServer.NotJoined(); }
-        public FlowExecutionStateInstruction StartFlowWithIdAndPostData(string flowId, HttpPostData data) { throw StandInServer.NotJoined(); }
-        public FlowExecutionStateInstruction StartFlowWithPostData(string folder, string flowName, HttpPostData data) { throw StandInServer.NotJoined(); }
+        public DataDescription[] GetFlowInputs(AbstractUserContext ctx, string flowId) { StandInServer.ResolveAccountId(ctx); return StandInServer.InputsOf(flowId, ElementType.Flow); }
+        public FlowExecutionStateInstruction StartFlowWithIdAndPostData(string flowId, HttpPostData data) { return StandInServer.StartFlowWithPostData(flowId, data); }
+        public FlowExecutionStateInstruction StartFlowWithPostData(string folder, string flowName, HttpPostData data) { return StandInServer.StartFlowWithPostData(StandInServer.FlowIdByPath(folder, flowName), data); }
     }
 
     public partial class RuleExecutionServiceClient
     {
-        public DataDescription[] GetRuleInputs(AbstractUserContext ctx, string ruleId) { throw StandInServer.NotJoined(); }
+        public DataDescription[] GetRuleInputs(AbstractUserContext ctx, string ruleId) { StandInServer.ResolveAccountId(ctx); return StandInServer.InputsOf(ruleId, ElementType.Rule); }
     }
 
     public partial class CustomFormBaseServiceClient
     {
-        public FlowExecutionStateInstruction CompleteStep(AbstractUserContext ctx, string flowTrackingId, string stepTrackingId, string outcomePath, DataPair[] data) { throw StandInServer.NotJoined(); }
+        public FlowExecutionStateInstruction CompleteStep(AbstractUserContext ctx, string flowTrackingId, string stepTrackingId, string outcomePath, DataPair[] data) { return StandInServer.CompleteStep(ctx, flowTrackingId, stepTrackingId, outcomePath, data); }
     }
 }
 
@@ -320,7 +321,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ServiceInformation
 
     public partial class ServiceInformationServiceClient
     {
-        public ServiceMethodInfo GetMethodInfo(AbstractUserContext ctx, string methodName, string methodUniqueId) { throw StandInServer.NotJoined(); }
+        public ServiceMethodInfo GetMethodInfo(AbstractUserContext ctx, string methodName, string methodUniqueId) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetMethodInfo(methodName, methodUniqueId); }
     }
 }
 
@@ -328,11 +329,18 @@ namespace DecisionsFramework.ServiceLayer.Services.APIService
 {
     public partial class RestAPIExecutionServiceClient
     {
-        public string ExecuteServiceMethod(AbstractUserContext ctx, string outputType, string methodName, string methodUniqueId, string inputRaw, DataPair[] queryData) { throw StandInServer.NotJoined(); }
+        public string ExecuteServiceMethod(AbstractUserContext ctx, string outputType, string methodName, string methodUniqueId, string inputRaw, DataPair[] queryData) { return StandInServer.ExecuteServiceMethod(ctx, outputType, methodName, methodUniqueId, inputRaw, queryData); }
     }
 
     public partial class FlowRuleExecutionAPIServiceClient
     {
+        /// <summary>Runs the flow or rule with the id (of the element type, when one is given) and answers its outputs.</summary>
+        public DataPair[] RunFlowOrRule(AbstractUserContext ctx, string componentRegistrationId, string elementType, DataPair[] inputs)
+        {
+            StandInServer.ResolveAccountId(ctx);
+            return StandInServer.Run(componentRegistrationId, string.IsNullOrEmpty(elementType) ? (ConfigurationStorage.ElementType?)null
+                : (ConfigurationStorage.ElementType)Enum.Parse(typeof(ConfigurationStorage.ElementType), elementType, true), inputs);
+        }
     }
 }
 
@@ -366,7 +374,7 @@ namespace Decisions.OAuth
 {
     public partial class OAuthTokenServiceClient
     {
-        public void ProcessTokenResponse(string url) { throw DecisionsFramework.StandInServer.NotJoined(); }
+        public void ProcessTokenResponse(string url) { DecisionsFramework.StandInServer.ProcessTokenResponse(url); }
     }
 
     /// <summary>The single sign-on handler the platform is set up with; here none is, so no request is an SSO logout.</summary>

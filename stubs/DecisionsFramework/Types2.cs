@@ -155,7 +155,10 @@ namespace DecisionsFramework.ServiceLayer.Services.FileReference
 
 namespace DecisionsFramework.Design.Flow
 {
-    [Serializable] public class FlowExecutionStateInstruction { }
+    [Serializable]
+    [System.Runtime.Serialization.KnownType(typeof(FlowCompletedInstruction)), System.Runtime.Serialization.KnownType(typeof(CustomFormInstruction)), System.Runtime.Serialization.KnownType(typeof(NextFormInSessionInstruction))]
+    [System.Runtime.Serialization.KnownType(typeof(EndFormInstruction)), System.Runtime.Serialization.KnownType(typeof(CloseFormSessionInstruction)), System.Runtime.Serialization.KnownType(typeof(ExceptionResultInstruction))]
+    public class FlowExecutionStateInstruction { }
     [Serializable] public class FlowCompletedInstruction : FlowExecutionStateInstruction { public DataPair[] ResultData { get; set; } }
     [Serializable] public class CustomFormInstruction : FlowExecutionStateInstruction { public string HandlerUrl { get; set; } }
     [Serializable] public class NextFormInSessionInstruction : FlowExecutionStateInstruction { public string StepTrackingId { get; set; } public string FlowTrackingId { get; set; } }

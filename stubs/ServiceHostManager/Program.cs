@@ -1,11 +1,13 @@
 // Stand-in for the platform's Service Host Manager (a Windows service no registry serves). It hosts
 // the contract the web application calls (IServerConfigurationService) over HTTP on this machine,
-// since Mono's WCF has no named pipes, and answers from its own settings file.
+// since Mono's WCF has no named pipes, and answers from its own settings file. It also hosts each
+// instance's activation service (IActivationService) and the API services that one hosts.
 // Usage: ServiceHostManager.exe <port> [settings.xml]
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.ServiceModel;
@@ -51,6 +53,8 @@ namespace ServiceHostManager
         [DataMember(Order = 3)] public SettingsUser[] Users { get; set; }
         /// <summary>Shared with the platform stand-in, which checks the secured user keys with it.</summary>
         [DataMember(Order = 4)] public string SecuredKeySecret { get; set; }
+        /// <summary>The services an instance's activation service can host (the platform's API services).</summary>
+        [DataMember(Order = 5)] public string[] HostedServices { get; set; }
     }
 
     [DataContract(Name = "Server", Namespace = "")]
@@ -86,6 +90,8 @@ namespace ServiceHostManager
         private readonly Settings settings;
 
         public ServerConfigurationService(Settings settings) { this.settings = settings; }
+
+        public Settings Settings { get { return settings; } }
 
         private string[] InstancesOf(string userEmail)
         {
@@ -129,6 +135,68 @@ namespace ServiceHostManager
         }
     }
 
+    [ServiceContract(Name = "IActivationService", Namespace = "http://tempuri.org/")]
+    public interface IActivationService
+    {
+        [OperationContract] bool IsStarted();
+        [OperationContract] void Start();
+        [OperationContract] HostStatus HostService(string serviceName);
+    }
+
+    public enum HostStatus { Hosted, ServiceNotFound }
+
+    /// <summary>
+    /// One instance's activation service. Once started it hosts the settings' services: each answers
+    /// the POSTs sent to {locally addressable name}:{HTTP endpoint port}/{instance}/API/{service}/
+    /// with what it received.
+    /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class ActivationService : IActivationService
+    {
+        private readonly Settings settings;
+        private readonly string instance;
+        private readonly Dictionary<string, HttpListener> hosted = new Dictionary<string, HttpListener>(StringComparer.OrdinalIgnoreCase);
+        private bool started;
+
+        public ActivationService(Settings settings, string instance) { this.settings = settings; this.instance = instance; }
+
+        public bool IsStarted() { return started; }
+
+        public void Start() { started = true; }
+
+        public HostStatus HostService(string serviceName)
+        {
+            if (!started || !(settings.HostedServices ?? new string[0]).Contains(serviceName, StringComparer.OrdinalIgnoreCase))
+                return HostStatus.ServiceNotFound;
+            lock (hosted)
+                if (!hosted.ContainsKey(serviceName))
+                {
+                    var listener = new HttpListener();
+                    listener.Prefixes.Add(string.Format("http://{0}:{1}/{2}/API/{3}/", settings.Configuration.LocallyAddressableIISWebsiteIPOrDNSName, settings.Configuration.HttpEndpointPort, instance, serviceName));
+                    listener.Start();
+                    hosted[serviceName] = listener;
+                    new Thread(() => Serve(listener, serviceName)) { IsBackground = true }.Start();
+                }
+            return HostStatus.Hosted;
+        }
+
+        private static void Serve(HttpListener listener, string serviceName)
+        {
+            while (true)
+            {
+                HttpListenerContext context = listener.GetContext();
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                string answer = new System.Xml.Linq.XElement("Received", new System.Xml.Linq.XAttribute("service", serviceName),
+                    new System.Xml.Linq.XAttribute("action", context.Request.Headers["SOAPAction"] ?? ""), body).ToString();
+                byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+    }
+
     public static class Program
     {
         public static Settings Load(string path)
@@ -145,6 +213,13 @@ namespace ServiceHostManager
             var host = new ServiceHost(service, new Uri(string.Format("http://127.0.0.1:{0}/", port)));
             host.AddServiceEndpoint(typeof(IServerConfigurationService), new BasicHttpBinding(), "ServiceConfiguration");
             host.Open();
+            var configuration = service.GetConfiguration();
+            foreach (string instance in new[] { configuration.DefaultInstanceName }.Concat(configuration.InstanceNames ?? new string[0]).Distinct())
+            {
+                var activation = new ServiceHost(new ActivationService(service.Settings, instance), new Uri(string.Format("http://127.0.0.1:{0}/decisions/{1}/", port, instance)));
+                activation.AddServiceEndpoint(typeof(IActivationService), new BasicHttpBinding(), "activationservice");
+                activation.Open();
+            }
             Console.WriteLine("Service Host Manager stand-in listening on port {0}", port);
             Thread.Sleep(Timeout.Infinite);
         }

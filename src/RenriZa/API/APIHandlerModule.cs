@@ -100,7 +100,8 @@ namespace RenriZa.API
                     }
                     catch (System.Threading.ThreadAbortException)
                     {
-                        //swallow
+                        //swallow; Mono does not always re-raise the abort of Response.End, so the request is completed here
+                        context.ApplicationInstance.CompleteRequest();
                     }
                     catch (Exception ex)
                     {
@@ -115,11 +116,9 @@ namespace RenriZa.API
 
         public static IActivationService GetService(string instanceName)
         {
-            ChannelFactory<IActivationService> factory =
-               new ChannelFactory<IActivationService>(
-                  new NetNamedPipeBinding(NetNamedPipeSecurityMode.None),
-                  string.Format("net.pipe://localhost/decisions/{0}/activationservice", instanceName)
-               );
+            // Binding and base address come from the "ActivationService" client endpoint of Web.config.
+            ChannelFactory<IActivationService> factory = new ChannelFactory<IActivationService>("ActivationService");
+            factory.Endpoint.Address = new EndpointAddress(new Uri(factory.Endpoint.Address.Uri, instanceName + "/activationservice"));
 
             IActivationService proxy = factory.CreateChannel();
             return proxy;

@@ -47,7 +47,8 @@ namespace RenriZa.API
 		    try {
 		                ProcessRequest();
 		            } catch(ThreadAbortException) {
-		                
+		                // Response.End: Mono does not always re-raise the abort after this catch, so the request is completed here.
+		                HttpContext.Current.ApplicationInstance.CompleteRequest();
 		            } catch (Exception e) {
 		                HttpContext currentContext = HttpContext.Current;
 		                currentContext.Response.Clear();
@@ -229,6 +230,7 @@ namespace RenriZa.API
                             {
                                 context.Response.Write("Authentication parameter not passed for this service method.");
                                 context.Response.StatusCode = 403;
+                                context.Response.End();
                                 return;
                             }
                         }
