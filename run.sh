@@ -81,7 +81,7 @@ if [ "$MODE" = test ]; then
   summary=$(grep -E "Total: [0-9]+" "$WORK/xunit.log" | tail -1)
   total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary"); failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
   errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary"); skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")
-  [ "$status" -ne 0 ] && { echo "--- fastcgi log"; tail -50 "$WORK/web-fastcgi.log" "$WORK/multi-fastcgi.log"; }
+  [ "$status" -ne 0 ] && { echo "--- fastcgi log"; tail -n 50 "$WORK/web-fastcgi.log" "$WORK/multi-fastcgi.log"; }
   echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
   exit "$status"
 fi

@@ -100,7 +100,8 @@ namespace RenriZa.API
                     }
                     catch (System.Threading.ThreadAbortException)
                     {
-                        //swallow; Mono does not always re-raise the abort of Response.End, so the request is completed here
+                        //swallow: the abort of Response.End is cancelled and the request completed (under Mono a re-raised abort can outlive the request)
+                        System.Threading.Thread.ResetAbort();
                         context.ApplicationInstance.CompleteRequest();
                     }
                     catch (Exception ex)

@@ -47,7 +47,8 @@ namespace RenriZa.API
 		    try {
 		                ProcessRequest();
 		            } catch(ThreadAbortException) {
-		                // Response.End: Mono does not always re-raise the abort after this catch, so the request is completed here.
+		                // Response.End: the abort is cancelled and the request completed here (under Mono a re-raised abort can outlive the request).
+		                Thread.ResetAbort();
 		                HttpContext.Current.ApplicationInstance.CompleteRequest();
 		            } catch (Exception e) {
 		                HttpContext currentContext = HttpContext.Current;
