@@ -42,7 +42,7 @@ namespace RenriZa
 
         /// <summary>
         /// Runs the flow or rule given by componentRegistrationId (and elementtype), else by the
-        /// symbol path, for the sessionId, and writes its outputs as outputType (Xml or Json). An
+        /// symbol path, for the sessionId or the signed-in user, and writes its outputs as outputType (Xml or Json). An
         /// error answers 500 with its message.
         /// </summary>
         public void ProcessRequest(HttpContext context)
@@ -51,7 +51,8 @@ namespace RenriZa
             HttpRequest request = context.Request;
             try
             {
-                SessionUserContext userContext = new SessionUserContext { SessionValue = request["sessionId"] };
+                // Without sessionId: the signed-in user (the rewrite engine strips the sessionId of a signed-in GET by redirect).
+                AbstractUserContext userContext = string.IsNullOrEmpty(request["sessionId"]) ? UserContextHolder.GetCurrentUserContext() : new SessionUserContext { SessionValue = request["sessionId"] };
                 OutputType outputType = string.IsNullOrEmpty(request["outputType"]) ? OutputType.Xml : (OutputType)Enum.Parse(typeof(OutputType), request["outputType"], true);
                 string elementId = request["componentRegistrationId"];
                 if (string.IsNullOrEmpty(elementId))

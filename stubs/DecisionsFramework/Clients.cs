@@ -128,7 +128,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
     public partial class PortalSettingsServiceClient
     {
         public PortalSettings GetPortalSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetPortalSettings(); }
-        public DesignerSettings GetDesignerSettings(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public DesignerSettings GetDesignerSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetDesignerSettings(); }
         public BasicSetupInfo GetBasicSetupInfo(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
         public string GetDefaultThemeFromUserOrGroup(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
     }
@@ -138,14 +138,14 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
 {
     public partial class ConfigurationStorageServiceClient
     {
-        public string FindConfigurationIdByFullPath(AbstractUserContext ctx, string fullPath) { throw StandInServer.NotJoined(); }
+        public string FindConfigurationIdByFullPath(AbstractUserContext ctx, string fullPath) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementIdByPath(fullPath); }
         public string GetFlowIdByAlias(AbstractUserContext ctx, string alias) { StandInServer.ResolveAccountId(ctx); return StandInServer.FlowIdByAlias(alias); }
-        public ElementType[] GetElementAttributesByDesignerId(AbstractUserContext ctx, string designerId) { throw StandInServer.NotJoined(); }
+        public ElementType[] GetElementAttributesByDesignerId(AbstractUserContext ctx, string designerId) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementTypesOf(designerId); }
         public ElementRegistration[] FindConfigurationsInFolderByName(AbstractUserContext ctx, string folderId, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.FindElements(folderId, name); }
         public ElementRegistration GetByID(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
         public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
-        public bool Exists(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
-        public string CreateElement(AbstractUserContext ctx, string folderId, string name, string templateId, ElementType type, string behavior, string id) { throw StandInServer.NotJoined(); }
+        public bool Exists(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementExists(id); }
+        public string CreateElement(AbstractUserContext ctx, string folderId, string name, string templateId, ElementType type, string behavior, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.CreateElement(folderId, name, type, id); }
     }
 }
 

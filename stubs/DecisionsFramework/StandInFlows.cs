@@ -76,6 +76,33 @@ namespace DecisionsFramework
             return flow.ComponentRegistrationId;
         }
 
+        /// <summary>The id of the element at "folder/name", or null.</summary>
+        internal static string ElementIdByPath(string fullPath)
+        {
+            int slash = (fullPath ?? "").LastIndexOf('/');
+            var folder = slash < 0 ? null : GetFolderByPath(fullPath.Substring(0, slash));
+            var element = folder == null ? null : FindElements(folder.FolderID, fullPath.Substring(slash + 1)).FirstOrDefault();
+            return element == null ? null : element.ComponentRegistrationId;
+        }
+
+        /// <summary>The element types of the element with the id, or null when there is none.</summary>
+        internal static ElementType[] ElementTypesOf(string id)
+        {
+            var element = Elements.FirstOrDefault(e => (string)e.Attribute("id") == id);
+            return element == null ? null : new[] { TypeOf(element) };
+        }
+
+        internal static bool ElementExists(string id) { return Elements.Any(e => (string)e.Attribute("id") == id); }
+
+        /// <summary>Registers a new element (no inputs or outputs yet) in the folder; a missing id gets a new one.</summary>
+        internal static string CreateElement(string folderId, string name, ElementType type, string id)
+        {
+            if (!Seed.Element("Folders").Elements("Folder").Any(f => (string)f.Attribute("id") == folderId)) throw Fault(30005, "No folder was found with id " + folderId);
+            id = string.IsNullOrEmpty(id) ? Guid.NewGuid().ToString() : id;
+            lock (sync) Seed.Element("Elements").Add(new XElement("Element", new XAttribute("id", id), new XAttribute("type", type), new XAttribute("folder", folderId), new XAttribute("name", name)));
+            return id;
+        }
+
         /// <summary>Runs the flow or rule: inputs named like the given values take them, the outputs are computed.</summary>
         internal static DataPair[] Run(string id, ElementType? type, IEnumerable<DataPair> values)
         {

@@ -11,6 +11,7 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
+using DecisionsFramework.Design;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
@@ -148,7 +149,15 @@ namespace DecisionsFramework
         {
             var element = FindAccount(accountId);
             string groups = element == null ? (accountId == SystemAccountId ? "ADMINISTRATORS GROUP" : "") : (string)element.Attribute("groups") ?? "";
-            return groups.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(g => new Group { GroupId = g, EntityName = g }).ToArray();
+            return groups.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(g => new Group { GroupId = g, EntityName = g,
+                DefaultUrlParameters = Seed.Element("Groups").Elements("Group").Where(e => (string)e.Attribute("id") == g).Select(e => (string)e.Attribute("DefaultUrlParameters")).FirstOrDefault() }).ToArray();
+        }
+
+        internal static DesignerSettings GetDesignerSettings()
+        {
+            var settings = new DesignerSettings();
+            Fill(settings, Seed.Element("DesignerSettings"));
+            return settings;
         }
 
         internal static Group[] AllGroups()

@@ -13,6 +13,14 @@ namespace RenriZa.Tests
             return Site.Text(new Site().Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123"));
         }
 
+        /// <summary>A GET that follows the redirect by which the rewrite engine drops the sessionId once the request has signed in.</summary>
+        private static HttpResponseMessage Get(string path)
+        {
+            var site = new Site();
+            var response = site.Get(path);
+            return response.StatusCode == HttpStatusCode.Found ? site.Get(response.Headers.Location.PathAndQuery) : response;
+        }
+
         private static HttpResponseMessage Post(string path, HttpContent content, string soapAction = null)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, Site.Url + path) { Content = content };
@@ -24,7 +32,7 @@ namespace RenriZa.Tests
         public void RunServiceRunsAFlowByGetAndByPostWithXmlAndJson()
         {
             string session = Session();
-            var get = new Site().Get("/RunService/Public/Greet?sessionId=" + session + "&outputType=json&Name=Ann&Count=2");
+            var get = Get("/RunService/Public/Greet?sessionId=" + session + "&outputType=json&Name=Ann&Count=2");
             Assert.Equal("application/json", get.Content.Headers.ContentType.MediaType);
             Assert.Equal("{\"Greeting\":\"Hello, Ann\",\"Twice\":4}", Site.Text(get));
 
@@ -45,15 +53,15 @@ namespace RenriZa.Tests
             Assert.Equal("Invalid or expired session", Site.Text(wrongSession));
 
             string session = Session();
-            Assert.Equal("No flow or rule was found at 'Public/Nope'.", Site.Text(new Site().Get("/RunService/Public/Nope?sessionId=" + session)));
-            Assert.Equal("{\"Result\":false}", Site.Text(new Site().Get("/RunService?sessionId=" + session + "&componentRegistrationId=rule-adult&elementtype=Rule&Age=3&outputType=json")));
-            Assert.Equal("No Flow was found with id rule-adult", Site.Text(new Site().Get("/RunService?sessionId=" + session + "&componentRegistrationId=rule-adult&elementtype=Flow&Age=3")));
+            Assert.Equal("No flow or rule was found at 'Public/Nope'.", Site.Text(Get("/RunService/Public/Nope?sessionId=" + session)));
+            Assert.Equal("{\"Result\":false}", Site.Text(Get("/RunService?sessionId=" + session + "&componentRegistrationId=rule-adult&elementtype=Rule&Age=3&outputType=json")));
+            Assert.Equal("No Flow was found with id rule-adult", Site.Text(Get("/RunService?sessionId=" + session + "&componentRegistrationId=rule-adult&elementtype=Flow&Age=3")));
         }
 
         [Fact]
         public void DescribeServiceDescribesTheFlowInputsForASession()
         {
-            string described = Site.Text(new Site().Get("/DescribeService/Public/Greet?sessionId=" + Session()));
+            string described = Site.Text(Post("/DescribeService/Public/Greet", new FormUrlEncodedContent(new[] { Pair("sessionId", Session()) })));
             Assert.Contains("/RunService/Public/Greet?sessionId=&#39;valid user session id&#39;&amp;outputType=&#39;json OR xml&#39;&amp;Name=null&amp;Count=0", described);
             Assert.Contains("&lt;Object&gt;&lt;Name&gt;null&lt;/Name&gt;&lt;Count&gt;0&lt;/Count&gt;&lt;/Object&gt;", described);
             Assert.Contains("{\"Name\":null,\"Count\":0}", described);

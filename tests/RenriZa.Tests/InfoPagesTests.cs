@@ -58,7 +58,6 @@ namespace RenriZa.Tests
         public void ErrorPagesShowTheErrorAndSendSupportData()
         {
             Assert.Contains("An unexpected error has occured", Site.Text(new Site().Get("/DecisionsError.aspx")));
-            Assert.Contains("An unexpected error has occured", Site.Text(new Site().Get("/SL/Error.aspx")));
             string error = Site.Text(new Site().Get("/Error.aspx"));
             Assert.Contains("An unexpected error has occured", error);
             Assert.Contains("Welcome", error);

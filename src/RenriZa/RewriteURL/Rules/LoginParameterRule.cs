@@ -35,7 +35,8 @@ namespace RenriZa.RewriteURL.Rules {
                     // still stops processing without any rewrite.
                     if (bool.TryParse(context.QueryString[LOGIN_PARAM_NAME], out boolValue)){
                         FormsAuthentication.SignOut();
-                        context.Location = context.ResolveLocation("~/Login.aspx?AutoSignIn=false");
+                        context.Location = context.ResolveLocation("~/Login.aspx");
+                        context.AddToQueryString("AutoSignIn", "false");
                     }
                     return true;
                 }

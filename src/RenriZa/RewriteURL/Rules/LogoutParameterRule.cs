@@ -32,7 +32,8 @@ namespace RenriZa.RewriteURL.Rules {
                     // Any boolean value signs the user out, even "false".
                     if (bool.TryParse(context.QueryString[LOGOUT_PARAM_NAME], out boolValue)) {
                         FormsAuthentication.SignOut();
-                        context.Location = context.ResolveLocation("~/Login.aspx?AutoSignIn=false");
+                        context.Location = context.ResolveLocation("~/Login.aspx");
+                        context.AddToQueryString("AutoSignIn", "false");
                     }
                     return true;
                 }

@@ -1,0 +1,111 @@
+using System.Net;
+using Xunit;
+
+namespace RenriZa.Tests
+{
+    /// <summary>
+    /// The URL rewrite module and its rules over HTTP: each request arrives at the target its rule
+    /// names (a page of this site, RunService, or the "not found" error page naming a target that
+    /// another program serves), or is redirected there.
+    /// </summary>
+    public class UrlRewriteTests
+    {
+        private static Site SignedIn(string user, string password)
+        {
+            var site = new Site();
+            string session = Site.Text(site.Get("/LoginUserAndGetSessionId?userId=" + user + "&password=" + password));
+            site.Get("/Primary/?SessionID=" + session);
+            return site;
+        }
+
+        private static void AssertArrivesAt(Site site, string path, string target)
+        {
+            var response = site.Get(path);
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains(target, Site.Text(response));
+        }
+
+        [Fact]
+        public void InstanceNameAndAccountParametersReachTheirPages()
+        {
+            var site = new Site();
+            Assert.Contains("<title>Register</title>", Site.Text(site.Get("/Primary/Register.aspx")));
+            Assert.Contains("<title>Register</title>", Site.Text(site.Get("/?Register=true")));
+            Assert.Contains("Password assistance", Site.Text(site.Get("/?ForgotPassword=true")));
+            Assert.Contains("id=\"txt_NewPassword\"", Site.Text(site.Get("/?ChangePassword=true&UserEmail=change@example.com")));
+
+            var signedIn = SignedIn("user@example.com", "user123");
+            var login = signedIn.Get("/?Login=true");
+            Assert.Contains("<title>Sign in</title>", Site.Text(login));
+            Assert.Null(signedIn.Cookie(".RENRIZAAUTH"));
+        }
+
+        [Fact]
+        public void ApiActionsRunTheFlowOrRuleByIdPathOrAlias()
+        {
+            var site = new Site();
+            string session = Site.Text(site.Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123"));
+            string api = "&Action=api&outputType=json&sessionId=" + session;
+            Assert.Equal("{\"Greeting\":\"Hello, Id\",\"Twice\":null}", Site.Text(site.Get("/?FlowId=flow-greet&Name=Id" + api)));
+            Assert.Equal("{\"Greeting\":\"Hello, Path\",\"Twice\":null}", Site.Text(site.Get("/?FlowPath=Public/Greet&Name=Path" + api)));
+            Assert.Equal("{\"Greeting\":\"Hello, Alias\",\"Twice\":null}", Site.Text(site.Get("/?FlowAlias=greet&Name=Alias" + api)));
+            Assert.Equal("{\"Result\":true}", Site.Text(site.Get("/?RuleId=rule-adult&Age=20" + api)));
+            AssertArrivesAt(site, "/?FlowAlias=nope" + api, "NO FLOW HAS THE ALIAS NOPE");
+        }
+
+        [Fact]
+        public void ElementIdsAndPathsArriveAtTheirPortalTargets()
+        {
+            var site = SignedIn("user@example.com", "user123");
+            AssertArrivesAt(site, "/?FlowId=flow-greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/Public/Greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/?FolderPath=Public", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/?FormId=f1", "THE FILE &#39;/SLUI/FORMPREVIEW.ASPX&#39; DOES NOT EXIST.");
+            AssertArrivesAt(site, "/?PageId=p1", "PATH &#39;/HUI/HOME/SHOWPAGE&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/?ReportId=r1", "PATH &#39;/HUI/HOME/RUNREPORT&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/?AssignmentId=a1", "PATH &#39;/HUI/HOME/RUNASSIGNMENT&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/?EntityId=e1", "THE FILE &#39;/SLUI/ENTITY.ASPX&#39; DOES NOT EXIST.");
+            AssertArrivesAt(site, "/?DocumentId=d1", "THE FILE &#39;/DOCUMENT/GETDOCUMENT.ASPX&#39; DOES NOT EXIST.");
+            AssertArrivesAt(site, "/H/?FlowTrackingId=x&StepTrackingId=y", "PATH &#39;/HUI/HOME/RUNFLOWWITHFLOWTRACKINGID&#39; WAS NOT FOUND.");
+            Assert.Equal("/Primary?FlowTrackingId=form-flow-1&StepTrackingId=step-2",
+                Site.Location(site.Get("/?action=PostCustomFormDataToFlow&flowTrackingId=form-flow-1&stepTrackingId=step-1&OutcomePath=Next")));
+        }
+
+        [Fact]
+        public void CreatingAnElementOpensItsDesignerOnceAndRefusesATakenId()
+        {
+            var site = SignedIn("admin@example.com", "admin123");
+            AssertArrivesAt(site, "/?ID=created-flow&Type=Flow&Name=Created", "THE FILE &#39;/SLUI/FLOWEDIT.ASPX&#39; DOES NOT EXIST.");
+            AssertArrivesAt(site, "/?ID=created-flow&Type=Flow&Name=Created", "FLOW ALREADY EXISTS FOR ID &#39;CREATED-FLOW&#39;");
+        }
+
+        [Fact]
+        public void ForceModesHelpAndProfileUrlsArriveAtTheirTargets()
+        {
+            var site = SignedIn("user@example.com", "user123");
+            AssertArrivesAt(site, "/M", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/H/", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/SL/Error.aspx", "PATH &#39;/SLUI/&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/Primary/Help/AccountService", "PATH &#39;/PRIMARY/HUI/SERVICEHELP/METHODINFOS&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/?ProfileSessionID=1", "PATH &#39;/HUI/PROFILER/PROFILE&#39; WAS NOT FOUND.");
+        }
+
+        [Fact]
+        public void EngineAddsGroupParametersAndDropsSignInParametersAndTheSession()
+        {
+            var site = SignedIn("params@example.com", "params123");
+            Assert.Equal("/Primary/?Theme=Blue", Site.Location(site.Get("/Primary/")));
+            Assert.Equal(Site.Url + "/Register.aspx?x=1", Site.Location(site.Get("/Register.aspx?x=1&UserId=a&Password=b")));
+            Assert.Equal(Site.Url + "/", Site.Location(site.Get("/?clearsession=true")));
+            Assert.Null(site.Cookie(".RENRIZAAUTH"));
+        }
+
+        [Fact]
+        public void FlowVanityUrlReachesTheDesignerPageAndRefusesAnUnknownAlias()
+        {
+            var site = SignedIn("user@example.com", "user123");
+            AssertArrivesAt(site, "/flows/greet", "THE FILE &#39;~/SLUI/DESIGNER.ASPX&#39; DOES NOT EXIST.");
+            AssertArrivesAt(site, "/flows/nope", "NO FLOW HAS THE ALIAS NOPE");
+        }
+    }
+}
