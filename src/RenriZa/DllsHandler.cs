@@ -75,7 +75,7 @@ namespace RenriZa
                 // send it to the UI
                 context.Response.BufferOutput = false;
                 context.Response.ContentType = "application/octet-stream";
-                context.Response.AddHeader("content-disposition: attachement", string.Format("filename={0}", key));
+                context.Response.AddHeader("content-disposition", string.Format("attachment; filename={0}", key));
                 context.Response.AddHeader("content-transfer-encoding", "binary");
                 context.Response.AddHeader("Content-Length", memStreamSource.Length.ToString());
                 memStreamSource.WriteTo(context.Response.OutputStream);

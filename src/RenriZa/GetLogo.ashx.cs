@@ -16,10 +16,11 @@ namespace RenriZa
         public void ProcessRequest(HttpContext context)
         {
             bool isLoginLogo = context.Request["loginlogo"] != null;
+            string cacheKey = isLoginLogo ? "LoginLogo" : "Logo";
             byte[] res = null;
-            if (context.Cache["Logo"] != null)
+            if (context.Cache[cacheKey] != null)
             {
-                res = context.Cache["Logo"] as byte[];
+                res = context.Cache[cacheKey] as byte[];
             }
             else
             {
@@ -59,7 +60,7 @@ namespace RenriZa
                     if (File.Exists(defaultLogoImageFile))
                         res = File.ReadAllBytes(defaultLogoImageFile);
                 }
-                context.Cache["Logo"] = res;
+                context.Cache[cacheKey] = res;
             }
             context.Response.ContentType = "image/png";
             context.Response.Expires = 1440;

@@ -126,7 +126,7 @@ namespace RenriZa {
                                 context.Response.BufferOutput = false;
                                 context.Response.ContentType = "application/octet-stream";
                                 SetCookie(context, requestedTheme);
-                                context.Response.AddHeader("content-disposition: attachement", "filename=theme.zip");
+                                context.Response.AddHeader("content-disposition", "attachment; filename=theme.zip");
                                 context.Response.AddHeader("content-transfer-encoding", "binary");
                                 context.Response.AddHeader("Content-Length", cachedThemeZip.Length.ToString());
                                 cachedThemeZip.WriteTo(context.Response.OutputStream);

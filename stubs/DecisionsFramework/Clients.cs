@@ -13,8 +13,8 @@ namespace DecisionsFramework
 {
     public partial class ServiceFetcherClient
     {
-        public FileInfoData[] GetDLLList(ServiceLayer.Services.ServiceManagement.InstallType type) { throw StandInServer.NotJoined(); }
-        public FileData GetDLL(string name, ServiceLayer.Services.ServiceManagement.InstallType type) { throw StandInServer.NotJoined(); }
+        public FileInfoData[] GetDLLList(ServiceLayer.Services.ServiceManagement.InstallType type) { return StandInServer.WebDlls(); }
+        public FileData GetDLL(string name, ServiceLayer.Services.ServiceManagement.InstallType type) { return StandInServer.WebDll(name); }
     }
 }
 
@@ -93,7 +93,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
     public partial class CommonActionServiceClient
     {
         public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { throw StandInServer.NotJoined(); }
-        public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DownloadFile(action, entityId); }
         public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
         public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
         public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { throw StandInServer.NotJoined(); }
@@ -142,8 +142,8 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         public string GetFlowIdByAlias(AbstractUserContext ctx, string alias) { StandInServer.ResolveAccountId(ctx); return StandInServer.FlowIdByAlias(alias); }
         public ElementType[] GetElementAttributesByDesignerId(AbstractUserContext ctx, string designerId) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementTypesOf(designerId); }
         public ElementRegistration[] FindConfigurationsInFolderByName(AbstractUserContext ctx, string folderId, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.FindElements(folderId, name); }
-        public ElementRegistration GetByID(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
-        public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { throw StandInServer.NotJoined(); }
+        public ElementRegistration GetByID(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementRegistration(id); }
+        public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementConfiguration(id); }
         public bool Exists(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementExists(id); }
         public string CreateElement(AbstractUserContext ctx, string folderId, string name, string templateId, ElementType type, string behavior, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.CreateElement(folderId, name, type, id); }
     }
@@ -153,7 +153,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
 {
     public partial class ThemeServiceClient
     {
-        public byte[] GetDocumentData(string documentId) { throw StandInServer.NotJoined(); }
+        public byte[] GetDocumentData(string documentId) { return StandInServer.DocumentData(documentId); }
         public string GetSplashScreenSource(string themeName) { throw StandInServer.NotJoined(); }
         public ThemeCss GetThemeCss(string themeName) { throw StandInServer.NotJoined(); }
         public ThemeNameAndId[] GetThemeNameAndIds(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
@@ -356,8 +356,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Image
 {
     public partial class ImageServiceClient
     {
-        public byte[] GetStoredImageByIdWithSize(AbstractUserContext ctx, string imageId, int width, int height) { throw StandInServer.NotJoined(); }
-        public byte[] GetImageFromDocument(AbstractUserContext ctx, string documentId) { throw StandInServer.NotJoined(); }
+        public byte[] GetStoredImageByIdWithSize(AbstractUserContext ctx, string imageId, int width, int height) { StandInServer.ResolveAccountId(ctx); return StandInServer.StoredImage(imageId, width, height); }
+        public byte[] GetImageFromDocument(AbstractUserContext ctx, string documentId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DocumentData(documentId); }
     }
 }
 
@@ -365,8 +365,8 @@ namespace DecisionsFramework.ServiceLayer.Services.FileReference
 {
     public partial class FileReferenceServiceClient
     {
-        public FileReference GetFile(AbstractUserContext ctx, string fileReferenceId) { throw StandInServer.NotJoined(); }
-        public FileData GetData(AbstractUserContext ctx, FileReference file, int offset, int count) { throw StandInServer.NotJoined(); }
+        public FileReference GetFile(AbstractUserContext ctx, string fileReferenceId) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFileReference(fileReferenceId); }
+        public FileData GetData(AbstractUserContext ctx, FileReference file, int offset, int count) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFileData(file, offset, count); }
     }
 }
 

@@ -202,6 +202,7 @@ namespace DecisionsFramework
                 if (property == null) continue;
                 Type type = property.PropertyType;
                 object value = type == typeof(string[]) ? attribute.Value.Split(';')
+                    : type == typeof(byte[]) ? Convert.FromBase64String(attribute.Value)
                     : type.IsEnum ? Enum.Parse(type, attribute.Value)
                     : Convert.ChangeType(attribute.Value, type, System.Globalization.CultureInfo.InvariantCulture);
                 property.SetValue(target, value, null);

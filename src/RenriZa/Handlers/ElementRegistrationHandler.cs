@@ -99,7 +99,7 @@ namespace RenriZa.Handlers
          context.Response.BufferOutput = false;
 
          context.Response.ContentType = "application/octet-stream";
-         context.Response.AddHeader("content-disposition: attachement", string.Format("filename={0}", fileName));
+         context.Response.AddHeader("content-disposition", string.Format("attachment; filename={0}", fileName));
          context.Response.AddHeader("content-transfer-encoding", "binary");
          // WriteTo writes the whole buffer regardless of Position, so the length matches what is
          // sent.

@@ -108,7 +108,7 @@ namespace RenriZa.RewriteURL {
         /// ignoring case; longer names come first in the group, so STUDIOH matches before STUDIO or
         /// H.
         /// </summary>
-        public static string PARAMETER_RULE_REGEX_PATTERN = APPLICATION_BASE_PATTERN + VIRTUAL_PATHS_REGEX + "?";
+        public static string PARAMETER_RULE_REGEX_PATTERN = APPLICATION_BASE_PATTERN + VIRTUAL_PATHS_REGEX + "?/?$";
         public static Regex PARAMETER_RULE_REGEX = new Regex(PARAMETER_RULE_REGEX_PATTERN, RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 
