@@ -92,6 +92,21 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void SilverlightHostPagesCarryTheInitParametersOfTheRequest()
+        {
+            var site = SignedIn();
+            string designer = Site.Text(site.Get("/?FormId=f1"));
+            Assert.Contains("action=\"/SLUI/Designer.aspx?FormId=f1&amp;registrationId=f1\"", designer);
+            Assert.Matches("id=\"__initParams\" value=\"context=[0-9a-f]{32},.*,elementType=form,action=preview,", designer);
+            Assert.Contains("id=\"__slObjectBody\"", designer);
+            Assert.Contains(",elementType=flow,action=run,flowId=flow-greet,", Site.Text(site.Get("/flows/greet")));
+
+            string entity = Site.Text(site.Get("/?EntityId=e1"));
+            Assert.Matches("name=\"initParams\" value=\"context=[0-9a-f]{32},.*,entityId=e1,elementType=entity,action=edit", entity);
+            Assert.Equal(HttpStatusCode.NotFound, site.Get("/SLUI/Designer.aspx").StatusCode);
+        }
+
+        [Fact]
         public void AssemblyResourcesAreServedFromAppResource()
         {
             Assert.StartsWith("/*\n * WebForm.js", Site.Text(SignedIn().Get("/App_Resource/System.Web/webform.js")));

@@ -60,11 +60,11 @@ namespace RenriZa.Tests
             AssertArrivesAt(site, "/?FlowId=flow-greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/Public/Greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?FolderPath=Public", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
-            AssertArrivesAt(site, "/?FormId=f1", "THE FILE &#39;/SLUI/FORMPREVIEW.ASPX&#39; DOES NOT EXIST.");
+            Assert.Contains(",elementType=form,action=preview,", Site.Text(site.Get("/?FormId=f1")));
             AssertArrivesAt(site, "/?PageId=p1", "PATH &#39;/HUI/HOME/SHOWPAGE&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?ReportId=r1", "PATH &#39;/HUI/HOME/RUNREPORT&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?AssignmentId=a1", "PATH &#39;/HUI/HOME/RUNASSIGNMENT&#39; WAS NOT FOUND.");
-            AssertArrivesAt(site, "/?EntityId=e1", "THE FILE &#39;/SLUI/ENTITY.ASPX&#39; DOES NOT EXIST.");
+            Assert.Contains(",entityId=e1,elementType=entity,action=edit", Site.Text(site.Get("/?EntityId=e1")));
             AssertArrivesAt(site, "/?DocumentId=d1", "THE FILE &#39;/DOCUMENT/GETDOCUMENT.ASPX&#39; DOES NOT EXIST.");
             AssertArrivesAt(site, "/H/?FlowTrackingId=x&StepTrackingId=y", "PATH &#39;/HUI/HOME/RUNFLOWWITHFLOWTRACKINGID&#39; WAS NOT FOUND.");
             Assert.Equal("/Primary?FlowTrackingId=form-flow-1&StepTrackingId=step-2",
@@ -75,7 +75,7 @@ namespace RenriZa.Tests
         public void CreatingAnElementOpensItsDesignerOnceAndRefusesATakenId()
         {
             var site = SignedIn("admin@example.com", "admin123");
-            AssertArrivesAt(site, "/?ID=created-flow&Type=Flow&Name=Created", "THE FILE &#39;/SLUI/FLOWEDIT.ASPX&#39; DOES NOT EXIST.");
+            Assert.Contains("registrationId=created-flow,Action=edit,elementType=flow,action=edit,", Site.Text(site.Get("/?ID=created-flow&Type=Flow&Name=Created")));
             AssertArrivesAt(site, "/?ID=created-flow&Type=Flow&Name=Created", "FLOW ALREADY EXISTS FOR ID &#39;CREATED-FLOW&#39;");
         }
 
@@ -101,10 +101,10 @@ namespace RenriZa.Tests
         }
 
         [Fact]
-        public void FlowVanityUrlReachesTheDesignerPageAndRefusesAnUnknownAlias()
+        public void FlowVanityUrlOpensTheDesignerPageAndRefusesAnUnknownAlias()
         {
             var site = SignedIn("user@example.com", "user123");
-            AssertArrivesAt(site, "/flows/greet", "THE FILE &#39;~/SLUI/DESIGNER.ASPX&#39; DOES NOT EXIST.");
+            Assert.Contains(",elementType=flow,action=run,flowId=flow-greet,", Site.Text(site.Get("/flows/greet")));
             AssertArrivesAt(site, "/flows/nope", "NO FLOW HAS THE ALIAS NOPE");
         }
     }
