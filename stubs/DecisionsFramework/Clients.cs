@@ -129,8 +129,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
     {
         public PortalSettings GetPortalSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetPortalSettings(); }
         public DesignerSettings GetDesignerSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetDesignerSettings(); }
-        public BasicSetupInfo GetBasicSetupInfo(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public string GetDefaultThemeFromUserOrGroup(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public BasicSetupInfo GetBasicSetupInfo(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.BasicSetupInfo(); }
+        public string GetDefaultThemeFromUserOrGroup(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetPortalSettings().Theme; }
     }
 }
 
@@ -154,11 +154,11 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
     public partial class ThemeServiceClient
     {
         public byte[] GetDocumentData(string documentId) { return StandInServer.DocumentData(documentId); }
-        public string GetSplashScreenSource(string themeName) { throw StandInServer.NotJoined(); }
-        public ThemeCss GetThemeCss(string themeName) { throw StandInServer.NotJoined(); }
-        public ThemeNameAndId[] GetThemeNameAndIds(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public ThemeData GetThemeDataByName(AbstractUserContext ctx, string themeName) { throw StandInServer.NotJoined(); }
-        public string GetThemeTimestamp(string themeName) { throw StandInServer.NotJoined(); }
+        public string GetSplashScreenSource(string themeName) { return StandInServer.SplashScreen(themeName); }
+        public ThemeCss GetThemeCss(string themeName) { return StandInServer.ThemeCss(themeName); }
+        public ThemeNameAndId[] GetThemeNameAndIds(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.ThemeNames(); }
+        public ThemeData GetThemeDataByName(AbstractUserContext ctx, string themeName) { StandInServer.ResolveAccountId(ctx); return StandInServer.ThemeData(themeName); }
+        public string GetThemeTimestamp(string themeName) { return StandInServer.ThemeTimestamp(themeName); }
     }
 }
 
