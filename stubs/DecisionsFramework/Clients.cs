@@ -62,7 +62,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
 {
     public partial class FolderServiceClient
     {
-        public BaseActionType GetActionByUniqueName(AbstractUserContext ctx, string actionUniqueName) { throw StandInServer.NotJoined(); }
+        public BaseActionType GetActionByUniqueName(AbstractUserContext ctx, string actionUniqueName) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetAction(actionUniqueName); }
         public EntityHeaderData GetEntityByID(AbstractUserContext ctx, string entityId) { throw StandInServer.NotJoined(); }
         public EntityHeaderData[] GetAllEntities(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
         public EntityHeaderData[] SearchEntities(AbstractUserContext ctx, string text, EntityTypeInfo[] types, bool includeSubFolders, bool includeHidden,
@@ -92,7 +92,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
 
     public partial class CommonActionServiceClient
     {
-        public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { throw StandInServer.NotJoined(); }
+        public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer); }
         public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DownloadFile(action, entityId); }
         public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
         public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }

@@ -1,6 +1,7 @@
 // Stand-in for the platform's server, continued: documents and stored images, file references read
-// in ranges, the download-file action, the web client's DLLs and element registrations, on the one
-// store (the seed's Documents, Images and Files; the DLLs are those of the web application's bin).
+// in ranges, the download-file action, the text action, the web client's DLLs and element
+// registrations, on the one store (the seed's Documents, Images, Files and Actions; the DLLs are those
+// of the web application's bin).
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -75,6 +76,23 @@ namespace DecisionsFramework
             string path = Path.Combine(HttpRuntime.BinDirectory, Path.GetFileName(name));
             if (!File.Exists(path)) throw Fault(30032, "No DLL named " + name);
             return new FileData(Path.GetFileName(path), File.ReadAllBytes(path));
+        }
+
+        /// <summary>The action of the seed's Actions with that unique name (a GetStringAction keeps its current answer), or null.</summary>
+        internal static ServiceLayer.Actions.BaseActionType GetAction(string uniqueName)
+        {
+            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+            if (element == null) return null;
+            var action = new ServiceLayer.Actions.Common.GetStringAction();
+            Fill(action, element);
+            return action;
+        }
+
+        internal static void SetTextAnswer(string uniqueName, string answer)
+        {
+            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+            if (element == null) throw Fault(30033, "No action is named " + uniqueName);
+            lock (sync) element.SetAttributeValue("CurrentAnswer", answer);
         }
 
         internal static ElementRegistration ElementRegistration(string id)

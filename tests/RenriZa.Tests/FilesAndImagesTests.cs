@@ -107,6 +107,18 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void EditHtmlEditsTheTextOfAnAction()
+        {
+            var site = SignedIn();
+            const string path = "/EditHtml.aspx?actionUniqueName=EditNotes&entityId=e1";
+            string page = Site.Text(site.Get(path));
+            Assert.Contains("<span id=\"labActionLabel\">Notes</span>", page);
+            Assert.Contains(">Remember the milk</textarea>", page);
+            Assert.Contains("window.close();", Site.Text(site.PostBack(page, path, "htmlEditor", "Buy bread", "Button1", "Save")));
+            Assert.Contains(">Buy bread</textarea>", Site.Text(site.Get(path)));
+        }
+
+        [Fact]
         public void AssemblyResourcesAreServedFromAppResource()
         {
             Assert.StartsWith("/*\n * WebForm.js", Site.Text(SignedIn().Get("/App_Resource/System.Web/webform.js")));
