@@ -14,6 +14,7 @@ using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Utilities;
 using System.Security;
 using DecisionsFramework.Utilities.Logging;
+using RenriZa.CMSRouting;
 using RenriZa.Vanity;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
 using DecisionsFramework.ServiceLayer.Services.Assignments;
@@ -35,6 +36,8 @@ namespace RenriZa
 
         public Global()
         {
+            if ((RouteTable.Routes.Any(r => r != null && r is CMSRoute) == false))
+                RouteTable.Routes.Add("cmsroute", new CMSRoute());
             if(!RouteTable.Routes.Any(r => r != null && r is FlowVanityUrlRoute))
             {
                 RouteTable.Routes.Add("flowvanityurlroute", new FlowVanityUrlRoute());

@@ -259,16 +259,16 @@ namespace DecisionsFramework.ServiceLayer.Services.CMS.Content
     {
         public PageTemplate[] GetAllTemplates(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
         public PageEditContext GetEditContext(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
-        public string GetPageIDFromSitePath(AbstractUserContext ctx, string sitePath) { throw StandInServer.NotJoined(); }
+        public string GetPageIDFromSitePath(AbstractUserContext ctx, string sitePath) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageIdBySitePath(sitePath); }
         public string CreatePage(AbstractUserContext ctx, string parentId, string name, string description, string templateId, string[] keywords) { throw StandInServer.NotJoined(); }
         public string GetSitePathFromPageID(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
         public SnippetData GetSnippetByName(AbstractUserContext ctx, string name) { throw StandInServer.NotJoined(); }
         public SnippetData[] GetSnippet(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
         public void UpdateSnippet(AbstractUserContext ctx, SnippetData snippet) { throw StandInServer.NotJoined(); }
         public void PageEditCompleted(AbstractUserContext ctx, string pageId, PageEditCompletedData data) { throw StandInServer.NotJoined(); }
-        public string GetCssContent(AbstractUserContext ctx, string cssName) { throw StandInServer.NotJoined(); }
-        public string GetContentData(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
-        public FileData GetFileContent(AbstractUserContext ctx, string pageId, string name) { throw StandInServer.NotJoined(); }
+        public string GetCssContent(AbstractUserContext ctx, string cssName) { StandInServer.ResolveAccountId(ctx); return StandInServer.SiteCss(cssName); }
+        public string GetContentData(AbstractUserContext ctx, string pageId) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageContent(pageId); }
+        public FileData GetFileContent(AbstractUserContext ctx, string pageId, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageFile(pageId, name); }
     }
 }
 
