@@ -193,7 +193,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Assignments
     public partial class AssignmentServiceClient
     {
         public bool IsAccountEffectivelyAssignedTo(AbstractUserContext ctx, string accountId, string assignmentId) { StandInServer.ResolveAccountId(ctx); return StandInServer.IsAssigned(accountId, assignmentId); }
-        public void AddSimpleAssignment(AbstractUserContext ctx, string pageId, TitleAndDescription assignment) { throw StandInServer.NotJoined(); }
+        public void AddSimpleAssignment(AbstractUserContext ctx, string pageId, TitleAndDescription assignment) { StandInServer.ResolveAccountId(ctx); StandInServer.AddToPage(pageId, new System.Xml.Linq.XElement("Assignment", new System.Xml.Linq.XAttribute("title", assignment.Title ?? ""), assignment.Description)); }
     }
 }
 
@@ -245,7 +245,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Document
     {
         public Document[] GetDocumentsByTypeAndPath(AbstractUserContext ctx, string path, string extension) { throw StandInServer.NotJoined(); }
         public void AddDocumentInFolderPath(AbstractUserContext ctx, string path, TitleDescriptionAndFile document, DocumentExistsBehavior behavior) { throw StandInServer.NotJoined(); }
-        public void AddDocument(AbstractUserContext ctx, string folderId, TitleDescriptionAndFile document) { throw StandInServer.NotJoined(); }
+        public void AddDocument(AbstractUserContext ctx, string folderId, TitleDescriptionAndFile document) { StandInServer.ResolveAccountId(ctx); StandInServer.AddToPage(folderId, new System.Xml.Linq.XElement("File", new System.Xml.Linq.XAttribute("name", document.File.FileName), new System.Xml.Linq.XAttribute("description", document.Description ?? ""), new System.Xml.Linq.XAttribute("data", Convert.ToBase64String(document.File.Contents)))); }
     }
 }
 
@@ -276,7 +276,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Comment
 {
     public partial class CommentServiceClient
     {
-        public void AddComment(AbstractUserContext ctx, string entityId, Comment comment) { throw StandInServer.NotJoined(); }
+        public void AddComment(AbstractUserContext ctx, string entityId, Comment comment) { StandInServer.ResolveAccountId(ctx); StandInServer.AddToPage(entityId, new System.Xml.Linq.XElement("Comment", new System.Xml.Linq.XAttribute("name", comment.CommentName ?? ""), comment.CommentDescription)); }
     }
 }
 

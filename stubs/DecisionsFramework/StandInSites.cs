@@ -1,5 +1,5 @@
 // Stand-in for the platform's server, continued: the CMS sites (the seed's Sites: pages by site path
-// with their content and attached files, and the site style sheets).
+// with their content, attached files, comments and assignments, and the site style sheets).
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -30,6 +30,13 @@ namespace DecisionsFramework
         {
             var file = FindPage(pageId).Elements("File").FirstOrDefault(f => string.Equals((string)f.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
             return file == null ? null : new FileData((string)file.Attribute("name"), Convert.FromBase64String((string)file.Attribute("data")));
+        }
+
+        /// <summary>Keeps an assignment, a comment or a file (by its name; it is then served with the page) on the page.</summary>
+        internal static void AddToPage(string pageId, XElement item)
+        {
+            var page = FindPage(pageId);
+            lock (sync) page.Add(item);
         }
 
         internal static string SiteCss(string name)

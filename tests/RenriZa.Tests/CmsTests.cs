@@ -1,3 +1,7 @@
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace RenriZa.Tests
@@ -5,11 +9,17 @@ namespace RenriZa.Tests
     /// <summary>The CMS sites route (~/sites/...), signed in.</summary>
     public class CmsTests
     {
-        [Fact]
-        public void SitesRouteServesPageContentResourcesAndStyleSheetsAndRefusesUnknownPages()
+        private static Site SignedIn()
         {
             var site = new Site();
             site.Get("/Primary/?SessionID=" + Site.Text(site.Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123")));
+            return site;
+        }
+
+        [Fact]
+        public void SitesRouteServesPageContentResourcesAndStyleSheetsAndRefusesUnknownPages()
+        {
+            var site = SignedIn();
             var view = site.Get("/sites/Intranet/Home/view.html");
             Assert.Equal("text/html", view.Content.Headers.ContentType.MediaType);
             Assert.Equal("<h1>Welcome to the intranet</h1>", Site.Text(view));
@@ -19,6 +29,27 @@ namespace RenriZa.Tests
             Assert.Equal("body { font-family: sans-serif; }", Site.Text(site.Get("/sites/css/site.css")));
             Assert.Equal("<h1>Error : Page not found</h1>", Site.Text(site.Get("/sites/Intranet/Nope/view.html")));
             Assert.Equal("<h1>Error : Invalid url, no page resource was specified</h1>", Site.Text(site.Get("/sites/Intranet/Home/")));
+        }
+    
+
+        [Fact]
+        public void PopUpsAddAnAssignmentACommentAndAFileToAPage()
+        {
+            var site = SignedIn();
+            Assert.Contains("window.parent.FboxClose()", Site.Text(site.PostForm("/Frontend/AddAssignment.aspx?pageId=page-home", "txtTitle", "Review", "editContentArea1", "Please review", "dtnCreate", "Add")));
+            Assert.Contains("window.parent.FboxClose()", Site.Text(site.PostForm("/Frontend/AddComment.aspx?pageId=page-home", "txtTitle", "Nice", "editContentArea1", "Good page", "dtnCreate", "Add")));
+            Assert.Equal(HttpStatusCode.InternalServerError, site.PostForm("/Frontend/AddComment.aspx?pageId=nope", "txtTitle", "Lost", "dtnCreate", "Add").StatusCode);
+
+            string page = Site.Text(site.Get("/Frontend/FileAdd.aspx?pageId=page-home"));
+            var form = new MultipartFormDataContent();
+            foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+            form.Add(new StringContent("Minutes"), "txtDescription");
+            form.Add(new StringContent("Save"), "btnSave");
+            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("minutes of the meeting")), "FileUpload1", "minutes.txt");
+            var request = new HttpRequestMessage(HttpMethod.Post, Site.Url + "/Frontend/FileAdd.aspx?pageId=page-home") { Content = form };
+            Assert.Contains("window.parent.FboxClose()", Site.Text(site.Send(request)));
+            Assert.Equal("minutes of the meeting", Site.Text(site.Get("/sites/Intranet/Home/minutes.txt")));
         }
     }
 }
