@@ -257,11 +257,11 @@ namespace DecisionsFramework.ServiceLayer.Services.CMS.Content
 
     public partial class ContentServiceClient
     {
-        public PageTemplate[] GetAllTemplates(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public PageEditContext GetEditContext(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
+        public PageTemplate[] GetAllTemplates(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.Templates(); }
+        public PageEditContext GetEditContext(AbstractUserContext ctx, string pageId) { StandInServer.ResolveAccountId(ctx); return StandInServer.EditContext(pageId); }
         public string GetPageIDFromSitePath(AbstractUserContext ctx, string sitePath) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageIdBySitePath(sitePath); }
-        public string CreatePage(AbstractUserContext ctx, string parentId, string name, string description, string templateId, string[] keywords) { throw StandInServer.NotJoined(); }
-        public string GetSitePathFromPageID(AbstractUserContext ctx, string pageId) { throw StandInServer.NotJoined(); }
+        public string CreatePage(AbstractUserContext ctx, string parentId, string name, string description, string templateId, string[] keywords) { StandInServer.ResolveAccountId(ctx); return StandInServer.CreatePage(parentId, name, description, templateId); }
+        public string GetSitePathFromPageID(AbstractUserContext ctx, string pageId) { StandInServer.ResolveAccountId(ctx); return StandInServer.SitePath(pageId); }
         public SnippetData GetSnippetByName(AbstractUserContext ctx, string name) { throw StandInServer.NotJoined(); }
         public SnippetData[] GetSnippet(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
         public void UpdateSnippet(AbstractUserContext ctx, SnippetData snippet) { throw StandInServer.NotJoined(); }

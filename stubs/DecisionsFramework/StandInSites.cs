@@ -1,9 +1,11 @@
-// Stand-in for the platform's server, continued: the CMS sites (the seed's Sites: pages by site path
-// with their content, attached files, comments and assignments, and the site style sheets).
+// Stand-in for the platform's server, continued: the CMS sites (the seed's Sites: sites, page
+// templates, pages by site path with their content areas, attached files, comments and assignments, and the site style sheets).
 using System;
 using System.Linq;
 using System.Xml.Linq;
 using DecisionsFramework.Data.DataTypes;
+using DecisionsFramework.ServiceLayer.Services.CMS.Editing;
+using DecisionsFramework.ServiceLayer.Services.CMS.Templates;
 
 namespace DecisionsFramework
 {
@@ -23,7 +25,46 @@ namespace DecisionsFramework
                 .Select(p => (string)p.Attribute("id")).FirstOrDefault();
         }
 
-        internal static string PageContent(string pageId) { return (string)FindPage(pageId).Element("Content"); }
+        /// <summary>The page as viewed: its content areas in order.</summary>
+        internal static string PageContent(string pageId) { return string.Concat(FindPage(pageId).Elements("Area").OrderBy(a => (int)a.Attribute("n")).Select(a => a.Value)); }
+
+        internal static PageTemplate[] Templates()
+        {
+            return Seed.Element("Sites").Elements("Template").Select(t => new PageTemplate { PageTemplateId = (string)t.Attribute("id"), EntityName = (string)t.Attribute("name") }).ToArray();
+        }
+
+        internal static PageEditContext EditContext(string pageId)
+        {
+            var page = FindPage(pageId);
+            string path = (string)page.Attribute("path");
+            var site = Seed.Element("Sites").Elements("Site").First(s => path.StartsWith((string)s.Attribute("path") + "/", StringComparison.OrdinalIgnoreCase));
+            var context = new PageEditContext
+            {
+                PageID = pageId, PageFolderPath = path, SiteRootFolderPath = (string)site.Attribute("path"), SiteFolderID = (string)site.Attribute("id"),
+                SubPages = Seed.Element("Sites").Elements("Page").Select(p => (string)p.Attribute("path")).Where(p => p.StartsWith(path + "/") && p.IndexOf('/', path.Length + 1) < 0).Select(p => p.Substring(path.Length + 1)).ToArray()
+            };
+            foreach (var area in page.Elements("Area"))
+                typeof(PageEditContext).GetProperty("ContentArea" + (int)area.Attribute("n")).SetValue(context, new PageTextContent { Value = area.Value, ContentArea = new ContentArea { Type = PageTemplateType.Formatted } }, null);
+            return context;
+        }
+
+        /// <summary>Adds a page under a page or a site; its first content area is the template's layout filled with the name and description.</summary>
+        internal static string CreatePage(string parentId, string name, string description, string templateId)
+        {
+            var sites = Seed.Element("Sites");
+            var parent = sites.Elements().FirstOrDefault(e => (e.Name == "Page" || e.Name == "Site") && (string)e.Attribute("id") == parentId);
+            if (parent == null) throw Fault(30050, "No page or site was found with id " + parentId);
+            var template = sites.Elements("Template").FirstOrDefault(t => (string)t.Attribute("id") == templateId);
+            if (template == null) throw Fault(30051, "No page template was found with id " + templateId);
+            string path = (string)parent.Attribute("path") + "/" + name;
+            if (PageIdBySitePath(path) != null) throw Fault(30052, "A page already exists at " + path);
+            string id = "page-" + Guid.NewGuid().ToString("N");
+            lock (sync) sites.Add(new XElement("Page", new XAttribute("id", id), new XAttribute("path", path), new XAttribute("name", name),
+                new XElement("Area", new XAttribute("n", 1), string.Format((string)template.Attribute("layout"), name, description))));
+            return id;
+        }
+
+        internal static string SitePath(string pageId) { return (string)FindPage(pageId).Attribute("path"); }
 
         /// <summary>A file attached to the page, or null.</summary>
         internal static FileData PageFile(string pageId, string name)

@@ -51,5 +51,19 @@ namespace RenriZa.Tests
             Assert.Contains("window.parent.FboxClose()", Site.Text(site.Send(request)));
             Assert.Equal("minutes of the meeting", Site.Text(site.Get("/sites/Intranet/Home/minutes.txt")));
         }
+    
+
+        [Fact]
+        public void CreatePageAddsAPageUnderTheCurrentOneThatTheSiteThenServes()
+        {
+            var site = SignedIn();
+            const string path = "/Frontend/CreatePage.aspx?sitePath=Intranet/Home&CurrentSiteId=site-intranet";
+            string page = Site.Text(site.Get(path));
+            Assert.Contains("<option value=\"tpl-basic\">Basic</option>", page);
+            string created = Site.Text(site.PostBack(page, path, "txtPageName", "Team", "txtPageDescription", "Our team", "selectPageTemplate", "tpl-basic", "parent", "radioCurrentPage", "dtnCreate", "Create"));
+            Assert.Contains("window.parent.UrlUpdate('../../CMS/Intranet/Home/Team/EditPage.aspx')", created);
+            Assert.Equal("<h1>Team</h1><p>Our team</p>", Site.Text(site.Get("/sites/Intranet/Home/Team/view.html")));
+            Assert.Contains("Error: Name cannot be empty", Site.Text(site.PostBack(page, path, "parent", "radioCurrentPage", "dtnCreate", "Create")));
+        }
     }
 }

@@ -37,12 +37,13 @@ namespace RenriZa.Frontend
             // This must run before lblPathLength is set, because it fills _path.
             UpCreatePage();
             _templates = new ContentServiceClient().GetAllTemplates(UserContextHolder.GetCurrentUserContext());
-            // Items are added on every request, including postbacks.
-            foreach (var pageTemplate in _templates)
-            {
-                var item = new ListItem(pageTemplate.EntityName, pageTemplate.PageTemplateId);
-                selectPageTemplate.Items.Add(item);
-            }
+            // Items are added on the first request only; postbacks get them back from view state.
+            if (!IsPostBack)
+                foreach (var pageTemplate in _templates)
+                {
+                    var item = new ListItem(pageTemplate.EntityName, pageTemplate.PageTemplateId);
+                    selectPageTemplate.Items.Add(item);
+                }
 
             // Shows the last breadcrumb segment, which is the current page name. It is empty when
             // the page could not be resolved.
