@@ -65,5 +65,20 @@ namespace RenriZa.Tests
             Assert.Equal("<h1>Team</h1><p>Our team</p>", Site.Text(site.Get("/sites/Intranet/Home/Team/view.html")));
             Assert.Contains("Error: Name cannot be empty", Site.Text(site.PostBack(page, path, "parent", "radioCurrentPage", "dtnCreate", "Create")));
         }
+    
+
+        [Fact]
+        public void EditPageAndSiteTreeShowThePathTheSubPagesAndThePageActions()
+        {
+            var site = SignedIn();
+            const string create = "/Frontend/CreatePage.aspx?sitePath=Intranet/Home&CurrentSiteId=site-intranet";
+            site.PostBack(Site.Text(site.Get(create)), create, "txtPageName", "Docs", "selectPageTemplate", "tpl-basic", "parent", "radioCurrentPage", "dtnCreate", "Create");
+
+            string edit = Site.Text(site.Get("/sites/Intranet/Home/editpage.aspx"));
+            Assert.Contains("<a href=\"../EditPage.aspx\">Intranet</a> / <a href=\"EditPage.aspx\">Home</a>", edit);
+            Assert.Contains("<li class=\"\"><a href=\"Docs/EditPage.aspx\">Docs</a></li>", edit.Replace("class=\"last\"", "class=\"\""));
+            Assert.Contains("/Frontend/AddComment.aspx?pageId=page-home", edit);
+            Assert.Contains("<a href=\"Docs/EditPage.aspx\">Docs</a>", Site.Text(site.Get("/sites/Intranet/Home/sitetree.aspx")));
+        }
     }
 }
