@@ -262,10 +262,10 @@ namespace DecisionsFramework.ServiceLayer.Services.CMS.Content
         public string GetPageIDFromSitePath(AbstractUserContext ctx, string sitePath) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageIdBySitePath(sitePath); }
         public string CreatePage(AbstractUserContext ctx, string parentId, string name, string description, string templateId, string[] keywords) { StandInServer.ResolveAccountId(ctx); return StandInServer.CreatePage(parentId, name, description, templateId); }
         public string GetSitePathFromPageID(AbstractUserContext ctx, string pageId) { StandInServer.ResolveAccountId(ctx); return StandInServer.SitePath(pageId); }
-        public SnippetData GetSnippetByName(AbstractUserContext ctx, string name) { throw StandInServer.NotJoined(); }
-        public SnippetData[] GetSnippet(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public void UpdateSnippet(AbstractUserContext ctx, SnippetData snippet) { throw StandInServer.NotJoined(); }
-        public void PageEditCompleted(AbstractUserContext ctx, string pageId, PageEditCompletedData data) { throw StandInServer.NotJoined(); }
+        public SnippetData GetSnippetByName(AbstractUserContext ctx, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.Snippet(name); }
+        public SnippetData[] GetSnippet(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.Snippets(); }
+        public void UpdateSnippet(AbstractUserContext ctx, SnippetData snippet) { StandInServer.ResolveAccountId(ctx); StandInServer.UpdateSnippet(snippet); }
+        public void PageEditCompleted(AbstractUserContext ctx, string pageId, PageEditCompletedData data) { StandInServer.ResolveAccountId(ctx); StandInServer.PageEditCompleted(pageId, data); }
         public string GetCssContent(AbstractUserContext ctx, string cssName) { StandInServer.ResolveAccountId(ctx); return StandInServer.SiteCss(cssName); }
         public string GetContentData(AbstractUserContext ctx, string pageId) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageContent(pageId); }
         public FileData GetFileContent(AbstractUserContext ctx, string pageId, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.PageFile(pageId, name); }

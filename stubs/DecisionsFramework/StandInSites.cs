@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using DecisionsFramework.Data.DataTypes;
 using DecisionsFramework.ServiceLayer.Services.CMS.Editing;
+using DecisionsFramework.ServiceLayer.Services.CMS.Snippet;
 using DecisionsFramework.ServiceLayer.Services.CMS.Templates;
 
 namespace DecisionsFramework
@@ -62,6 +63,40 @@ namespace DecisionsFramework
             lock (sync) sites.Add(new XElement("Page", new XAttribute("id", id), new XAttribute("path", path), new XAttribute("name", name),
                 new XElement("Area", new XAttribute("n", 1), string.Format((string)template.Attribute("layout"), name, description))));
             return id;
+        }
+
+        internal static SnippetData[] Snippets()
+        {
+            return Seed.Element("Sites").Elements("Snippet").Select(e => new SnippetData { EntityName = (string)e.Attribute("name"), Data = e.Value }).ToArray();
+        }
+
+        internal static SnippetData Snippet(string name)
+        {
+            var snippet = Snippets().FirstOrDefault(e => string.Equals(e.EntityName, name, StringComparison.OrdinalIgnoreCase));
+            if (snippet == null) throw Fault(30053, "No snippet is named " + name);
+            return snippet;
+        }
+
+        internal static void UpdateSnippet(SnippetData snippet)
+        {
+            var element = Seed.Element("Sites").Elements("Snippet").FirstOrDefault(e => string.Equals((string)e.Attribute("name"), snippet.EntityName, StringComparison.OrdinalIgnoreCase));
+            if (element == null) throw Fault(30053, "No snippet is named " + snippet.EntityName);
+            lock (sync) element.Value = snippet.Data ?? "";
+        }
+
+        /// <summary>Keeps the content areas the editor sent (the others stay as they are).</summary>
+        internal static void PageEditCompleted(string pageId, PageEditCompletedData data)
+        {
+            var page = FindPage(pageId);
+            lock (sync)
+                for (int n = 1; n <= 20; n++)
+                {
+                    var value = (string)typeof(PageEditCompletedData).GetProperty("ContentArea" + n).GetValue(data, null);
+                    if (value == null) continue;
+                    var area = page.Elements("Area").FirstOrDefault(a => (int)a.Attribute("n") == n);
+                    if (area == null) page.Add(new XElement("Area", new XAttribute("n", n), value));
+                    else area.Value = value;
+                }
         }
 
         internal static string SitePath(string pageId) { return (string)FindPage(pageId).Attribute("path"); }

@@ -80,5 +80,26 @@ namespace RenriZa.Tests
             Assert.Contains("/Frontend/AddComment.aspx?pageId=page-home", edit);
             Assert.Contains("<a href=\"Docs/EditPage.aspx\">Docs</a>", Site.Text(site.Get("/sites/Intranet/Home/sitetree.aspx")));
         }
+    
+
+        [Fact]
+        public void EditContentListsSnippetsAndSavesASnippetAndAContentArea()
+        {
+            var site = SignedIn();
+            string list = Site.Text(site.Get("/Frontend/EditContent.aspx"));
+            Assert.Contains("<a href=\"?entityname=Footer\" class=\"snippet\">Footer</a>", list);
+
+            const string snippet = "/Frontend/EditContent.aspx?entityname=Footer";
+            string page = Site.Text(site.Get(snippet));
+            Assert.Contains(">Contact the help desk</textarea>", page);
+            site.PostBack(page, snippet, "editContentArea1", "Call the desk", "btnSave", "Save");
+            Assert.Contains(">Call the desk</textarea>", Site.Text(site.Get(snippet)));
+
+            const string area = "/sites/Intranet/News/EditContent.aspx?pageId=page-news&contentData=contentdata1";
+            page = Site.Text(site.Get(area));
+            Assert.Contains(">&lt;h1&gt;News&lt;/h1&gt;</textarea>", page);
+            site.PostBack(page, area, "editContentArea1", "No news today", "btnSave", "Save");
+            Assert.Equal("No news today", Site.Text(site.Get("/sites/Intranet/News/view.html")));
+        }
     }
 }

@@ -107,7 +107,7 @@ namespace RenriZa.Frontend
             
             editor.SetSecurityAllowUpload(false);
 
-            if (String.IsNullOrEmpty(Request.QueryString["entityname"]) || Session["editContext"] != null)
+            if (String.IsNullOrEmpty(Request.QueryString["entityname"]) && Session["editContext"] != null)
             {
                 editor.Setting["CuteEditorFileStorageType"] = typeof(ImagesProvider).AssemblyQualifiedName;
                 editor.SetSecurityGalleryPath("/" +((PageEditContext)Session["editContext"]).SiteRootFolderPath.TrimStart('/'));
