@@ -78,12 +78,14 @@ namespace DecisionsFramework
             return new FileData(Path.GetFileName(path), File.ReadAllBytes(path));
         }
 
-        /// <summary>The action of the seed's Actions with that unique name (a GetStringAction keeps its current answer), or null.</summary>
+        /// <summary>The action of the seed's Actions with that unique name (of its type, else a GetStringAction, which keeps its current answer), or null.</summary>
         internal static ServiceLayer.Actions.BaseActionType GetAction(string uniqueName)
         {
             var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
             if (element == null) return null;
-            var action = new ServiceLayer.Actions.Common.GetStringAction();
+            string type = (string)element.Attribute("type");
+            var action = type == null ? new ServiceLayer.Actions.Common.GetStringAction()
+                : (ServiceLayer.Actions.BaseActionType)Activator.CreateInstance(typeof(StandInServer).Assembly.GetTypes().First(t => t.Name == type));
             Fill(action, element);
             return action;
         }

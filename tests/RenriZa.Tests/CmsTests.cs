@@ -101,5 +101,15 @@ namespace RenriZa.Tests
             site.PostBack(page, area, "editContentArea1", "No news today", "btnSave", "Save");
             Assert.Equal("No news today", Site.Text(site.Get("/sites/Intranet/News/view.html")));
         }
+    
+
+        [Fact]
+        public void ActionControllerCallsViewPageAndRefusesAMissingOrUnknownAction()
+        {
+            var site = SignedIn();
+            Assert.Contains("callViewPage();//]]>", Site.Text(site.Get("/Frontend/ActionController.aspx?ActionID=ViewPage&EntityID=page-home")));
+            Assert.Contains("ACTIONID PARAMETER IS EMPTY", Site.Text(site.Get("/Frontend/ActionController.aspx?EntityID=page-home")));
+            Assert.Contains("CAN&#39;T FIND ACTION WITH PROVIDED ID", Site.Text(site.Get("/Frontend/ActionController.aspx?ActionID=Nope&EntityID=page-home")));
+        }
     }
 }
