@@ -75,7 +75,7 @@ if [ "$MODE" = test ]; then
   RUNNER=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
   set +e
   wait_for "$PORT2"
-  MAIL_DIR="$MAIL_DIR" MULTI_SITE_URL="http://127.0.0.1:$PORT2" NO_SHM_SITE_URL="http://127.0.0.1:$PORT3" SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain | tee "$WORK/xunit.log"
+  MAIL_DIR="$MAIL_DIR" MULTI_SITE_URL="http://127.0.0.1:$PORT2" NO_SHM_SITE_URL="http://127.0.0.1:$PORT3" SITE_URL="http://127.0.0.1:$PORT" SHM_URL="http://127.0.0.1:$SHM_PORT/ServiceConfiguration" mono "$RUNNER" "$ROOT/tests/RenriZa.Tests/bin/Debug/net48/RenriZa.Tests.dll" -noappdomain -parallel none | tee "$WORK/xunit.log"
   status=${PIPESTATUS[0]}
   set -e
   summary=$(grep -E "Total: [0-9]+" "$WORK/xunit.log" | tail -1)

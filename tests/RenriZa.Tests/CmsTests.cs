@@ -88,6 +88,7 @@ namespace RenriZa.Tests
             var site = SignedIn();
             string list = Site.Text(site.Get("/Frontend/EditContent.aspx"));
             Assert.Contains("<a href=\"?entityname=Footer\" class=\"snippet\">Footer</a>", list);
+            Assert.Contains(">Contact the help desk</textarea>", Site.Text(site.PostBack(list, "/Frontend/EditContent.aspx", "hiddenField_SnippetName", "Footer", "btn_Refresh", "Refresh")));
 
             const string snippet = "/Frontend/EditContent.aspx?entityname=Footer";
             string page = Site.Text(site.Get(snippet));

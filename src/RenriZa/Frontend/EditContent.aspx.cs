@@ -509,8 +509,10 @@ namespace RenriZa.Frontend
 
         protected void OnClick_btn_Refresh(object sender, EventArgs e)
         {
-            Request.QueryString["entityname"] = hiddenField_SnippetName.Value;
-            PageLoad();
+            // The query string is read-only, so the chosen snippet is loaded here as PageLoad does for entityname.
+            placeHolderNoName.Visible = false;
+            _snippetData = CMSHelper.Instance.ContentService.GetSnippetByName(UserContextHolder.GetCurrentUserContext(), hiddenField_SnippetName.Value);
+            SetupPlaceHolder(Content.Snippet, null);
         }
 
         protected void AddContent(object sender, EventArgs e)
