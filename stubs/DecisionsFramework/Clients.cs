@@ -63,18 +63,18 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     public partial class FolderServiceClient
     {
         public BaseActionType GetActionByUniqueName(AbstractUserContext ctx, string actionUniqueName) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetAction(actionUniqueName); }
-        public EntityHeaderData GetEntityByID(AbstractUserContext ctx, string entityId) { throw StandInServer.NotJoined(); }
+        public EntityHeaderData GetEntityByID(AbstractUserContext ctx, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.EntityById(entityId); }
         public EntityHeaderData[] GetAllEntities(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
         public EntityHeaderData[] SearchEntities(AbstractUserContext ctx, string text, EntityTypeInfo[] types, bool includeSubFolders, bool includeHidden,
             string createdBy, DateTime? createdAfter, bool exactMatch, bool searchDescription, DateTime? modifiedAfter,
             string modifiedBy, string folderId, int? start, int? count) { throw StandInServer.NotJoined(); }
-        public Folder[] GetMyFavorites(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public FolderForTree[] GetMyRootFoldersForTree(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public FolderForTree[] GetMyRecentFoldersForTree(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-        public FolderForTree[] GetSubFoldersForTree(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
-        public bool HasSubFoldersInTree(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
-        public void AddFolderToFavorites(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
-        public void RemoveFolderFromFavorites(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public Folder[] GetMyFavorites(AbstractUserContext ctx) { return StandInServer.Favorites(StandInServer.ResolveAccountId(ctx)); }
+        public FolderForTree[] GetMyRootFoldersForTree(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.SubFolders(null); }
+        public FolderForTree[] GetMyRecentFoldersForTree(AbstractUserContext ctx) { return StandInServer.RecentFolders(StandInServer.ResolveAccountId(ctx)); }
+        public FolderForTree[] GetSubFoldersForTree(AbstractUserContext ctx, string folderId) { StandInServer.ResolveAccountId(ctx); return StandInServer.SubFolders(folderId); }
+        public bool HasSubFoldersInTree(AbstractUserContext ctx, string folderId) { StandInServer.ResolveAccountId(ctx); return StandInServer.SubFolders(folderId).Length > 0; }
+        public void AddFolderToFavorites(AbstractUserContext ctx, string folderId) { StandInServer.SetFavorite(StandInServer.ResolveAccountId(ctx), folderId, true); }
+        public void RemoveFolderFromFavorites(AbstractUserContext ctx, string folderId) { StandInServer.SetFavorite(StandInServer.ResolveAccountId(ctx), folderId, false); }
         public Folder GetFolderByPath(AbstractUserContext ctx, string path) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFolderByPath(path); }
         public void GetFolderViewData(AbstractUserContext ctx, string folderId, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
         public BaseActionType[] GetGlobalActions(AbstractUserContext ctx, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }

@@ -35,11 +35,11 @@ namespace DecisionsFramework
 
         private static bool NameIs(XElement element, string name) { return string.Equals((string)element.Attribute("name"), name, StringComparison.OrdinalIgnoreCase); }
 
-        /// <summary>The folder whose name is the path, or null.</summary>
+        /// <summary>The folder at the path ("Parent/Child"), or null.</summary>
         internal static Folder GetFolderByPath(string path)
         {
-            var folder = Seed.Element("Folders").Elements("Folder").FirstOrDefault(f => NameIs(f, path));
-            return folder == null ? null : new Folder { FolderID = (string)folder.Attribute("id"), EntityName = (string)folder.Attribute("name") };
+            var folder = FolderElements.FirstOrDefault(f => string.Equals(FolderPath(f), (path ?? "").Trim('/'), StringComparison.OrdinalIgnoreCase));
+            return folder == null ? null : ToFolder(folder);
         }
 
         internal static ElementRegistration[] FindElements(string folderId, string name)

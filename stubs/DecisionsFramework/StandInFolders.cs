@@ -1,0 +1,72 @@
+// Stand-in for the platform's server, continued: the folder tree (the seed's Folders; a folder's parent
+// is its "parent" attribute) and each account's favourite and recent folders (account attributes).
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using DecisionsFramework.Data.ORMapper;
+using DecisionsFramework.ServiceLayer.Services.Folder;
+
+namespace DecisionsFramework
+{
+    public static partial class StandInServer
+    {
+        private static XElement[] FolderElements { get { return Seed.Element("Folders").Elements("Folder").ToArray(); } }
+
+        private static XElement FolderElement(string id) { return FolderElements.FirstOrDefault(f => (string)f.Attribute("id") == id); }
+
+        /// <summary>"Parent/Child" from the root.</summary>
+        private static string FolderPath(XElement folder)
+        {
+            var parent = FolderElement((string)folder.Attribute("parent"));
+            return (parent == null ? "" : FolderPath(parent) + "/") + (string)folder.Attribute("name");
+        }
+
+        private static FolderForTree ForTree(XElement folder)
+        {
+            return new FolderForTree { FolderID = (string)folder.Attribute("id"), FolderName = (string)folder.Attribute("name"), FolderTypeName = "Folder", CreatedBy = (string)folder.Attribute("createdBy"),
+                HasSubFolders = FolderElements.Any(f => (string)f.Attribute("parent") == (string)folder.Attribute("id")) };
+        }
+
+        private static Folder ToFolder(XElement folder)
+        {
+            return new Folder { FolderID = (string)folder.Attribute("id"), EntityName = (string)folder.Attribute("name"), ParentFolderID = (string)folder.Attribute("parent") };
+        }
+
+        internal static FolderForTree[] SubFolders(string parentId)
+        {
+            return FolderElements.Where(f => (string)f.Attribute("parent") == parentId).Select(ForTree).ToArray();
+        }
+
+        /// <summary>The account's folders listed in one of its attributes (favorites, recent).</summary>
+        private static XElement[] AccountFolders(string accountId, string attribute)
+        {
+            var account = FindAccount(accountId);
+            string ids = account == null ? "" : (string)account.Attribute(attribute) ?? "";
+            return ids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(FolderElement).Where(f => f != null).ToArray();
+        }
+
+        internal static Folder[] Favorites(string accountId) { return AccountFolders(accountId, "favorites").Select(ToFolder).ToArray(); }
+
+        internal static FolderForTree[] RecentFolders(string accountId) { return AccountFolders(accountId, "recent").Select(ForTree).ToArray(); }
+
+        internal static void SetFavorite(string accountId, string folderId, bool favorite)
+        {
+            if (FolderElement(folderId) == null) throw Fault(30005, "No folder was found with id " + folderId);
+            var account = FindAccount(accountId);
+            lock (sync)
+            {
+                var ids = ((string)account.Attribute("favorites") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Where(id => id != folderId).ToList();
+                if (favorite) ids.Add(folderId);
+                account.SetAttributeValue("favorites", string.Join(";", ids));
+            }
+        }
+
+        /// <summary>A folder as an entity (its folder is its parent), or null.</summary>
+        internal static EntityHeaderData EntityById(string id)
+        {
+            var folder = FolderElement(id);
+            return folder == null ? null : new EntityHeaderData { Id = id, EntityName = (string)folder.Attribute("name"), FolderID = (string)folder.Attribute("parent"),
+                TypeName = typeof(Folder).FullName, ShortTypeName = "Folder", CreatedBy = (string)folder.Attribute("createdBy") };
+        }
+    }
+}
