@@ -104,8 +104,8 @@ namespace RenriZa.RewriteURL {
         public static string APPLICATION_BASE_PATTERN = @"^" + System.Web.HttpContext.Current.Request.ApplicationPath + (System.Web.HttpContext.Current.Request.ApplicationPath != null && System.Web.HttpContext.Current.Request.ApplicationPath.Length > 1 ? "/" : "");
         public const string VIRTUAL_PATHS_REGEX = @"(STUDIOH|STUDIOS|STUDIO|HUI|SL|H|NoSL|T|M)";
         /// <summary>
-        /// Matches the application base optionally followed by one of the virtual path names,
-        /// ignoring case; longer names come first in the group, so STUDIOH matches before STUDIO or
+        /// Matches the application base optionally followed by one of the virtual path names (and at
+        /// most a slash after it), ignoring case; longer names come first in the group, so STUDIOH matches before STUDIO or
         /// H.
         /// </summary>
         public static string PARAMETER_RULE_REGEX_PATTERN = APPLICATION_BASE_PATTERN + VIRTUAL_PATHS_REGEX + "?/?$";
