@@ -64,7 +64,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     {
         public BaseActionType GetActionByUniqueName(AbstractUserContext ctx, string actionUniqueName) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetAction(actionUniqueName); }
         public EntityHeaderData GetEntityByID(AbstractUserContext ctx, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.EntityById(entityId); }
-        public EntityHeaderData[] GetAllEntities(AbstractUserContext ctx, string folderId) { throw StandInServer.NotJoined(); }
+        public EntityHeaderData[] GetAllEntities(AbstractUserContext ctx, string folderId) { StandInServer.ResolveAccountId(ctx); return StandInServer.FolderEntities(folderId); }
         public EntityHeaderData[] SearchEntities(AbstractUserContext ctx, string text, EntityTypeInfo[] types, bool includeSubFolders, bool includeHidden,
             string createdBy, DateTime? createdAfter, bool exactMatch, bool searchDescription, DateTime? modifiedAfter,
             string modifiedBy, string folderId, int? start, int? count) { throw StandInServer.NotJoined(); }
@@ -76,10 +76,10 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public void AddFolderToFavorites(AbstractUserContext ctx, string folderId) { StandInServer.SetFavorite(StandInServer.ResolveAccountId(ctx), folderId, true); }
         public void RemoveFolderFromFavorites(AbstractUserContext ctx, string folderId) { StandInServer.SetFavorite(StandInServer.ResolveAccountId(ctx), folderId, false); }
         public Folder GetFolderByPath(AbstractUserContext ctx, string path) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFolderByPath(path); }
-        public void GetFolderViewData(AbstractUserContext ctx, string folderId, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
-        public BaseActionType[] GetGlobalActions(AbstractUserContext ctx, EntityActionType[] actionTypes) { throw StandInServer.NotJoined(); }
-        public BaseActionType[] GetActionsForAnyEntity(AbstractUserContext ctx, EntityActionType[] actionTypes, string entityType, string entityId) { throw StandInServer.NotJoined(); }
-        public string GetDescriptionForAnyEntity(AbstractUserContext ctx, string entityType, string entityId) { throw StandInServer.NotJoined(); }
+        public void GetFolderViewData(AbstractUserContext ctx, string folderId, EntityActionType[] actionTypes) { StandInServer.ResolveAccountId(ctx); }
+        public BaseActionType[] GetGlobalActions(AbstractUserContext ctx, EntityActionType[] actionTypes) { StandInServer.ResolveAccountId(ctx); return StandInServer.Actions(actionTypes, true, null); }
+        public BaseActionType[] GetActionsForAnyEntity(AbstractUserContext ctx, EntityActionType[] actionTypes, string entityType, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.Actions(actionTypes, false, entityType); }
+        public string GetDescriptionForAnyEntity(AbstractUserContext ctx, string entityType, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.Description(entityId); }
         public FolderPermission GetAccountEffectivePermission(AbstractUserContext ctx, string folderId, string accountId) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetFolderPermission(folderId, accountId); }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the platform's server, continued: the folder tree (the seed's Folders; a folder's parent
-// is its "parent" attribute) and each account's favourite and recent folders (account attributes).
+// is its "parent" attribute; its entities are its Entity children, with descriptions) and each
+// account's favourite and recent folders (account attributes); the actions of folders and entities.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -61,12 +62,35 @@ namespace DecisionsFramework
             }
         }
 
-        /// <summary>A folder as an entity (its folder is its parent), or null.</summary>
+        private static EntityHeaderData ToEntity(XElement entity)
+        {
+            string type = (string)entity.Attribute("type");
+            return new EntityHeaderData { Id = (string)entity.Attribute("id"), EntityName = (string)entity.Attribute("name"), FolderID = (string)entity.Parent.Attribute("id"),
+                TypeName = type, ShortTypeName = type.Split('.').Last(), CreatedBy = (string)entity.Attribute("createdBy"), Hidden = (bool?)entity.Attribute("hidden") ?? false };
+        }
+
+        private static XElement EntityElement(string id) { return FolderElements.Elements("Entity").FirstOrDefault(e => (string)e.Attribute("id") == id); }
+
+        internal static EntityHeaderData[] FolderEntities(string folderId) { return FolderElements.Where(f => (string)f.Attribute("id") == folderId).Elements("Entity").Select(ToEntity).ToArray(); }
+
+        /// <summary>A folder (its folder is its parent) or an entity of a folder, or null.</summary>
         internal static EntityHeaderData EntityById(string id)
         {
             var folder = FolderElement(id);
-            return folder == null ? null : new EntityHeaderData { Id = id, EntityName = (string)folder.Attribute("name"), FolderID = (string)folder.Attribute("parent"),
+            if (folder == null) return EntityElement(id) == null ? null : ToEntity(EntityElement(id));
+            return new EntityHeaderData { Id = id, EntityName = (string)folder.Attribute("name"), FolderID = (string)folder.Attribute("parent"),
                 TypeName = typeof(Folder).FullName, ShortTypeName = "Folder", CreatedBy = (string)folder.Attribute("createdBy") };
+        }
+
+        internal static string Description(string id) { return (string)(FolderElement(id) ?? EntityElement(id))?.Attribute("description"); }
+
+        /// <summary>The seed's actions that apply everywhere (global) or to entities of the type, of the asked action types when they name one.</summary>
+        internal static ServiceLayer.Actions.BaseActionType[] Actions(ServiceLayer.Actions.EntityActionType[] actionTypes, bool global, string entityType)
+        {
+            return Seed.Element("Actions").Elements("Action")
+                .Where(a => global ? (bool?)a.Attribute("global") == true : entityType != null && (string)a.Attribute("entityType") == entityType.Split('.').Last())
+                .Where(a => a.Attribute("actionType") == null || actionTypes == null || actionTypes.Any(t => t.ToString() == (string)a.Attribute("actionType")))
+                .Select(a => GetAction((string)a.Attribute("ActionUniqueName"))).ToArray();
         }
     }
 }

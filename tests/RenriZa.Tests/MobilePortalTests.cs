@@ -40,5 +40,36 @@ namespace RenriZa.Tests
             site.Get("/IPhone/FavoritesController.aspx?folderId=reports-folder&operation=Remove-From-Favorites");
             Assert.DoesNotContain("folderId=reports-folder&amp;operation=Remove-From-Favorites", Site.Text(site.Get("/IPhone/Folders.aspx")));
         }
+    
+
+        [Fact]
+        public void FolderListsItsVisibleContentInPagesWithItsActionsAndDescription()
+        {
+            var site = SignedIn();
+            string first = Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public/Reports"));
+            Assert.Contains("IPhone/Item.aspx?foldersPath=Public/Reports&entityId=report-01\">Report 01</a>", first);
+            Assert.Contains(">Report 10</a>", first);
+            Assert.DoesNotContain(">Report 11</a>", first);
+            Assert.DoesNotContain("Old report", first);
+            Assert.Contains("IPhone/Folder.aspx?foldersPath=Public/Reports&CurrentPage=2\">2</a>", first);
+            Assert.Contains("<li class=\"action\" data-navigation=''>New folder</li>", first);
+            Assert.Contains("<div class=\"details\"><p>The monthly reports</p></div>", first);
+
+            string second = Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public/Reports&CurrentPage=2"));
+            Assert.Contains(">Report 11</a>", second);
+            Assert.DoesNotContain(">Report 01</a>", second);
+            Assert.Equal("/IPhone/Folders.aspx", Site.Location(site.Get("/IPhone/Folder.aspx?foldersPath=Nope")));
+        }
+
+        [Fact]
+        public void ItemShowsTheEntityWithItsActionsAndDescription()
+        {
+            var site = SignedIn();
+            string item = Site.Text(site.Get("/IPhone/Item.aspx?foldersPath=Public/Reports&entityId=report-03"));
+            Assert.Contains("<h2>Report 03</h2>", item);
+            Assert.Contains(">Run report</li>", item);
+            Assert.Contains("<div class=\"details\"><p>Monthly figures 03</p></div>", item);
+            Assert.Equal("/IPhone/Folders.aspx", Site.Location(site.Get("/IPhone/Item.aspx?foldersPath=Public/Reports&entityId=nope")));
+        }
     }
 }
