@@ -3,6 +3,7 @@
 // platform over HTTP; members whose job is not joined yet end in StandInServer.NotJoined().
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DecisionsFramework.Data.DataTypes;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.ServiceLayer.Actions;
@@ -67,7 +68,12 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public EntityHeaderData[] GetAllEntities(AbstractUserContext ctx, string folderId) { StandInServer.ResolveAccountId(ctx); return StandInServer.FolderEntities(folderId); }
         public EntityHeaderData[] SearchEntities(AbstractUserContext ctx, string text, EntityTypeInfo[] types, bool includeSubFolders, bool includeHidden,
             string createdBy, DateTime? createdAfter, bool exactMatch, bool searchDescription, DateTime? modifiedAfter,
-            string modifiedBy, string folderId, int? start, int? count) { throw StandInServer.NotJoined(); }
+            string modifiedBy, string folderId, int? start, int? count)
+        {
+            StandInServer.ResolveAccountId(ctx);
+            var found = StandInServer.Search(text, types == null ? null : Array.ConvertAll(types, t => t.EntityTypeName), includeHidden, createdBy, createdAfter, modifiedAfter, folderId);
+            return found.Skip(start ?? 0).Take(count ?? found.Length).ToArray();
+        }
         public Folder[] GetMyFavorites(AbstractUserContext ctx) { return StandInServer.Favorites(StandInServer.ResolveAccountId(ctx)); }
         public FolderForTree[] GetMyRootFoldersForTree(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.SubFolders(null); }
         public FolderForTree[] GetMyRecentFoldersForTree(AbstractUserContext ctx) { return StandInServer.RecentFolders(StandInServer.ResolveAccountId(ctx)); }
@@ -308,7 +314,7 @@ namespace DecisionsFramework.Design.DataStructure
 {
     public partial class DataStructureServiceClient
     {
-        public string[] GetAllFolderEntityTypes(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
+        public string[] GetAllFolderEntityTypes(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.EntityTypes(); }
     }
 }
 

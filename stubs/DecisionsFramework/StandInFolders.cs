@@ -82,6 +82,23 @@ namespace DecisionsFramework
                 TypeName = typeof(Folder).FullName, ShortTypeName = "Folder", CreatedBy = (string)folder.Attribute("createdBy") };
         }
 
+        /// <summary>The folders' entities whose name holds the text, filtered by type, creator, folder and hidden flag.</summary>
+        internal static EntityHeaderData[] Search(string text, string[] types, bool includeHidden, string createdBy, DateTime? createdAfter, DateTime? modifiedAfter, string folderId)
+        {
+            return FolderElements.Elements("Entity").Select(ToEntity)
+                .Where(e => e.EntityName.IndexOf(text ?? "", StringComparison.OrdinalIgnoreCase) >= 0)
+                .Where(e => types == null || types.Length == 0 || types.Contains(e.TypeName))
+                .Where(e => includeHidden || !e.Hidden)
+                .Where(e => string.IsNullOrEmpty(createdBy) || string.Equals(e.CreatedBy, createdBy, StringComparison.OrdinalIgnoreCase))
+                .Where(e => createdAfter == null && modifiedAfter == null)  // the seed's entities carry no dates
+                .Where(e => folderId == null || e.FolderID == folderId).ToArray();
+        }
+
+        internal static string[] EntityTypes()
+        {
+            return new[] { typeof(Folder).FullName }.Concat(FolderElements.Elements("Entity").Select(e => (string)e.Attribute("type"))).Distinct().ToArray();
+        }
+
         internal static string Description(string id) { return (string)(FolderElement(id) ?? EntityElement(id))?.Attribute("description"); }
 
         /// <summary>The seed's actions that apply everywhere (global) or to entities of the type, of the asked action types when they name one.</summary>

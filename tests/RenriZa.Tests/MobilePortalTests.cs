@@ -71,5 +71,21 @@ namespace RenriZa.Tests
             Assert.Contains("<div class=\"details\"><p>Monthly figures 03</p></div>", item);
             Assert.Equal("/IPhone/Folders.aspx", Site.Location(site.Get("/IPhone/Item.aspx?foldersPath=Public/Reports&entityId=nope")));
         }
+    
+
+        [Fact]
+        public void SearchFindsEntitiesByNameAndTypeInPagesAndShowsNothingForAnUnknownTerm()
+        {
+            var site = SignedIn();
+            string first = Site.Text(site.Get("/IPhone/Search.aspx?searchStr=report"));
+            Assert.Contains("<li data-id=\"report-10\">Report 10</li>", first);
+            Assert.DoesNotContain("report-11", first);
+            var next = System.Text.RegularExpressions.Regex.Match(first, "href=\"http://[^/]+/+(IPhone/Search.aspx\\?[^\"]*CurrentPage=2)\"").Groups[1].Value;
+            Assert.Contains("<li data-id=\"report-11\">Report 11</li>", Site.Text(site.Get("/" + WebUtility.HtmlDecode(next))));
+            string typed = Site.Text(site.Get("/IPhone/Search.aspx?searchStr=Report%2001&type=DecisionsFramework.Design.Report.Report"));
+            Assert.Contains("<li data-id=\"report-01\">Report 01</li>", typed);
+            Assert.DoesNotContain("report-02", typed);
+            Assert.DoesNotContain("<li data-id", Site.Text(site.Get("/IPhone/Search.aspx?searchStr=zzz")));
+        }
     }
 }
