@@ -221,7 +221,7 @@ namespace DecisionsFramework.Design.Report.Service
 
     public partial class ReportViewServiceClient
     {
-        public ReportTextOutput[] GetReportTextOutput(AbstractUserContext ctx, string reportId, string filter, ReportTextOutputType type) { throw StandInServer.NotJoined(); }
+        public ReportTextOutput[] GetReportTextOutput(AbstractUserContext ctx, string reportId, string filter, ReportTextOutputType type) { StandInServer.ResolveAccountId(ctx); return StandInServer.ReportRows(reportId, type); }
     }
 }
 

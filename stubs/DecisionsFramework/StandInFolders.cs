@@ -99,6 +99,18 @@ namespace DecisionsFramework
             return new[] { typeof(Folder).FullName }.Concat(FolderElements.Elements("Entity").Select(e => (string)e.Attribute("type"))).Distinct().ToArray();
         }
 
+        /// <summary>A report's rows (its Row children); a row naming an entity carries that entity's report action.</summary>
+        internal static Design.Report.Service.Comunication.ReportTextOutput[] ReportRows(string reportId, Design.Report.Service.Comunication.ReportTextOutputType type)
+        {
+            var report = EntityElement(reportId);
+            if (report == null) throw Fault(30060, "No report was found with id " + reportId);
+            return report.Elements("Row").Select(r => new Design.Report.Service.Comunication.ReportTextOutput
+            {
+                ItemText = type == Design.Report.Service.Comunication.ReportTextOutputType.Full ? "<html><body>" + r.Value + "</body></html>" : r.Value,
+                Actions = r.Attribute("entity") == null ? null : new[] { new Design.Report.EntityReportAction { EntityID = (string)r.Attribute("entity"), EntityTypeName = ToEntity(EntityElement((string)r.Attribute("entity"))).TypeName } }
+            }).ToArray();
+        }
+
         internal static string Description(string id) { return (string)(FolderElement(id) ?? EntityElement(id))?.Attribute("description"); }
 
         /// <summary>The seed's actions that apply everywhere (global) or to entities of the type, of the asked action types when they name one.</summary>

@@ -87,5 +87,16 @@ namespace RenriZa.Tests
             Assert.DoesNotContain("report-02", typed);
             Assert.DoesNotContain("<li data-id", Site.Text(site.Get("/IPhone/Search.aspx?searchStr=zzz")));
         }
+    
+
+        [Fact]
+        public void ReportPreviewListsTheReportRowsAndARowsEntityActions()
+        {
+            var site = SignedIn();
+            string report = Site.Text(site.Get("/IPhone/ReportPreview.aspx?foldersPath=Public/Reports&entityID=report-01"));
+            Assert.Contains(">January: 120</a>", report);
+            Assert.Contains("IPhone/Item.aspx?&entityId=report-01&action=1\">February: 95, see Report 02</a>", report);
+            Assert.Contains(">Run report</li>", Site.Text(site.Get("/IPhone/Item.aspx?entityId=report-01&action=1&foldersPath=Public/Reports")));
+        }
     }
 }
