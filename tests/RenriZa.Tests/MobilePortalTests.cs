@@ -55,6 +55,12 @@ namespace RenriZa.Tests
             Assert.Contains("<li class=\"action\" data-navigation=''>New folder</li>", first);
             Assert.Contains("<div class=\"details\"><p>The monthly reports</p></div>", first);
 
+            const string filter = Field + "userFilter$";
+            string filtered = Site.Text(site.PostBack(first, "/IPhone/Folder.aspx?foldersPath=Public/Reports", "__EVENTTARGET", filter + "lbApplyFilter",
+                filter + "ddlFilterClassList", "Report", filter + "cbShowHiddenn", "on"));
+            Assert.Contains(">Old report</a>", filtered);
+            site.PostBack(filtered, "/IPhone/Folder.aspx?foldersPath=Public/Reports", "__EVENTTARGET", filter + "lbApplyFilter", filter + "ddlFilterClassList", "Select Type");
+
             string second = Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public/Reports&CurrentPage=2"));
             Assert.Contains(">Report 11</a>", second);
             Assert.DoesNotContain(">Report 01</a>", second);
