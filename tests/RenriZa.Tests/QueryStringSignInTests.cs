@@ -69,9 +69,11 @@ namespace RenriZa.Tests
         [Fact]
         public void ConcurrentSignInsAllSucceed()
         {
-            var codes = Enumerable.Range(0, 20).AsParallel().WithDegreeOfParallelism(20)
-                .Select(i => new Site().SignIn("user@example.com", "user123").StatusCode).ToArray();
-            Assert.All(codes, code => Assert.Equal(HttpStatusCode.Found, code));
+            var answers = Enumerable.Range(0, 20).AsParallel().WithDegreeOfParallelism(20)
+                .Select(i => new Site().SignIn("user@example.com", "user123")).ToArray();
+            // A failed sign-in names its error (the error page's details) in the assertion message.
+            Assert.All(answers, answer => Assert.True(answer.StatusCode == HttpStatusCode.Found,
+                Regex.Match(Site.Text(answer), "error_message_container[^>]*>([^<]{0,1500})").Groups[1].Value));
         }
     }
 }
