@@ -123,7 +123,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public void ProcessMakeSelectionSearchAction(AbstractUserContext ctx, string action, string entityId, string value) { throw StandInServer.NotJoined(); }
         public void PickGroups(AbstractUserContext ctx, string action, string entityId, Group[] groups) { throw StandInServer.NotJoined(); }
         public void ProcessSendEmailAction(AbstractUserContext ctx, string action, string entityId, SimpleEmail email) { throw StandInServer.NotJoined(); }
-        public void ProcessSimpleAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void ProcessSimpleAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.RecordAction(action, entityId); }
     }
 }
 

@@ -87,6 +87,8 @@ namespace DecisionsFramework
             var action = type == null ? new ServiceLayer.Actions.Common.GetStringAction()
                 : (ServiceLayer.Actions.BaseActionType)Activator.CreateInstance(typeof(StandInServer).Assembly.GetTypes().First(t => t.Name == type));
             Fill(action, element);
+            if (element.Attribute("handler") != null)
+                action.WebFormActionHandler = new ServiceLayer.Actions.WebFormActionHandlerInfo { ClassName = (string)element.Attribute("handler") };
             return action;
         }
 
@@ -95,6 +97,14 @@ namespace DecisionsFramework
             var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
             if (element == null) throw Fault(30033, "No action is named " + uniqueName);
             lock (sync) element.SetAttributeValue("CurrentAnswer", answer);
+        }
+
+        /// <summary>Keeps the entity an action was last run for (its "lastEntity").</summary>
+        internal static void RecordAction(string uniqueName, string entityId)
+        {
+            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+            if (element == null) throw Fault(30033, "No action is named " + uniqueName);
+            lock (sync) element.SetAttributeValue("lastEntity", entityId);
         }
 
         internal static ElementRegistration ElementRegistration(string id)

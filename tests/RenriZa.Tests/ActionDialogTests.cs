@@ -1,0 +1,42 @@
+using Xunit;
+
+namespace RenriZa.Tests
+{
+    /// <summary>Entity actions through their dialogs on the mobile ActionController.</summary>
+    public class ActionDialogTests
+    {
+        private static Site SignedIn()
+        {
+            var site = new Site();
+            const string field = "ctl00$bodyPlaceHolder$";
+            site.PostForm("/IPhone/Login.aspx", field + "tbUserName", "admin@example.com", field + "tbPassword", "admin123", field + "btnLogin", "Sign in");
+            return site;
+        }
+
+        private const string Close = "<script type='text/javascript'>DECISIONS.dialog_boxes.hideActiveModalBox();</script>";
+
+        [Fact]
+        public void GetStringDialogShowsTheAnswerSavesANewOneAndCancels()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=EditMemo&EntityID=report-04";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("<h3>Edit memo</h3>", dialog);
+            Assert.Contains("name=\"ctl01$textBox\"", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$textBox", "Water the plants", "ctl01$btnOK", "OK")));
+            Assert.Contains("value=\"Water the plants\"", Site.Text(site.Get(path)));
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnCancel", "Cancel")));
+        }
+
+        [Fact]
+        public void SimpleActionDialogShowsItsMessageAndRunsOnOk()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=Archive&EntityID=report-05";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("<span id=\"ctl01_lbMsg\">Archive this report?</span>", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnOK", "OK")));
+            Assert.Contains("CAN&#39;T FIND ACTION WITH PROVIDED ID", Site.Text(site.Get("/IPhone/ActionController.aspx?ActionID=Nope&EntityID=report-05")));
+        }
+    }
+}
