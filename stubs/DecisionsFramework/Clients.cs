@@ -104,8 +104,8 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
         public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { throw StandInServer.NotJoined(); }
         public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer) { throw StandInServer.NotJoined(); }
-        public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { throw StandInServer.NotJoined(); }
-        public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { throw StandInServer.NotJoined(); }
+        public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
+        public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString()); }
         public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { throw StandInServer.NotJoined(); }
         public void ProcessNullableDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal? answer) { throw StandInServer.NotJoined(); }
         public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { throw StandInServer.NotJoined(); }

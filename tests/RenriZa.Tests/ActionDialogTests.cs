@@ -38,5 +38,34 @@ namespace RenriZa.Tests
             Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnOK", "OK")));
             Assert.Contains("CAN&#39;T FIND ACTION WITH PROVIDED ID", Site.Text(site.Get("/IPhone/ActionController.aspx?ActionID=Nope&EntityID=report-05")));
         }
+    
+
+        [Fact]
+        public void GetIntDialogRefusesAnEmptyOrNonNumericAnswerAndSavesANumber()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=EditCount&EntityID=report-06";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("value=\"3\" name=\"ctl01$textBox\"", dialog);
+            foreach (string wrong in new[] { "", "many" })
+            {
+                string refused = Site.Text(site.PostBack(dialog, path, "ctl01$textBox", wrong, "ctl01$btnOK", "OK"));
+                Assert.Contains("<span id=\"ctl01_ccvalDate\" style=\"color:Red;\">Enter a whole number</span>", refused);
+                Assert.DoesNotContain(Close, refused);
+            }
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$textBox", "42", "ctl01$btnOK", "OK")));
+            Assert.Contains("value=\"42\" name=\"ctl01$textBox\"", Site.Text(site.Get(path)));
+        }
+
+        [Fact]
+        public void GetBoolDialogSavesTheCheckBox()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=Approve&EntityID=report-07";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("<input id=\"ctl01_cbStatus\" type=\"checkbox\" name=\"ctl01$cbStatus\" />", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$cbStatus", "on", "ctl01$btnOK", "OK")));
+            Assert.Contains("name=\"ctl01$cbStatus\" checked=\"checked\" />", Site.Text(site.Get(path)));
+        }
     }
 }

@@ -1,0 +1,8 @@
+<%@ Control Language="C#" AutoEventWireup="true" LinePragmas="false" Inherits="RenriZa.Actions.UI.Concrete.GetBoolActionDialogUserControl" %>
+<div class="dialog">
+  <h3><%= _title %></h3>
+  <asp:CheckBox ID="cbStatus" runat="server" />
+  <label><%= _description %></label>
+  <asp:Button ID="btnOK" runat="server" />
+  <asp:Button ID="btnCancel" runat="server" />
+</div>
