@@ -106,7 +106,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer) { throw StandInServer.NotJoined(); }
         public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString()); }
-        public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { throw StandInServer.NotJoined(); }
+        public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessNullableDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal? answer) { throw StandInServer.NotJoined(); }
         public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { throw StandInServer.NotJoined(); }
         public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { throw StandInServer.NotJoined(); }
@@ -116,7 +116,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public void ProcessMakeSelectionAction(AbstractUserContext ctx, string action, string entityId, string selectionId) { throw StandInServer.NotJoined(); }
         public void ProcessMakeMultiSelectionAction(AbstractUserContext ctx, string action, string entityId, string[] selectionIds) { throw StandInServer.NotJoined(); }
         public void ProcessEditListAction(AbstractUserContext ctx, string action, string entityId, string[] items) { throw StandInServer.NotJoined(); }
-        public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.RecordAction(action, entityId); }
         public void DeleteEntityAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
         public ResultData GetEntityBrowseData(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
         public void PickEntity(AbstractUserContext ctx, string action, string entityId, FolderEntityData data) { throw StandInServer.NotJoined(); }

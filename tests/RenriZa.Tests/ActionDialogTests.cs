@@ -67,5 +67,40 @@ namespace RenriZa.Tests
             Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$cbStatus", "on", "ctl01$btnOK", "OK")));
             Assert.Contains("name=\"ctl01$cbStatus\" checked=\"checked\" />", Site.Text(site.Get(path)));
         }
+    
+
+        [Fact]
+        public void GetDecimalDialogSavesADecimalAndRefusesText()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=EditPrice&EntityID=report-08";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("value=\"9.500\" name=\"ctl01$textBox\"", dialog);
+            Assert.DoesNotContain(Close, Site.Text(site.PostBack(dialog, path, "ctl01$textBox", "cheap", "ctl01$btnOK", "OK")));
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$textBox", "12.25", "ctl01$btnOK", "OK")));
+            Assert.Contains("value=\"12.250\" name=\"ctl01$textBox\"", Site.Text(site.Get(path)));
+        }
+
+        [Fact]
+        public void ConfirmDialogUsesTheActionsButtonLabelsAndRunsOnConfirm()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=Publish&EntityID=report-09";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("<label>Publish this report?</label>", dialog);
+            Assert.Contains("name=\"ctl01$btnOK\" value=\"Publish\"", dialog);
+            Assert.Contains("name=\"ctl01$btnCancel\" value=\"Not now\"", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnOK", "Publish")));
+        }
+
+        [Fact]
+        public void DisplayStringDialogShowsTheTextAndCloses()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=ShowSource&EntityID=report-10";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("<p class=\"message\">Figures from the finance system</p>", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnClose", "Close")));
+        }
     }
 }
