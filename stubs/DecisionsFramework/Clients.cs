@@ -109,7 +109,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessNullableDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal? answer) { throw StandInServer.NotJoined(); }
         public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { throw StandInServer.NotJoined(); }
-        public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { throw StandInServer.NotJoined(); }
+        public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString("c")); }
         public string ProcessDisplayMethodReturnAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
         public void ProcessRejectAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
         public void ProcessApproveAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }

@@ -203,6 +203,7 @@ namespace DecisionsFramework
                 Type type = property.PropertyType;
                 object value = type == typeof(string[]) ? attribute.Value.Split(';')
                     : type == typeof(byte[]) ? Convert.FromBase64String(attribute.Value)
+                    : type == typeof(TimeSpan) ? TimeSpan.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture)
                     : type.IsEnum ? Enum.Parse(type, attribute.Value)
                     : Convert.ChangeType(attribute.Value, type, System.Globalization.CultureInfo.InvariantCulture);
                 property.SetValue(target, value, null);

@@ -102,5 +102,22 @@ namespace RenriZa.Tests
             Assert.Contains("<p class=\"message\">Figures from the finance system</p>", dialog);
             Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnClose", "Close")));
         }
+    
+
+        [Fact]
+        public void GetTimeSpanDialogRefusesAnEmptyPartAndSavesTheDuration()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=EditDuration&EntityID=report-11";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("value=\"1\" name=\"ctl01$tbDays\"", dialog);
+            string refused = Site.Text(site.PostBack(dialog, path, "ctl01$tbDays", "", "ctl01$tbHours", "5", "ctl01$tbMinutes", "0", "ctl01$tbSeconds", "0", "ctl01$btnOK", "OK"));
+            Assert.Contains("Days: a whole number</span>", refused);
+            Assert.DoesNotContain(Close, refused);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$tbDays", "2", "ctl01$tbHours", "5", "ctl01$tbMinutes", "6", "ctl01$tbSeconds", "7", "ctl01$btnOK", "OK")));
+            string saved = Site.Text(site.Get(path));
+            Assert.Contains("value=\"2\" name=\"ctl01$tbDays\"", saved);
+            Assert.Contains("value=\"7\" name=\"ctl01$tbSeconds\"", saved);
+        }
     }
 }
