@@ -102,7 +102,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DownloadFile(action, entityId); }
         public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
         public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
-        public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { throw StandInServer.NotJoined(); }
+        public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTitleAndDescription(action, answer.Title, answer.Description); }
         public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer) { throw StandInServer.NotJoined(); }
         public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString()); }

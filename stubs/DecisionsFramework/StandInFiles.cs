@@ -87,6 +87,9 @@ namespace DecisionsFramework
             var action = type == null ? new ServiceLayer.Actions.Common.GetStringAction()
                 : (ServiceLayer.Actions.BaseActionType)Activator.CreateInstance(typeof(StandInServer).Assembly.GetTypes().First(t => t.Name == type));
             Fill(action, element);
+            var titled = action as ServiceLayer.Actions.Common.GetTitleAndDescriptionAction;
+            if (titled != null)
+                titled.CurrentAnswer = new ServiceLayer.Actions.Common.TitleAndDescription { Title = (string)element.Attribute("answerTitle"), Description = (string)element.Attribute("answerDescription") };
             if (element.Attribute("handler") != null)
                 action.WebFormActionHandler = new ServiceLayer.Actions.WebFormActionHandlerInfo { ClassName = (string)element.Attribute("handler") };
             return action;
@@ -97,6 +100,13 @@ namespace DecisionsFramework
             var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
             if (element == null) throw Fault(30033, "No action is named " + uniqueName);
             lock (sync) element.SetAttributeValue("CurrentAnswer", answer);
+        }
+
+        internal static void SetTitleAndDescription(string uniqueName, string title, string description)
+        {
+            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+            if (element == null) throw Fault(30033, "No action is named " + uniqueName);
+            lock (sync) { element.SetAttributeValue("answerTitle", title); element.SetAttributeValue("answerDescription", description); }
         }
 
         /// <summary>Keeps the entity an action was last run for (its "lastEntity").</summary>

@@ -119,5 +119,20 @@ namespace RenriZa.Tests
             Assert.Contains("value=\"2\" name=\"ctl01$tbDays\"", saved);
             Assert.Contains("value=\"7\" name=\"ctl01$tbSeconds\"", saved);
         }
+    
+
+        [Fact]
+        public void GetTitleAndDescriptionDialogSavesBoth()
+        {
+            var site = SignedIn();
+            const string path = "/IPhone/ActionController.aspx?ActionID=Rename&EntityID=report-12";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("value=\"Q1\" name=\"ctl01$tbTitle\"", dialog);
+            Assert.Contains("First quarter</textarea>", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$tbTitle", "Q2", "ctl01$tbDescription", "Second quarter", "ctl01$btnOK", "OK")));
+            string saved = Site.Text(site.Get(path));
+            Assert.Contains("value=\"Q2\" name=\"ctl01$tbTitle\"", saved);
+            Assert.Contains("Second quarter</textarea>", saved);
+        }
     }
 }
