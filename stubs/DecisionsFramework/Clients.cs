@@ -117,7 +117,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public void ProcessMakeMultiSelectionAction(AbstractUserContext ctx, string action, string entityId, string[] selectionIds) { throw StandInServer.NotJoined(); }
         public void ProcessEditListAction(AbstractUserContext ctx, string action, string entityId, string[] items) { throw StandInServer.NotJoined(); }
         public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.RecordAction(action, entityId); }
-        public void DeleteEntityAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
+        public void DeleteEntityAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.DeleteEntity(entityId); }
         public ResultData GetEntityBrowseData(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
         public void PickEntity(AbstractUserContext ctx, string action, string entityId, FolderEntityData data) { throw StandInServer.NotJoined(); }
         public void ProcessMakeSelectionSearchAction(AbstractUserContext ctx, string action, string entityId, string value) { throw StandInServer.NotJoined(); }

@@ -111,6 +111,13 @@ namespace DecisionsFramework
             }).ToArray();
         }
 
+        internal static void DeleteEntity(string id)
+        {
+            var entity = EntityElement(id);
+            if (entity == null) throw Fault(30061, "No entity was found with id " + id);
+            lock (sync) entity.Remove();
+        }
+
         internal static string Description(string id) { return (string)(FolderElement(id) ?? EntityElement(id))?.Attribute("description"); }
 
         /// <summary>The seed's actions that apply everywhere (global) or to entities of the type, of the asked action types when they name one.</summary>

@@ -134,5 +134,19 @@ namespace RenriZa.Tests
             Assert.Contains("value=\"Q2\" name=\"ctl01$tbTitle\"", saved);
             Assert.Contains("Second quarter</textarea>", saved);
         }
+    
+
+        [Fact]
+        public void DeleteEntityDialogAsksAndDeletesTheEntity()
+        {
+            var site = SignedIn();
+            Assert.Contains(">Draft 1</a>", Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Private")));
+            const string path = "/IPhone/ActionController.aspx?ActionID=Delete&EntityID=draft-1";
+            string dialog = Site.Text(site.Get(path));
+            Assert.Contains("<h3>Delete this entity?</h3>", dialog);
+            Assert.Contains("<label>Entity ID  : draft-1</label>", dialog);
+            Assert.StartsWith(Close, Site.Text(site.PostBack(dialog, path, "ctl01$btnOK", "Yes")));
+            Assert.DoesNotContain(">Draft 1</a>", Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Private")));
+        }
     }
 }

@@ -73,7 +73,7 @@ namespace RenriZa.Tests
                 .Select(i => new Site().SignIn("user@example.com", "user123")).ToArray();
             // A failed sign-in names its error (the error page's details) in the assertion message.
             Assert.All(answers, answer => Assert.True(answer.StatusCode == HttpStatusCode.Found,
-                Regex.Match(Site.Text(answer), "error_message_container[^>]*>([^<]{0,1500})").Groups[1].Value));
+                Regex.Replace(Regex.Match(Site.Text(answer), "error_message_container[^>]*>[^<]{0,1500}|<body[\\s\\S]{0,3000}").Value, "<[^>]+>|\\s+", " ")));
         }
     }
 }
