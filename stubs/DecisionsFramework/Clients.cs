@@ -98,32 +98,32 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
 
     public partial class CommonActionServiceClient
     {
-        public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer); }
+        public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer); }
         public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DownloadFile(action, entityId); }
         public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
         public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
-        public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTitleAndDescription(action, answer.Title, answer.Description); }
+        public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "answerTitle", answer.Title); StandInServer.SetActionAttribute(action, "answerDescription", answer.Description); }
         public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer) { throw StandInServer.NotJoined(); }
-        public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
-        public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString()); }
-        public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
+        public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
+        public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString()); }
+        public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessNullableDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal? answer) { throw StandInServer.NotJoined(); }
         public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { throw StandInServer.NotJoined(); }
-        public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetTextAnswer(action, answer.ToString("c")); }
+        public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString("c")); }
         public string ProcessDisplayMethodReturnAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
         public void ProcessRejectAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
         public void ProcessApproveAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
         public void ProcessMakeSelectionAction(AbstractUserContext ctx, string action, string entityId, string selectionId) { throw StandInServer.NotJoined(); }
         public void ProcessMakeMultiSelectionAction(AbstractUserContext ctx, string action, string entityId, string[] selectionIds) { throw StandInServer.NotJoined(); }
         public void ProcessEditListAction(AbstractUserContext ctx, string action, string entityId, string[] items) { throw StandInServer.NotJoined(); }
-        public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.RecordAction(action, entityId); }
+        public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "lastEntity", entityId); }
         public void DeleteEntityAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.DeleteEntity(entityId); }
         public ResultData GetEntityBrowseData(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
         public void PickEntity(AbstractUserContext ctx, string action, string entityId, FolderEntityData data) { throw StandInServer.NotJoined(); }
         public void ProcessMakeSelectionSearchAction(AbstractUserContext ctx, string action, string entityId, string value) { throw StandInServer.NotJoined(); }
         public void PickGroups(AbstractUserContext ctx, string action, string entityId, Group[] groups) { throw StandInServer.NotJoined(); }
         public void ProcessSendEmailAction(AbstractUserContext ctx, string action, string entityId, SimpleEmail email) { throw StandInServer.NotJoined(); }
-        public void ProcessSimpleAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.RecordAction(action, entityId); }
+        public void ProcessSimpleAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "lastEntity", entityId); }
     }
 }
 

@@ -78,10 +78,15 @@ namespace DecisionsFramework
             return new FileData(Path.GetFileName(path), File.ReadAllBytes(path));
         }
 
+        private static XElement ActionElement(string uniqueName)
+        {
+            return Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+        }
+
         /// <summary>The action of the seed's Actions with that unique name (of its type, else a GetStringAction, which keeps its current answer), or null.</summary>
         internal static ServiceLayer.Actions.BaseActionType GetAction(string uniqueName)
         {
-            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+            var element = ActionElement(uniqueName);
             if (element == null) return null;
             string type = (string)element.Attribute("type");
             var action = type == null ? new ServiceLayer.Actions.Common.GetStringAction()
@@ -95,26 +100,12 @@ namespace DecisionsFramework
             return action;
         }
 
-        internal static void SetTextAnswer(string uniqueName, string answer)
+        /// <summary>Keeps a value on the action (its answer "CurrentAnswer", the entity it last ran for "lastEntity" ...), read back by GetAction.</summary>
+        internal static void SetActionAttribute(string uniqueName, string name, string value)
         {
-            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
+            var element = ActionElement(uniqueName);
             if (element == null) throw Fault(30033, "No action is named " + uniqueName);
-            lock (sync) element.SetAttributeValue("CurrentAnswer", answer);
-        }
-
-        internal static void SetTitleAndDescription(string uniqueName, string title, string description)
-        {
-            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
-            if (element == null) throw Fault(30033, "No action is named " + uniqueName);
-            lock (sync) { element.SetAttributeValue("answerTitle", title); element.SetAttributeValue("answerDescription", description); }
-        }
-
-        /// <summary>Keeps the entity an action was last run for (its "lastEntity").</summary>
-        internal static void RecordAction(string uniqueName, string entityId)
-        {
-            var element = Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
-            if (element == null) throw Fault(30033, "No action is named " + uniqueName);
-            lock (sync) element.SetAttributeValue("lastEntity", entityId);
+            lock (sync) element.SetAttributeValue(name, value);
         }
 
         internal static ElementRegistration ElementRegistration(string id)
