@@ -5,20 +5,12 @@ namespace RenriZa.Tests
     /// <summary>Entity actions through their dialogs on the mobile ActionController.</summary>
     public class ActionDialogTests
     {
-        private static Site SignedIn()
-        {
-            var site = new Site();
-            const string field = "ctl00$bodyPlaceHolder$";
-            site.PostForm("/IPhone/Login.aspx", field + "tbUserName", "admin@example.com", field + "tbPassword", "admin123", field + "btnLogin", "Sign in");
-            return site;
-        }
-
         private const string Close = "<script type='text/javascript'>DECISIONS.dialog_boxes.hideActiveModalBox();</script>";
 
         [Fact]
         public void GetStringDialogShowsTheAnswerSavesANewOneAndCancels()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=EditMemo&EntityID=report-04";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("<h3>Edit memo</h3>", dialog);
@@ -31,7 +23,7 @@ namespace RenriZa.Tests
         [Fact]
         public void SimpleActionDialogShowsItsMessageAndRunsOnOk()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=Archive&EntityID=report-05";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("<span id=\"ctl01_lbMsg\">Archive this report?</span>", dialog);
@@ -43,7 +35,7 @@ namespace RenriZa.Tests
         [Fact]
         public void GetIntDialogRefusesAnEmptyOrNonNumericAnswerAndSavesANumber()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=EditCount&EntityID=report-06";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("value=\"3\" name=\"ctl01$textBox\"", dialog);
@@ -60,7 +52,7 @@ namespace RenriZa.Tests
         [Fact]
         public void GetBoolDialogSavesTheCheckBox()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=Approve&EntityID=report-07";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("<input id=\"ctl01_cbStatus\" type=\"checkbox\" name=\"ctl01$cbStatus\" />", dialog);
@@ -72,7 +64,7 @@ namespace RenriZa.Tests
         [Fact]
         public void GetDecimalDialogSavesADecimalAndRefusesText()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=EditPrice&EntityID=report-08";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("value=\"9.500\" name=\"ctl01$textBox\"", dialog);
@@ -84,7 +76,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ConfirmDialogUsesTheActionsButtonLabelsAndRunsOnConfirm()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=Publish&EntityID=report-09";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("<label>Publish this report?</label>", dialog);
@@ -96,7 +88,7 @@ namespace RenriZa.Tests
         [Fact]
         public void DisplayStringDialogShowsTheTextAndCloses()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=ShowSource&EntityID=report-10";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("<p class=\"message\">Figures from the finance system</p>", dialog);
@@ -107,7 +99,7 @@ namespace RenriZa.Tests
         [Fact]
         public void GetTimeSpanDialogRefusesAnEmptyPartAndSavesTheDuration()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=EditDuration&EntityID=report-11";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("value=\"1\" name=\"ctl01$tbDays\"", dialog);
@@ -124,7 +116,7 @@ namespace RenriZa.Tests
         [Fact]
         public void GetTitleAndDescriptionDialogSavesBoth()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             const string path = "/IPhone/ActionController.aspx?ActionID=Rename&EntityID=report-12";
             string dialog = Site.Text(site.Get(path));
             Assert.Contains("value=\"Q1\" name=\"ctl01$tbTitle\"", dialog);
@@ -139,7 +131,7 @@ namespace RenriZa.Tests
         [Fact]
         public void DeleteEntityDialogAsksAndDeletesTheEntity()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("admin@example.com", "admin123");
             Assert.Contains(">Draft 1</a>", Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Private")));
             const string path = "/IPhone/ActionController.aspx?ActionID=Delete&EntityID=draft-1";
             string dialog = Site.Text(site.Get(path));

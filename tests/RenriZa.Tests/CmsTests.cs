@@ -9,17 +9,10 @@ namespace RenriZa.Tests
     /// <summary>The CMS sites route (~/sites/...), signed in.</summary>
     public class CmsTests
     {
-        private static Site SignedIn()
-        {
-            var site = new Site();
-            site.Get("/Primary/?SessionID=" + Site.Text(site.Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123")));
-            return site;
-        }
-
         [Fact]
         public void SitesRouteServesPageContentResourcesAndStyleSheetsAndRefusesUnknownPages()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             var view = site.Get("/sites/Intranet/Home/view.html");
             Assert.Equal("text/html", view.Content.Headers.ContentType.MediaType);
             Assert.Equal("<h1>Welcome to the intranet</h1>", Site.Text(view));
@@ -35,7 +28,7 @@ namespace RenriZa.Tests
         [Fact]
         public void PopUpsAddAnAssignmentACommentAndAFileToAPage()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             Assert.Contains("window.parent.FboxClose()", Site.Text(site.PostForm("/Frontend/AddAssignment.aspx?pageId=page-home", "txtTitle", "Review", "editContentArea1", "Please review", "dtnCreate", "Add")));
             Assert.Contains("window.parent.FboxClose()", Site.Text(site.PostForm("/Frontend/AddComment.aspx?pageId=page-home", "txtTitle", "Nice", "editContentArea1", "Good page", "dtnCreate", "Add")));
             Assert.Equal(HttpStatusCode.InternalServerError, site.PostForm("/Frontend/AddComment.aspx?pageId=nope", "txtTitle", "Lost", "dtnCreate", "Add").StatusCode);
@@ -56,7 +49,7 @@ namespace RenriZa.Tests
         [Fact]
         public void CreatePageAddsAPageUnderTheCurrentOneThatTheSiteThenServes()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             const string path = "/Frontend/CreatePage.aspx?sitePath=Intranet/Home&CurrentSiteId=site-intranet";
             string page = Site.Text(site.Get(path));
             Assert.Contains("<option value=\"tpl-basic\">Basic</option>", page);
@@ -70,7 +63,7 @@ namespace RenriZa.Tests
         [Fact]
         public void EditPageAndSiteTreeShowThePathTheSubPagesAndThePageActions()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             const string create = "/Frontend/CreatePage.aspx?sitePath=Intranet/Home&CurrentSiteId=site-intranet";
             site.PostBack(Site.Text(site.Get(create)), create, "txtPageName", "Docs", "selectPageTemplate", "tpl-basic", "parent", "radioCurrentPage", "dtnCreate", "Create");
 
@@ -85,7 +78,7 @@ namespace RenriZa.Tests
         [Fact]
         public void EditContentListsSnippetsAndSavesASnippetAndAContentArea()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             string list = Site.Text(site.Get("/Frontend/EditContent.aspx"));
             Assert.Contains("<a href=\"?entityname=Footer\" class=\"snippet\">Footer</a>", list);
             Assert.Contains(">Contact the help desk</textarea>", Site.Text(site.PostBack(list, "/Frontend/EditContent.aspx", "hiddenField_SnippetName", "Footer", "btn_Refresh", "Refresh")));
@@ -107,7 +100,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ActionControllerCallsViewPageAndRefusesAMissingOrUnknownAction()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             Assert.Contains("callViewPage();//]]>", Site.Text(site.Get("/Frontend/ActionController.aspx?ActionID=ViewPage&EntityID=page-home")));
             Assert.Contains("ACTIONID PARAMETER IS EMPTY", Site.Text(site.Get("/Frontend/ActionController.aspx?EntityID=page-home")));
             Assert.Contains("CAN&#39;T FIND ACTION WITH PROVIDED ID", Site.Text(site.Get("/Frontend/ActionController.aspx?ActionID=Nope&EntityID=page-home")));

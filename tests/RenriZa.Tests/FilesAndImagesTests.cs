@@ -10,13 +10,6 @@ namespace RenriZa.Tests
     /// <summary>The logo, image, file, DLL and element-registration handlers and the assembly resources, as the portal calls them.</summary>
     public class FilesAndImagesTests
     {
-        private static Site SignedIn()
-        {
-            var site = new Site();
-            site.Get("/Primary/?SessionID=" + Site.Text(site.Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123")));
-            return site;
-        }
-
         /// <summary>The answer is a PNG of that size (read from its IHDR chunk).</summary>
         private static void AssertPng(HttpResponseMessage response, int width, int height)
         {
@@ -45,7 +38,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ImageHandlersServeDocumentsStoredImagesSvgFilesAndProxiedImages()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             AssertPng(site.Get("/ImageHandler.ashx?documentid=doc-green"), 4, 4);
             AssertPng(site.Get("/SvgImage.axd?documentId=doc-green"), 4, 4);
             AssertPng(site.Get("/SvgImage.axd?svgFile=img-green&width=8&height=6"), 8, 6);
@@ -57,7 +50,7 @@ namespace RenriZa.Tests
         [Fact]
         public void FilesDownloadWholeAndByRange()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             var whole = site.Get("/GetFile.ashx?ActionUniqueName=DownloadFile&EntityID=file-notes");
             Assert.Equal("attachment; filename=notes.txt", whole.Content.Headers.ContentDisposition.ToString());
             Assert.Equal(60000, Site.Text(whole).Length);
@@ -76,7 +69,7 @@ namespace RenriZa.Tests
         [Fact]
         public void DllAndElementRegistrationHandlersZipWhatTheyServe()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             Assert.Contains("<FileName>DecisionsFramework.dll</FileName>", Site.Text(site.Get("/DllsHandler.axd")));
             var dll = site.Get("/DllsHandler.axd?dllName=DecisionsFramework.dll&timespan=7");
             Assert.Equal("attachment; filename=DecisionsFramework.dll7.comps", dll.Content.Headers.ContentDisposition.ToString());
@@ -94,7 +87,7 @@ namespace RenriZa.Tests
         [Fact]
         public void SilverlightHostPagesCarryTheInitParametersOfTheRequest()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             string designer = Site.Text(site.Get("/?FormId=f1"));
             Assert.Contains("action=\"/SLUI/Designer.aspx?FormId=f1&amp;registrationId=f1\"", designer);
             Assert.Matches("id=\"__initParams\" value=\"context=[0-9a-f]{32},.*,elementType=form,action=preview,", designer);
@@ -109,7 +102,7 @@ namespace RenriZa.Tests
         [Fact]
         public void EditHtmlEditsTheTextOfAnAction()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             const string path = "/EditHtml.aspx?actionUniqueName=EditNotes&entityId=e1";
             string page = Site.Text(site.Get(path));
             Assert.Contains("<span id=\"labActionLabel\">Notes</span>", page);
@@ -121,7 +114,7 @@ namespace RenriZa.Tests
         [Fact]
         public void AssemblyResourcesAreServedFromAppResource()
         {
-            Assert.StartsWith("/*\n * WebForm.js", Site.Text(SignedIn().Get("/App_Resource/System.Web/webform.js")));
+            Assert.StartsWith("/*\n * WebForm.js", Site.Text(Site.SignedIn().Get("/App_Resource/System.Web/webform.js")));
         }
     }
 }

@@ -8,18 +8,10 @@ namespace RenriZa.Tests
     {
         private const string Field = "ctl00$bodyPlaceHolder$";
 
-        private static Site SignedIn()
-        {
-            var site = new Site();
-            var response = site.PostForm("/IPhone/Login.aspx", Field + "tbUserName", "user@example.com", Field + "tbPassword", "user123", Field + "btnLogin", "Sign in");
-            Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            return site;
-        }
-
         [Fact]
         public void LoginSignsInAndRefusesAWrongPassword()
         {
-            Assert.Equal("/IPhone/Folders.aspx", Site.Location(SignedIn().Get("/IPhone/")));
+            Assert.Equal("/IPhone/Folders.aspx", Site.Location(Site.SignedInOnMobile("user@example.com", "user123").Get("/IPhone/")));
             var site = new Site();
             string refused = Site.Text(site.PostForm("/IPhone/Login.aspx", Field + "tbUserName", "user@example.com", Field + "tbPassword", "wrong", Field + "btnLogin", "Sign in"));
             Assert.Contains("Invalid User/Password", refused);
@@ -29,7 +21,7 @@ namespace RenriZa.Tests
         [Fact]
         public void FoldersShowsTheTreeRecentFoldersAndFavoritesThatCanBeAddedAndRemoved()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
             string folders = Site.Text(site.Get("/IPhone/Folders.aspx"));
             Assert.Contains("<a href=\"Folder.aspx?foldersPath=Public/Reports\">Reports</a>", folders);
             Assert.Contains("folderId=reports-folder&amp;operation=Add-To-Favorites", folders);
@@ -45,7 +37,7 @@ namespace RenriZa.Tests
         [Fact]
         public void FolderListsItsVisibleContentInPagesWithItsActionsAndDescription()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
             string first = Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public/Reports"));
             Assert.Contains("IPhone/Item.aspx?foldersPath=Public/Reports&entityId=report-01\">Report 01</a>", first);
             Assert.Contains(">Report 10</a>", first);
@@ -70,7 +62,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ItemShowsTheEntityWithItsActionsAndDescription()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
             string item = Site.Text(site.Get("/IPhone/Item.aspx?foldersPath=Public/Reports&entityId=report-03"));
             Assert.Contains("<h2>Report 03</h2>", item);
             Assert.Contains(">Run report</li>", item);
@@ -82,7 +74,7 @@ namespace RenriZa.Tests
         [Fact]
         public void SearchFindsEntitiesByNameAndTypeInPagesAndShowsNothingForAnUnknownTerm()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
             string first = Site.Text(site.Get("/IPhone/Search.aspx?searchStr=report"));
             Assert.Contains("<li data-id=\"report-10\">Report 10</li>", first);
             Assert.DoesNotContain("report-11", first);
@@ -98,7 +90,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ReportPreviewListsTheReportRowsAndARowsEntityActions()
         {
-            var site = SignedIn();
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
             string report = Site.Text(site.Get("/IPhone/ReportPreview.aspx?foldersPath=Public/Reports&entityID=report-01"));
             Assert.Contains(">January: 120</a>", report);
             Assert.Contains("IPhone/Item.aspx?&entityId=report-01&action=1\">February: 95, see Report 02</a>", report);

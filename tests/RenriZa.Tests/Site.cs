@@ -67,6 +67,24 @@ namespace RenriZa.Tests
                 .FirstOrDefault(m => m.Contains("To: " + address + "\r\n"));
         }
 
+        /// <summary>A browser signed in with a session from LoginUserAndGetSessionId (the SessionID query sign-in).</summary>
+        public static Site SignedIn(string user = "user@example.com", string password = "user123")
+        {
+            var site = new Site();
+            site.Get("/Primary/?SessionID=" + Text(site.Get("/LoginUserAndGetSessionId?userId=" + user + "&password=" + password)));
+            return site;
+        }
+
+        /// <summary>A phone browser signed in on the mobile portal's own sign-in page.</summary>
+        public static Site SignedInOnMobile(string user, string password)
+        {
+            var site = new Site();
+            const string field = "ctl00$bodyPlaceHolder$";
+            var response = site.PostForm("/IPhone/Login.aspx", field + "tbUserName", user, field + "tbPassword", password, field + "btnLogin", "Sign in");
+            Xunit.Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+            return site;
+        }
+
         public HttpResponseMessage SignIn(string user, string password, string path = "/Login.aspx", params string[] fields)
         {
             return PostForm(path, new[] { "txt_login_username", user, "txt_Password", password, "btn_login_submit", "Sign in" }.Concat(fields).ToArray());

@@ -9,17 +9,10 @@ namespace RenriZa.Tests
     /// <summary>The theme handlers (SLUI/themes.xml and the saved themes of the stand-in) and the Silverlight start page.</summary>
     public class ThemesTests
     {
-        private static Site SignedIn()
-        {
-            var site = new Site();
-            site.Get("/Primary/?SessionID=" + Site.Text(site.Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123")));
-            return site;
-        }
-
         [Fact]
         public void ThemeHandlerListsBuildsZipsAndDescribesThemes()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             string list = Site.Text(site.Get("/SLUI/ThemeHandler.ashx"));
             Assert.Contains("<Theme Name=\"Default\" ModifiedDate=\"2026-01-01T00:00:00Z\" Id=\"theme-default\" />", list);
             Assert.Contains("<Theme Name=\"Ocean\" ModifiedDate=\"2026-02-01T00:00:00Z\" Id=\"theme-ocean\" />", list);
@@ -45,7 +38,7 @@ namespace RenriZa.Tests
         [Fact]
         public void StyleSheetAndSplashScreenFollowTheThemeCookieOrThePortalTheme()
         {
-            var site = SignedIn();
+            var site = Site.SignedIn();
             Assert.Equal("body { color: #2a6ebb; }", Site.Text(site.Get("/CssHandler.ashx")));
             Assert.Contains("<TextBlock Text=\"Default\" />", Site.Text(site.Get("/SilverStarterHandler.ashx")));
             site.Cookies.Add(new System.Uri(Site.Url), new Cookie("themename", "Ocean"));
@@ -58,7 +51,7 @@ namespace RenriZa.Tests
         [Fact]
         public void InternalThemeHandlerSerializesTheDefaultThemeForLocalCallers()
         {
-            string theme = Site.Text(SignedIn().Get("/SLUI/InternalThemeHandler.ashx"));
+            string theme = Site.Text(Site.SignedIn().Get("/SLUI/InternalThemeHandler.ashx"));
             Assert.Contains("<Name>Default</Name>", theme);
             Assert.Contains("<Path>Themes/Default/Colors.xaml</Path>", theme);
         }
@@ -66,7 +59,7 @@ namespace RenriZa.Tests
         [Fact]
         public void SilverlightStartPageHostsTheClientWithTheServerTitle()
         {
-            string page = Site.Text(SignedIn().Get("/SLUI/Default.aspx"));
+            string page = Site.Text(Site.SignedIn().Get("/SLUI/Default.aspx"));
             Assert.Contains("RenriZa", page);
             Assert.Contains("data-sizing=\"Stretch\"", page);
             Assert.Contains("id=\"__slObjectBody\"", page);

@@ -10,14 +10,6 @@ namespace RenriZa.Tests
     /// </summary>
     public class UrlRewriteTests
     {
-        private static Site SignedIn(string user, string password)
-        {
-            var site = new Site();
-            string session = Site.Text(site.Get("/LoginUserAndGetSessionId?userId=" + user + "&password=" + password));
-            site.Get("/Primary/?SessionID=" + session);
-            return site;
-        }
-
         private static void AssertArrivesAt(Site site, string path, string target)
         {
             var response = site.Get(path);
@@ -34,7 +26,7 @@ namespace RenriZa.Tests
             Assert.Contains("Password assistance", Site.Text(site.Get("/?ForgotPassword=true")));
             Assert.Contains("id=\"txt_NewPassword\"", Site.Text(site.Get("/?ChangePassword=true&UserEmail=change@example.com")));
 
-            var signedIn = SignedIn("user@example.com", "user123");
+            var signedIn = Site.SignedIn("user@example.com", "user123");
             var login = signedIn.Get("/?Login=true");
             Assert.Contains("<title>Sign in</title>", Site.Text(login));
             Assert.Null(signedIn.Cookie(".RENRIZAAUTH"));
@@ -56,7 +48,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ElementIdsAndPathsArriveAtTheirPortalTargets()
         {
-            var site = SignedIn("user@example.com", "user123");
+            var site = Site.SignedIn("user@example.com", "user123");
             AssertArrivesAt(site, "/?FlowId=flow-greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/Public/Greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?FolderPath=Public", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
@@ -74,7 +66,7 @@ namespace RenriZa.Tests
         [Fact]
         public void CreatingAnElementOpensItsDesignerOnceAndRefusesATakenId()
         {
-            var site = SignedIn("admin@example.com", "admin123");
+            var site = Site.SignedIn("admin@example.com", "admin123");
             Assert.Contains("registrationId=created-flow,Action=edit,elementType=flow,action=edit,", Site.Text(site.Get("/?ID=created-flow&Type=Flow&Name=Created")));
             AssertArrivesAt(site, "/?ID=created-flow&Type=Flow&Name=Created", "FLOW ALREADY EXISTS FOR ID &#39;CREATED-FLOW&#39;");
         }
@@ -82,7 +74,7 @@ namespace RenriZa.Tests
         [Fact]
         public void ForceModesHelpAndProfileUrlsArriveAtTheirTargets()
         {
-            var site = SignedIn("user@example.com", "user123");
+            var site = Site.SignedIn("user@example.com", "user123");
             AssertArrivesAt(site, "/M", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/H/", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/SL/Error.aspx", "PATH &#39;/SLUI/&#39; WAS NOT FOUND.");
@@ -93,7 +85,7 @@ namespace RenriZa.Tests
         [Fact]
         public void EngineAddsGroupParametersAndDropsSignInParametersAndTheSession()
         {
-            var site = SignedIn("params@example.com", "params123");
+            var site = Site.SignedIn("params@example.com", "params123");
             Assert.Equal("/Primary/?Theme=Blue", Site.Location(site.Get("/Primary/")));
             Assert.Equal(Site.Url + "/Register.aspx?x=1", Site.Location(site.Get("/Register.aspx?x=1&UserId=a&Password=b")));
             Assert.Equal(Site.Url + "/", Site.Location(site.Get("/?clearsession=true")));
@@ -103,7 +95,7 @@ namespace RenriZa.Tests
         [Fact]
         public void FlowVanityUrlOpensTheDesignerPageAndRefusesAnUnknownAlias()
         {
-            var site = SignedIn("user@example.com", "user123");
+            var site = Site.SignedIn("user@example.com", "user123");
             Assert.Contains(",elementType=flow,action=run,flowId=flow-greet,", Site.Text(site.Get("/flows/greet")));
             AssertArrivesAt(site, "/flows/nope", "NO FLOW HAS THE ALIAS NOPE");
         }
