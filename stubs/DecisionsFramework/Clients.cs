@@ -100,29 +100,33 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
     {
         public void ProcessTextAction(AbstractUserContext ctx, string action, string entityId, string answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer); }
         public FileData ProcessDownloadFileAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DownloadFile(action, entityId); }
-        public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
-        public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { throw StandInServer.NotJoined(); }
+        public void PickFolder(AbstractUserContext ctx, string action, string entityId, string folderId) { StandInServer.ResolveAccountId(ctx); StandInServer.SetEntityValue(entityId, action, StandInServer.EntityById(folderId).EntityName); }
+        public void PickFolderByBehaviorType(AbstractUserContext ctx, string action, string entityId, string folderId) { PickFolder(ctx, action, entityId, folderId); }
         public void ProcessTitleAndDescriptionAction(AbstractUserContext ctx, string action, string entityId, TitleAndDescription answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "answerTitle", answer.Title); StandInServer.SetActionAttribute(action, "answerDescription", answer.Description); }
-        public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer) { throw StandInServer.NotJoined(); }
+        public void ProcessTitleDescriptionAndFileAction(AbstractUserContext ctx, string action, string entityId, TitleDescriptionAndFile answer)
+        {
+            ProcessTitleAndDescriptionAction(ctx, action, entityId, new TitleAndDescription { Title = answer.Title, Description = answer.Description });
+            StandInServer.SetEntityValue(entityId, action, string.Format("{0} ({1} bytes)", answer.File.FileName, answer.File.Contents.Length));
+        }
         public void ProcessIntAction(AbstractUserContext ctx, string action, string entityId, int answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessBoolAction(AbstractUserContext ctx, string action, string entityId, bool answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString()); }
         public void ProcessDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString(global::System.Globalization.CultureInfo.InvariantCulture)); }
         public void ProcessNullableDecimalAction(AbstractUserContext ctx, string action, string entityId, decimal? answer) { throw StandInServer.NotJoined(); }
-        public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { throw StandInServer.NotJoined(); }
+        public void ProcessDateTimeAction(AbstractUserContext ctx, string action, string entityId, DateTime answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString("s")); }
         public void ProcessTimespanAction(AbstractUserContext ctx, string action, string entityId, TimeSpan answer) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentAnswer", answer.ToString("c")); }
-        public string ProcessDisplayMethodReturnAction(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
-        public void ProcessRejectAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
-        public void ProcessApproveAction(AbstractUserContext ctx, string action, string entityId, string notes) { throw StandInServer.NotJoined(); }
-        public void ProcessMakeSelectionAction(AbstractUserContext ctx, string action, string entityId, string selectionId) { throw StandInServer.NotJoined(); }
-        public void ProcessMakeMultiSelectionAction(AbstractUserContext ctx, string action, string entityId, string[] selectionIds) { throw StandInServer.NotJoined(); }
-        public void ProcessEditListAction(AbstractUserContext ctx, string action, string entityId, string[] items) { throw StandInServer.NotJoined(); }
+        public string ProcessDisplayMethodReturnAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.DisplayMethodReturn(action, entityId); }
+        public void ProcessRejectAction(AbstractUserContext ctx, string action, string entityId, string notes) { StandInServer.ResolveAccountId(ctx); StandInServer.SetEntityValue(entityId, action, "Rejected: " + notes); }
+        public void ProcessApproveAction(AbstractUserContext ctx, string action, string entityId, string notes) { StandInServer.ResolveAccountId(ctx); StandInServer.SetEntityValue(entityId, action, "Approved: " + notes); }
+        public void ProcessMakeSelectionAction(AbstractUserContext ctx, string action, string entityId, string selectionId) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentSelection", selectionId); }
+        public void ProcessMakeMultiSelectionAction(AbstractUserContext ctx, string action, string entityId, string[] selectionIds) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentSelection", string.Join(";", selectionIds)); }
+        public void ProcessEditListAction(AbstractUserContext ctx, string action, string entityId, string[] items) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "CurrentList", string.Join(";", items)); }
         public void ProcessConfirmAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "lastEntity", entityId); }
         public void DeleteEntityAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.DeleteEntity(entityId); }
-        public ResultData GetEntityBrowseData(AbstractUserContext ctx, string action, string entityId) { throw StandInServer.NotJoined(); }
-        public void PickEntity(AbstractUserContext ctx, string action, string entityId, FolderEntityData data) { throw StandInServer.NotJoined(); }
-        public void ProcessMakeSelectionSearchAction(AbstractUserContext ctx, string action, string entityId, string value) { throw StandInServer.NotJoined(); }
-        public void PickGroups(AbstractUserContext ctx, string action, string entityId, Group[] groups) { throw StandInServer.NotJoined(); }
-        public void ProcessSendEmailAction(AbstractUserContext ctx, string action, string entityId, SimpleEmail email) { throw StandInServer.NotJoined(); }
+        public ResultData GetEntityBrowseData(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); return StandInServer.EntityData(entityId); }
+        public void PickEntity(AbstractUserContext ctx, string action, string entityId, FolderEntityData data) { StandInServer.ResolveAccountId(ctx); StandInServer.SetEntityValue(entityId, action, data.PickEntityName); }
+        public void ProcessMakeSelectionSearchAction(AbstractUserContext ctx, string action, string entityId, string value) { ProcessMakeSelectionAction(ctx, action, entityId, value); }
+        public void PickGroups(AbstractUserContext ctx, string action, string entityId, Group[] groups) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "groups", string.Join(";", groups.Select(g => g.EntityName))); }
+        public void ProcessSendEmailAction(AbstractUserContext ctx, string action, string entityId, SimpleEmail email) { StandInServer.ResolveAccountId(ctx); StandInServer.SendMail(email.To, email.Subject, email.HtmlBody); }
         public void ProcessSimpleAction(AbstractUserContext ctx, string action, string entityId) { StandInServer.ResolveAccountId(ctx); StandInServer.SetActionAttribute(action, "lastEntity", entityId); }
     }
 }

@@ -127,7 +127,7 @@ namespace DecisionsFramework
             return request.Url.GetLeftPart(UriPartial.Authority) + VirtualPathUtility.ToAbsolute("~/" + page);
         }
 
-        private static void SendMail(string to, string subject, string body)
+        internal static void SendMail(string to, string subject, string body)
         {
             // Mono's SmtpClient reads only the network part of mailSettings, so the delivery is set here.
             var section = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");

@@ -83,7 +83,8 @@ namespace DecisionsFramework
             return Seed.Element("Actions").Elements("Action").FirstOrDefault(a => (string)a.Attribute("ActionUniqueName") == uniqueName);
         }
 
-        /// <summary>The action of the seed's Actions with that unique name (of its type, else a GetStringAction, which keeps its current answer), or null.</summary>
+        /// <summary>The action of the seed's Actions with that unique name (of its type, else a GetStringAction, which keeps its current answer), or null;
+        /// its choices are its Choice children, its groups the names in "groups".</summary>
         internal static ServiceLayer.Actions.BaseActionType GetAction(string uniqueName)
         {
             var element = ActionElement(uniqueName);
@@ -92,9 +93,15 @@ namespace DecisionsFramework
             var action = type == null ? new ServiceLayer.Actions.Common.GetStringAction()
                 : (ServiceLayer.Actions.BaseActionType)Activator.CreateInstance(typeof(StandInServer).Assembly.GetTypes().First(t => t.Name == type));
             Fill(action, element);
-            var titled = action as ServiceLayer.Actions.Common.GetTitleAndDescriptionAction;
-            if (titled != null)
-                titled.CurrentAnswer = new ServiceLayer.Actions.Common.TitleAndDescription { Title = (string)element.Attribute("answerTitle"), Description = (string)element.Attribute("answerDescription") };
+            var answer = action.GetType().GetProperty("CurrentAnswer");
+            if (answer != null && answer.PropertyType == typeof(ServiceLayer.Actions.Common.TitleAndDescription))
+                answer.SetValue(action, new ServiceLayer.Actions.Common.TitleAndDescription { Title = (string)element.Attribute("answerTitle"), Description = (string)element.Attribute("answerDescription") }, null);
+            var choices = action.GetType().GetProperty("Choices");
+            if (choices != null)
+                choices.SetValue(action, element.Elements("Choice").Select(c => new ServiceLayer.Actions.Common.ActionSelectionItem { Id = (string)c.Attribute("Id"), DisplayText = (string)c.Attribute("DisplayText") }).ToArray(), null);
+            var groups = action as ServiceLayer.Actions.Common.SelectGroupsAction;
+            if (groups != null)
+                groups.Groups = ((string)element.Attribute("groups") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(g => new ServiceLayer.Services.Groups.Group { GroupId = g, EntityName = g }).ToArray();
             if (element.Attribute("handler") != null)
                 action.WebFormActionHandler = new ServiceLayer.Actions.WebFormActionHandlerInfo { ClassName = (string)element.Attribute("handler") };
             return action;

@@ -98,12 +98,16 @@ namespace RenriZa.Tests
     
 
         [Fact]
-        public void ActionControllerCallsViewPageAndRefusesAMissingOrUnknownAction()
+        public void ActionControllerCallsViewPageRunsADialogAndRefusesAMissingOrUnknownAction()
         {
             var site = Site.SignedIn();
             Assert.Contains("callViewPage();//]]>", Site.Text(site.Get("/Frontend/ActionController.aspx?ActionID=ViewPage&EntityID=page-home")));
             Assert.Contains("ACTIONID PARAMETER IS EMPTY", Site.Text(site.Get("/Frontend/ActionController.aspx?EntityID=page-home")));
             Assert.Contains("CAN&#39;T FIND ACTION WITH PROVIDED ID", Site.Text(site.Get("/Frontend/ActionController.aspx?ActionID=Nope&EntityID=page-home")));
+            const string dialog = "/Frontend/ActionController.aspx?ActionID=Archive&EntityID=report-03";
+            string page = Site.Text(site.Get(dialog));
+            Assert.Contains("<span id=\"ctl02_lbMsg\">Archive this report?</span>", page);
+            Assert.StartsWith("<script type='text/javascript'>window.parent.CancleCloseFacebox();</script>", Site.Text(site.PostBack(page, dialog, "ctl02$btnCancel", "Cancel")));
         }
     }
 }

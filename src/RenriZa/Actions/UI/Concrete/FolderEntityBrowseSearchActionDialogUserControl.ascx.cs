@@ -44,9 +44,8 @@ namespace RenriZa.Actions.UI.Concrete
 
         private void BindSearchList()
         {
-            // The search text is read by its raw posted control name, so this depends on the
-            // control's generated ID.
-            string search = Page.Request["ctl04$tbSearch"] ?? string.Empty;
+            // The search text is read from the posted form, since the box has not loaded it yet.
+            string search = Page.Request[tbSearch.UniqueID] ?? string.Empty;
             EntityHeaderData[] headers = _handler.Search(search);
             for (int i = 0; i < headers.Length; i++)
             {
