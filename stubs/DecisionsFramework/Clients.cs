@@ -139,6 +139,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
     {
         public PortalSettings GetPortalSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetPortalSettings(); }
         public DesignerSettings GetDesignerSettings(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetDesignerSettings(); }
+        public void SaveDesignerSettings(AbstractUserContext ctx, DesignerSettings settings) { StandInServer.ResolveAccountId(ctx); StandInServer.SaveDesignerSettings(settings); }
         public BasicSetupInfo GetBasicSetupInfo(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.BasicSetupInfo(); }
         public string GetDefaultThemeFromUserOrGroup(AbstractUserContext ctx) { StandInServer.ResolveAccountId(ctx); return StandInServer.GetPortalSettings().Theme; }
     }

@@ -164,7 +164,7 @@ namespace DecisionsFramework
             };
         }
 
-        /// <summary>Calls the method: a user-context parameter takes the caller's context, the others the query's or the body's value of the same name.</summary>
+        /// <summary>Calls the method: a user-context parameter takes the caller's context, the others the query's or the body's value of the same name (an object from a JSON body).</summary>
         internal static string ExecuteServiceMethod(AbstractUserContext ctx, string outputType, string serviceName, string methodName, string inputRaw, DataPair[] queryData)
         {
             MethodInfo method = ServiceMethod(serviceName, methodName);
@@ -175,7 +175,9 @@ namespace DecisionsFramework
             else if (body.StartsWith("<"))
                 foreach (var element in XElement.Parse(body).Elements()) values[element.Name.LocalName] = element.Value;
             object[] args = method.GetParameters().Select(p => typeof(AbstractUserContext).IsAssignableFrom(p.ParameterType) ? ctx
-                : values.ContainsKey(p.Name) ? Convert.ChangeType(values[p.Name], p.ParameterType, CultureInfo.InvariantCulture) : null).ToArray();
+                : !values.ContainsKey(p.Name) ? null
+                : values[p.Name] is IDictionary<string, object> ? new JavaScriptSerializer().ConvertToType(values[p.Name], p.ParameterType)
+                : Convert.ChangeType(values[p.Name], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             object result;
             try { result = method.Invoke(Activator.CreateInstance(method.DeclaringType), args); }
             catch (TargetInvocationException e) { throw e.InnerException; }

@@ -160,6 +160,17 @@ namespace DecisionsFramework
             return settings;
         }
 
+        /// <summary>Keeps the designer settings and raises DesignerSettings.Saved for the subscribed event sessions.</summary>
+        internal static void SaveDesignerSettings(DesignerSettings settings)
+        {
+            lock (sync)
+            {
+                Seed.Element("DesignerSettings").SetAttributeValue("StudioTechnology", settings.StudioTechnology);
+                Seed.Element("DesignerSettings").SetAttributeValue("DefaultDesignFolder", settings.DefaultDesignFolder);
+            }
+            RaiseEvent("DesignerSettings.Saved", settings);
+        }
+
         internal static Group[] AllGroups()
         {
             return AccountElements.SelectMany(a => GroupsOf((string)a.Attribute("id"))).GroupBy(g => g.GroupId).Select(g => g.First()).ToArray();

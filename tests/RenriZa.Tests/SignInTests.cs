@@ -31,6 +31,18 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void RequestValidationLetsMarkupIntoThePasswordButNotAScript()
+        {
+            var response = new Site().SignIn("markup@example.com", "a<b>123");
+            Assert.Equal("/Primary/", Site.Location(response));
+            foreach (var refused in new[] { new Site().SignIn("markup@example.com", "a<SCRIPT>123"), new Site().SignIn("<b>markup@example.com", "a<b>123") })
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+                Assert.Contains("POTENTIALLY DANGEROUS REQUEST.FORM VALUE", Site.Text(refused));
+            }
+        }
+
+        [Fact]
         public void SignInGoesBackToTheReturnUrl()
         {
             var response = new Site().SignIn("user@example.com", "user123", "/Login.aspx?ReturnUrl=%2fPrimary%2fpage");
