@@ -118,11 +118,18 @@ namespace DecisionsFramework
             lock (sync) entity.Remove();
         }
 
+        /// <summary>The folder or entity element with that id; an unknown id fails.</summary>
+        private static XElement KnownItem(string id)
+        {
+            var item = FolderElement(id) ?? EntityElement(id);
+            if (item == null) throw Fault(30061, "No entity was found with id " + id);
+            return item;
+        }
+
         /// <summary>Keeps what an action's OK sent for an entity or folder (a Value child named by the action), shown with the entity's data.</summary>
         internal static void SetEntityValue(string id, string actionName, string value)
         {
-            var entity = FolderElement(id) ?? EntityElement(id);
-            if (entity == null) throw Fault(30061, "No entity was found with id " + id);
+            var entity = KnownItem(id);
             lock (sync)
             {
                 entity.Elements("Value").Where(v => (string)v.Attribute("action") == actionName).Remove();
@@ -133,20 +140,18 @@ namespace DecisionsFramework
         /// <summary>An entity's data, one field a row: its name, type and description, then the values its actions kept.</summary>
         internal static Design.Report.Service.Comunication.ResultData EntityData(string id)
         {
+            var item = KnownItem(id);
             var header = EntityById(id);
-            if (header == null) throw Fault(30061, "No entity was found with id " + id);
             var fields = new[] { new object[] { "Name", header.EntityName }, new object[] { "Type", header.ShortTypeName }, new object[] { "Description", Description(id) } }
-                .Concat((FolderElement(id) ?? EntityElement(id)).Elements("Value").Select(v => new object[] { (string)v.Attribute("action"), v.Value }));
+                .Concat(item.Elements("Value").Select(v => new object[] { (string)v.Attribute("action"), v.Value }));
             return new Design.Report.Service.Comunication.ResultData { Columns = new[] { "Field", "Value" }, Rows = fields.Select(f => new Design.Report.Service.Comunication.ReportRow { Data = f }).ToArray() };
         }
 
         /// <summary>A display-method action's return: its "format" filled with the entity's name and its number of report rows.</summary>
         internal static string DisplayMethodReturn(string actionName, string id)
         {
-            var header = EntityById(id);
-            if (header == null) throw Fault(30061, "No entity was found with id " + id);
-            var element = EntityElement(id);
-            return string.Format((string)ActionElement(actionName).Attribute("format"), header.EntityName, element == null ? 0 : element.Elements("Row").Count());
+            var item = KnownItem(id);
+            return string.Format((string)ActionElement(actionName).Attribute("format"), EntityById(id).EntityName, item.Elements("Row").Count());
         }
 
         internal static string Description(string id) { return (string)(FolderElement(id) ?? EntityElement(id))?.Attribute("description"); }

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -252,14 +250,8 @@ namespace RenriZa.Tests
             string path = Path("Attach", "report-07"), dialog = Site.Text(site.Get(path));
             Assert.Contains("enctype=\"multipart/form-data\"", dialog);
             Assert.Contains("value=\"Scan\" name=\"ctl01$tbTitle\"", dialog);
-            var form = new MultipartFormDataContent();
-            foreach (Match m in Regex.Matches(dialog, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
-            form.Add(new StringContent("Invoice"), "ctl01$tbTitle");
-            form.Add(new StringContent("Paid in full"), "ctl01$tbDescription");
-            form.Add(new StringContent("OK"), "ctl01$btnOK");
-            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("Paid 120")), "ctl01$fuUpload", "invoice.txt");
-            Assert.StartsWith(Close, Site.Text(site.Send(new HttpRequestMessage(HttpMethod.Post, Site.Url + path) { Content = form })));
+            Assert.StartsWith(Close, Site.Text(site.PostFile(dialog, path, "ctl01$fuUpload", "invoice.txt", "Paid 120",
+                "ctl01$tbTitle", "Invoice", "ctl01$tbDescription", "Paid in full", "ctl01$btnOK", "OK")));
             Assert.Contains("value=\"Invoice\" name=\"ctl01$tbTitle\"", Site.Text(site.Get(path)));
             Assert.Contains("<td>Attach</td><td>invoice.txt (8 bytes)</td>", Browse(site, "report-07"));
         }

@@ -1,7 +1,5 @@
 using System.Linq;
 using System.Net;
-using System.Net.Http;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace RenriZa.Tests
@@ -34,14 +32,8 @@ namespace RenriZa.Tests
             Assert.Equal(HttpStatusCode.InternalServerError, site.PostForm("/Frontend/AddComment.aspx?pageId=nope", "txtTitle", "Lost", "dtnCreate", "Add").StatusCode);
 
             string page = Site.Text(site.Get("/Frontend/FileAdd.aspx?pageId=page-home"));
-            var form = new MultipartFormDataContent();
-            foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
-            form.Add(new StringContent("Minutes"), "txtDescription");
-            form.Add(new StringContent("Save"), "btnSave");
-            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("minutes of the meeting")), "FileUpload1", "minutes.txt");
-            var request = new HttpRequestMessage(HttpMethod.Post, Site.Url + "/Frontend/FileAdd.aspx?pageId=page-home") { Content = form };
-            Assert.Contains("window.parent.FboxClose()", Site.Text(site.Send(request)));
+            Assert.Contains("window.parent.FboxClose()", Site.Text(site.PostFile(page, "/Frontend/FileAdd.aspx?pageId=page-home", "FileUpload1", "minutes.txt", "minutes of the meeting",
+                "txtDescription", "Minutes", "btnSave", "Save")));
             Assert.Equal("minutes of the meeting", Site.Text(site.Get("/sites/Intranet/Home/minutes.txt")));
         }
     

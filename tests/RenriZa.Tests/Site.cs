@@ -47,10 +47,25 @@ namespace RenriZa.Tests
         /// <summary>Posts the form of a page already loaded (its view state carries the step it is on).</summary>
         public HttpResponseMessage PostBack(string page, string path, params string[] fields)
         {
+            return client.PostAsync(baseUrl + path, new FormUrlEncodedContent(FormValues(page, fields))).Result;
+        }
+
+        /// <summary>Posts the form of a page already loaded as multipart data, with a file in its upload field.</summary>
+        public HttpResponseMessage PostFile(string page, string path, string fileField, string fileName, string fileText, params string[] fields)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var value in FormValues(page, fields)) form.Add(new StringContent(value.Value), value.Key);
+            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(fileText)), fileField, fileName);
+            return client.PostAsync(baseUrl + path, form).Result;
+        }
+
+        /// <summary>The page's hidden fields, overlaid with the given name/value pairs.</summary>
+        private static Dictionary<string, string> FormValues(string page, string[] fields)
+        {
             var values = Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
             for (int i = 0; i < fields.Length; i += 2) values[fields[i]] = fields[i + 1];
-            return client.PostAsync(baseUrl + path, new FormUrlEncodedContent(values)).Result;
+            return values;
         }
 
         /// <summary>Calls a page method (ScriptManager EnablePageMethods) as its script does.</summary>
