@@ -22,7 +22,8 @@ namespace RenriZa
 
 		/// <summary>
 		/// Skips content requests and sets up service clients before rewriting; rewrite errors are
-		/// logged, then rethrown so the request still fails.
+		/// logged, then rethrown so the request still fails. A folder path, rewritten or not, then
+		/// goes to the folder's Default.aspx, as the server does not map it (Web.config).
 		/// </summary>
 		void ContextOnPostAuthenticateRequest(object sender, EventArgs eventArgs)
 		{
@@ -39,6 +40,9 @@ namespace RenriZa
 					log.LogException(null, ex);
 					throw;
 				}
+				string path = HttpContext.Current.Request.FilePath;
+				if (path.EndsWith("/") && System.IO.File.Exists(HttpContext.Current.Server.MapPath(path + "Default.aspx")))
+					HttpContext.Current.RewritePath(path + "Default.aspx", false);
 			}
 
 		}

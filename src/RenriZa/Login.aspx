@@ -7,7 +7,7 @@
     <h1>Sign in</h1>
     <asp:Label ID="lbl_error" runat="server" CssClass="error" ForeColor="Red" />
     <p><label>User name <asp:TextBox ID="txt_login_username" runat="server" /></label></p>
-    <p><label>Password <asp:TextBox ID="txt_Password" runat="server" TextMode="Password" /></label></p>
+    <p><label>Password <asp:TextBox ID="txt_login_password" runat="server" TextMode="Password" /></label></p>
     <p><asp:CheckBox ID="cb_remember" runat="server" Text="Remember me" /></p>
     <p>
       <asp:Button ID="btn_login_submit" runat="server" Text="Sign in" OnClick="Login_submit" />

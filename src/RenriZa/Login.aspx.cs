@@ -44,7 +44,7 @@ namespace RenriZa
 
         protected void Login_submit(object sender, EventArgs e)
         {
-            var userContext = new PasswordCredentialsUserContext { UserID = txt_login_username.Text, Password = txt_Password.Text };
+            var userContext = new PasswordCredentialsUserContext { UserID = txt_login_username.Text, Password = txt_login_password.Text };
             string instance = Request["InstanceName"];
             if (ServerConfigurationClient.GetServerConfiguration().IsMultiInstances && string.IsNullOrEmpty(instance))
             {

@@ -8,7 +8,7 @@ namespace RenriZa
 
         protected global::System.Web.UI.WebControls.TextBox txt_login_username;
 
-        protected global::System.Web.UI.WebControls.TextBox txt_Password;
+        protected global::System.Web.UI.WebControls.TextBox txt_login_password;
 
         protected global::System.Web.UI.WebControls.CheckBox cb_remember;
 

@@ -244,7 +244,7 @@ namespace DecisionsFramework.Utilities.FrameworkUnitTests
 {
     public partial class FrameworkUnitTestServiceClient
     {
-        public void AddToken(AbstractUserContext ctx, string testContextId, string token, string value) { throw StandInServer.NotJoined(); }
+        public void AddToken(AbstractUserContext ctx, string testContextId, string token, string value) { StandInServer.ResolveAccountId(ctx); StandInServer.AddTestToken(testContextId, token, value); }
     }
 }
 

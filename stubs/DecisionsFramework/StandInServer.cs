@@ -31,6 +31,7 @@ namespace DecisionsFramework
         private static readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         private static readonly Dictionary<string, List<DataPair>> pendingEvents = new Dictionary<string, List<DataPair>>();
         private static readonly Dictionary<string, HashSet<string>> eventSubscriptions = new Dictionary<string, HashSet<string>>();
+        private static readonly Dictionary<string, Dictionary<string, string>> testTokens = new Dictionary<string, Dictionary<string, string>>();
 
         /// <summary>For the service calls whose job is not joined to the stand-in yet.</summary>
         public static NotImplementedException NotJoined()
@@ -120,6 +121,17 @@ namespace DecisionsFramework
                 }
             }
             throw Fault(30002, "Invalid secured user key");
+        }
+
+        /// <summary>Keeps a token that a request in unit-testing mode reports, under its test context.</summary>
+        internal static void AddTestToken(string testContextId, string token, string value)
+        {
+            lock (sync)
+            {
+                Dictionary<string, string> tokens;
+                if (!testTokens.TryGetValue(testContextId ?? "", out tokens)) testTokens[testContextId ?? ""] = tokens = new Dictionary<string, string>();
+                tokens[token] = value;
+            }
         }
 
         internal static SessionUserContext StartSession(AbstractUserContext context)

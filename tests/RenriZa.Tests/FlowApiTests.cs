@@ -111,6 +111,10 @@ namespace RenriZa.Tests
             var refused = new Site().Get("/Primary/REST/AccountService/GetCurrentAccount");
             Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
             Assert.Equal("Authentication parameter not passed for this service method.", Site.Text(refused));
+
+            var unknown = new Site().Get("/Primary/REST/AccountService/NoSuchMethod?sessionid=" + Session());
+            Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);
+            Assert.DoesNotContain("<html", Site.Text(unknown));
         }
 
         [Fact]

@@ -11,8 +11,11 @@ namespace RenriZa.Tests
         [Fact]
         public void LoginSignsInAndRefusesAWrongPassword()
         {
-            Assert.Equal("/IPhone/Folders.aspx", Site.Location(Site.SignedInOnMobile("user@example.com", "user123").Get("/IPhone/")));
             var site = new Site();
+            var signedIn = site.PostForm("/IPhone/Login.aspx", Field + "tbUserName", "user@example.com", Field + "tbPassword", "user123", Field + "btnLogin", "Sign in");
+            Assert.Contains(Site.RootPage, Site.Text(site.Get(Site.Location(signedIn))));
+            Assert.Equal("/IPhone/Folders.aspx", Site.Location(site.Get("/IPhone/")));
+            site = new Site();
             string refused = Site.Text(site.PostForm("/IPhone/Login.aspx", Field + "tbUserName", "user@example.com", Field + "tbPassword", "wrong", Field + "btnLogin", "Sign in"));
             Assert.Contains("Invalid User/Password", refused);
             Assert.True(Site.SentToLogin(site.Get("/IPhone/Folders.aspx")));

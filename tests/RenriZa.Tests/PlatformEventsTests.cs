@@ -27,7 +27,7 @@ namespace RenriZa.Tests
             Assert.Contains("ForceHTML=true", Site.Text(site.Get("/Primary/studio/")));
             try
             {
-                Assert.True(SaveUntilStudioFollows(site, session, "Silverlight", "PATH &#39;/SLUI/&#39; WAS NOT FOUND"));
+                Assert.True(SaveUntilStudioFollows(site, session, "Silverlight", "silverlightControlHost"));
             }
             finally
             {

@@ -1,15 +1,28 @@
-using RenriZa;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using RenriZa.RewriteURL;
+using RenriZa.RewriteURL.Rules;
 using Xunit;
 
 namespace RenriZa.Tests
 {
+    /// <summary>Rewrite rules whose result the site does not show, run on a request of an application at the root.</summary>
     public class RewriteRuleTests
     {
-        [Fact]
-        public void RemoveQueryStringByKeyDropsOnlyThatKey()
+        private static RewriteContext Request(string page)
         {
-            Assert.Equal("http://host/app/page.aspx?b=2", Helper.RemoveQueryStringByKey("http://host/app/page.aspx?a=1&b=2", "a"));
-            Assert.Equal("http://host/app/page.aspx", Helper.RemoveQueryStringByKey("http://host/app/page.aspx?a=1", "a"));
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", Path.GetTempPath(), page, "", new StringWriter()));
+            return new RewriteContext(new RewriteEngine());
+        }
+
+        [Fact]
+        public void NoSLSendsThePathToTheHtmlPortalAndForcesNoSilverlight()
+        {
+            var context = Request("NoSL/Home");
+            Assert.True(new ForceNoSLRule().IsMatch(context));
+            Assert.Equal("/HUI/Home", context.Location);
+            Assert.Equal("true", context.QueryString["ForceNoSL"]);
         }
     }
 }

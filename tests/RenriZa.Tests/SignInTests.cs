@@ -17,7 +17,9 @@ namespace RenriZa.Tests
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
             Assert.Equal("/Primary/", Site.Location(response));
             Assert.Equal("user@example.com", site.Cookie("DecisionsUsername"));
-            Assert.False(Site.SentToLogin(site.Get("/Primary/")));
+            foreach (string home in new[] { "/Primary/", "/", "/Primary" })
+                Assert.Contains(Site.RootPage, Site.Text(site.Get(home)));
+            Assert.Contains("silverlightControlHost", Site.Text(site.Get("/SL/")));
         }
 
         [Fact]
@@ -56,7 +58,7 @@ namespace RenriZa.Tests
             var response = site.SignIn("user@example.com", "user123", "/Login.aspx", "cb_remember", "on");
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
             Assert.Contains(Site.SetCookies(response), c => c.StartsWith(".RENRIZAAUTH=") && c.Contains("expires="));
-            Assert.False(Site.SentToLogin(site.Get("/Primary/")));
+            Assert.Contains(Site.RootPage, Site.Text(site.Get(Site.Location(response))));
         }
 
         [Fact]
@@ -65,7 +67,7 @@ namespace RenriZa.Tests
             var site = new Site();
             var response = site.PostForm("/Login.aspx", "btn_guest", "Sign in as guest");
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.False(Site.SentToLogin(site.Get("/Primary/")));
+            Assert.Contains(Site.RootPage, Site.Text(site.Get(Site.Location(response))));
         }
 
         [Fact]

@@ -14,6 +14,8 @@ namespace RenriZa.Tests
         public readonly CookieContainer Cookies = new CookieContainer();
         /// <summary>The test run's second site, whose server hosts the instances Primary and Second.</summary>
         public static readonly string MultiInstanceUrl = (Environment.GetEnvironmentVariable("MULTI_SITE_URL") ?? "").TrimEnd('/');
+        /// <summary>A mark of the application's root page (Default.aspx, the client host).</summary>
+        public const string RootPage = "id=\"enableGPUAcceleration\"";
         private readonly HttpClient client;
         private readonly string baseUrl;
 
@@ -102,7 +104,7 @@ namespace RenriZa.Tests
 
         public HttpResponseMessage SignIn(string user, string password, string path = "/Login.aspx", params string[] fields)
         {
-            return PostForm(path, new[] { "txt_login_username", user, "txt_Password", password, "btn_login_submit", "Sign in" }.Concat(fields).ToArray());
+            return PostForm(path, new[] { "txt_login_username", user, "txt_login_password", password, "btn_login_submit", "Sign in" }.Concat(fields).ToArray());
         }
 
         public string Cookie(string name)

@@ -59,8 +59,9 @@ namespace RenriZa.Tests
             Assert.Contains(",entityId=e1,elementType=entity,action=edit", Site.Text(site.Get("/?EntityId=e1")));
             AssertArrivesAt(site, "/?DocumentId=d1", "THE FILE &#39;/DOCUMENT/GETDOCUMENT.ASPX&#39; DOES NOT EXIST.");
             AssertArrivesAt(site, "/H/?FlowTrackingId=x&StepTrackingId=y", "PATH &#39;/HUI/HOME/RUNFLOWWITHFLOWTRACKINGID&#39; WAS NOT FOUND.");
-            Assert.Equal("/Primary?FlowTrackingId=form-flow-1&StepTrackingId=step-2",
-                Site.Location(site.Get("/?action=PostCustomFormDataToFlow&flowTrackingId=form-flow-1&stepTrackingId=step-1&OutcomePath=Next")));
+            string nextStep = Site.Location(site.Get("/?action=PostCustomFormDataToFlow&flowTrackingId=form-flow-1&stepTrackingId=step-1&OutcomePath=Next"));
+            Assert.Equal("/Primary?FlowTrackingId=form-flow-1&StepTrackingId=step-2", nextStep);
+            Assert.Contains(Site.RootPage, Site.Text(site.Get(nextStep)));
         }
 
         [Fact]
@@ -77,7 +78,7 @@ namespace RenriZa.Tests
             var site = Site.SignedIn("user@example.com", "user123");
             AssertArrivesAt(site, "/M", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/H/", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
-            AssertArrivesAt(site, "/SL/Error.aspx", "PATH &#39;/SLUI/&#39; WAS NOT FOUND.");
+            Assert.Contains("silverlightControlHost", Site.Text(site.Get("/SL/Error.aspx")));
             AssertArrivesAt(site, "/Primary/Help/AccountService", "PATH &#39;/PRIMARY/HUI/SERVICEHELP/METHODINFOS&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?ProfileSessionID=1", "PATH &#39;/HUI/PROFILER/PROFILE&#39; WAS NOT FOUND.");
         }
@@ -90,6 +91,21 @@ namespace RenriZa.Tests
             Assert.Equal(Site.Url + "/Register.aspx?x=1", Site.Location(site.Get("/Register.aspx?x=1&UserId=a&Password=b")));
             Assert.Equal(Site.Url + "/", Site.Location(site.Get("/?clearsession=true")));
             Assert.Null(site.Cookie(".RENRIZAAUTH"));
+        }
+
+        [Fact]
+        public void RewritingKeepsWorkingInUnitTestingMode()
+        {
+            var site = new Site();
+            try
+            {
+                Assert.Contains("<title>Register</title>", Site.Text(site.Get("/Primary/Register.aspx?UnitTesting=1&TestContextId=rewrite-test")));
+                Assert.Contains("<title>Register</title>", Site.Text(site.Get("/?Register=true")));
+            }
+            finally
+            {
+                site.Get("/Login.aspx?UnitTesting=0");
+            }
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Decisions.Web
         /// </summary>
         protected override bool IsValidRequestString(HttpContext context, string value, RequestValidationSource requestValidationSource, string collectionKey, out int validationFailureIndex)
         {
-            if (requestValidationSource == RequestValidationSource.Form && collectionKey == "txt_Password")
+            if (requestValidationSource == RequestValidationSource.Form && collectionKey == "txt_login_password")
             {
                 // Lower-casing first makes the search case-insensitive, so "<SCRIPT" is also
                 // rejected; the index points at the tag.

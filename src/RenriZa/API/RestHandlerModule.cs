@@ -58,6 +58,7 @@ namespace RenriZa.API
 		                currentContext.Response.ContentType = "text/plain";
 		                currentContext.Response.AddHeader("X-Content-Type-Options", "nosniff");
 		                currentContext.Response.Write(e.Message);
+		                currentContext.ApplicationInstance.CompleteRequest();
 		            }
         }
 

@@ -6,7 +6,7 @@ namespace RenriZa.RewriteURL.Rules {
     /// Sends any "/NoSL/..." address to the HTML UI and marks the request with ForceNoSL=true.
     /// </summary>
     public class ForceNoSLRule: IRewriteRule {
-        static Regex FORCE_NO_SL_REGEX = new Regex(RewriteContext.APPLICATION_BASE_PATTERN + "/NoSL/(.*)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        static Regex FORCE_NO_SL_REGEX = new Regex(RewriteContext.APPLICATION_BASE_PATTERN + "NoSL/(.*)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public string Name {
             get { return "No SL Rule"; }

@@ -64,7 +64,7 @@ namespace RenriZa.RewriteURL.Rules {
                 // update the url
                 if (context.Location.EndsWith(instanceName, StringComparison.OrdinalIgnoreCase)) {
                     // it is instancename node in URL: 'http://localhost/DecisionsStudio/InstanceID'
-                    context.Location = context.Location.Replace(string.Format("/{0}", instanceName), ""); // decisions root
+                    context.Location = context.ResolveLocation("~/"); // decisions root
                 }
                 else {
                     // Only the first "/name/" is replaced, with the name escaped, so later path
