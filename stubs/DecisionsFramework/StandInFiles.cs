@@ -118,7 +118,7 @@ namespace DecisionsFramework
         internal static ElementRegistration ElementRegistration(string id)
         {
             var element = FindElement(id, null);
-            return new ElementRegistration { ComponentRegistrationId = id, EntityName = (string)element.Attribute("name"), ElementAttribute = new[] { TypeOf(element) } };
+            return new ElementRegistration { ComponentRegistrationId = id, EntityName = (string)element.Attribute("name"), ElementAttribute = TypesOf(element) };
         }
 
         /// <summary>An element's configuration: its definition as stored.</summary>

@@ -31,7 +31,8 @@ namespace DecisionsFramework
 
         private static IEnumerable<XElement> Elements { get { return Seed.Element("Elements").Elements("Element"); } }
 
-        private static ElementType TypeOf(XElement element) { return (ElementType)Enum.Parse(typeof(ElementType), (string)element.Attribute("type")); }
+        /// <summary>An element's types: its "type" names one or more, separated by spaces.</summary>
+        private static ElementType[] TypesOf(XElement element) { return ((string)element.Attribute("type")).Split(' ').Select(t => (ElementType)Enum.Parse(typeof(ElementType), t)).ToArray(); }
 
         private static bool NameIs(XElement element, string name) { return string.Equals((string)element.Attribute("name"), name, StringComparison.OrdinalIgnoreCase); }
 
@@ -45,12 +46,12 @@ namespace DecisionsFramework
         internal static ElementRegistration[] FindElements(string folderId, string name)
         {
             return Elements.Where(e => (string)e.Attribute("folder") == folderId && NameIs(e, name))
-                .Select(e => new ElementRegistration { ComponentRegistrationId = (string)e.Attribute("id"), EntityName = (string)e.Attribute("name"), ElementAttribute = new[] { TypeOf(e) } }).ToArray();
+                .Select(e => new ElementRegistration { ComponentRegistrationId = (string)e.Attribute("id"), EntityName = (string)e.Attribute("name"), ElementAttribute = TypesOf(e) }).ToArray();
         }
 
         private static XElement FindElement(string id, ElementType? type)
         {
-            var element = Elements.FirstOrDefault(e => (string)e.Attribute("id") == id && (type == null || TypeOf(e) == type));
+            var element = Elements.FirstOrDefault(e => (string)e.Attribute("id") == id && (type == null || TypesOf(e).Contains(type.Value)));
             if (element == null) throw Fault(30020, string.Format("No {0} was found with id {1}", type == null ? "flow or rule" : type.ToString(), id));
             return element;
         }
@@ -63,7 +64,7 @@ namespace DecisionsFramework
 
         internal static string FlowIdByAlias(string alias)
         {
-            var flow = Elements.FirstOrDefault(e => TypeOf(e) == ElementType.Flow && string.Equals((string)e.Attribute("alias"), alias, StringComparison.OrdinalIgnoreCase));
+            var flow = Elements.FirstOrDefault(e => TypesOf(e).Contains(ElementType.Flow) && string.Equals((string)e.Attribute("alias"), alias, StringComparison.OrdinalIgnoreCase));
             if (flow == null) throw Fault(30021, "No flow has the alias " + alias);
             return (string)flow.Attribute("id");
         }
@@ -89,7 +90,7 @@ namespace DecisionsFramework
         internal static ElementType[] ElementTypesOf(string id)
         {
             var element = Elements.FirstOrDefault(e => (string)e.Attribute("id") == id);
-            return element == null ? null : new[] { TypeOf(element) };
+            return element == null ? null : TypesOf(element);
         }
 
         internal static bool ElementExists(string id) { return Elements.Any(e => (string)e.Attribute("id") == id); }

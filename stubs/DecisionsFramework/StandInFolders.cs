@@ -82,15 +82,17 @@ namespace DecisionsFramework
                 TypeName = typeof(Folder).FullName, ShortTypeName = "Folder", CreatedBy = (string)folder.Attribute("createdBy") };
         }
 
-        /// <summary>The folders' entities whose name holds the text, filtered by type, creator, folder and hidden flag.</summary>
+        /// <summary>The folders' entities whose name holds the text, filtered by type, creator, creation and modification date, folder and hidden flag.</summary>
         internal static EntityHeaderData[] Search(string text, string[] types, bool includeHidden, string createdBy, DateTime? createdAfter, DateTime? modifiedAfter, string folderId)
         {
-            return FolderElements.Elements("Entity").Select(ToEntity)
+            return FolderElements.Elements("Entity")
+                .Where(e => createdAfter == null || (DateTime)e.Attribute("created") >= createdAfter)
+                .Where(e => modifiedAfter == null || (DateTime)e.Attribute("modified") >= modifiedAfter)
+                .Select(ToEntity)
                 .Where(e => e.EntityName.IndexOf(text ?? "", StringComparison.OrdinalIgnoreCase) >= 0)
                 .Where(e => types == null || types.Length == 0 || types.Contains(e.TypeName))
                 .Where(e => includeHidden || !e.Hidden)
                 .Where(e => string.IsNullOrEmpty(createdBy) || string.Equals(e.CreatedBy, createdBy, StringComparison.OrdinalIgnoreCase))
-                .Where(e => createdAfter == null && modifiedAfter == null)  // the seed's entities carry no dates
                 .Where(e => folderId == null || e.FolderID == folderId).ToArray();
         }
 

@@ -170,12 +170,12 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
 {
     public enum ElementType { Flow, Rule, BusinessRule, Page, Form, Report, TruthTable }
 
-    [Serializable]
+    [DataContract]
     public class ElementRegistration
     {
-        public IEnumerable<ElementType> ElementAttribute { get; set; }
-        public string ComponentRegistrationId { get; set; }
-        public string EntityName { get; set; }
+        [DataMember] public IEnumerable<ElementType> ElementAttribute { get; set; }
+        [DataMember] public string ComponentRegistrationId { get; set; }
+        [DataMember] public string EntityName { get; set; }
     }
 }
 

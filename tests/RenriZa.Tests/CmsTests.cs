@@ -46,7 +46,8 @@ namespace RenriZa.Tests
             string page = Site.Text(site.Get(path));
             Assert.Contains("<option value=\"tpl-basic\">Basic</option>", page);
             string created = Site.Text(site.PostBack(page, path, "txtPageName", "Team", "txtPageDescription", "Our team", "selectPageTemplate", "tpl-basic", "parent", "radioCurrentPage", "dtnCreate", "Create"));
-            Assert.Contains("window.parent.UrlUpdate('../../CMS/Intranet/Home/Team/EditPage.aspx')", created);
+            Assert.Contains("window.parent.UrlUpdate('../../sites/Intranet/Home/Team/EditPage.aspx')", created);
+            Assert.Contains("<a href=\"../EditPage.aspx\">Home</a>", Site.Text(site.Get("/sites/Intranet/Home/Team/EditPage.aspx")));
             Assert.Equal("<h1>Team</h1><p>Our team</p>", Site.Text(site.Get("/sites/Intranet/Home/Team/view.html")));
             Assert.Contains("Error: Name cannot be empty", Site.Text(site.PostBack(page, path, "parent", "radioCurrentPage", "dtnCreate", "Create")));
         }
@@ -62,7 +63,9 @@ namespace RenriZa.Tests
             string edit = Site.Text(site.Get("/sites/Intranet/Home/editpage.aspx"));
             Assert.Contains("<a href=\"../EditPage.aspx\">Intranet</a> / <a href=\"EditPage.aspx\">Home</a>", edit);
             Assert.Contains("<li class=\"\"><a href=\"Docs/EditPage.aspx\">Docs</a></li>", edit.Replace("class=\"last\"", "class=\"\""));
-            Assert.Contains("/Frontend/AddComment.aspx?pageId=page-home", edit);
+            Assert.Contains("target=\"fbox\" onclick=\"OpenFacebox()\" href=\"/Frontend/AddComment.aspx?pageId=page-home\"", edit);
+            foreach (string called in new[] { "function CancleCloseFacebox()", "function FboxClose()", "function UrlUpdate(url)" })
+                Assert.Contains(called, edit);
             Assert.Contains("<a href=\"Docs/EditPage.aspx\">Docs</a>", Site.Text(site.Get("/sites/Intranet/Home/sitetree.aspx")));
         }
     
@@ -100,6 +103,10 @@ namespace RenriZa.Tests
             string page = Site.Text(site.Get(dialog));
             Assert.Contains("<span id=\"ctl02_lbMsg\">Archive this report?</span>", page);
             Assert.StartsWith("<script type='text/javascript'>window.parent.CancleCloseFacebox();</script>", Site.Text(site.PostBack(page, dialog, "ctl02$btnCancel", "Cancel")));
+
+            const string memo = "/Frontend/ActionController.aspx?ActionID=EditMemo&EntityID=report-03";
+            Assert.StartsWith("<script type='text/javascript'>window.parent.CancleCloseFacebox();</script>",
+                Site.Text(site.PostBack(Site.Text(site.Get(memo)), memo, "ctl02$textBox", "From the editor", "ctl02$btnOK", "OK")));
         }
     }
 }

@@ -77,7 +77,7 @@ namespace RenriZa.Tests
 
             var registration = SingleEntry(site.Get("/ElementRegistrationHandler.axd?id=flow-greet&timespan=7"));
             Assert.Equal("flowgreet.7", registration.Name);
-            Assert.Contains("flow-greet", new StreamReader(registration.Open()).ReadToEnd());
+            Assert.Contains("<ComponentRegistrationId>flow-greet</ComponentRegistrationId>", new StreamReader(registration.Open()).ReadToEnd());
             var configuration = SingleEntry(site.Get("/ElementRegistrationHandler.axd?id=flow-greet&timespan=7&isConfigData=1"));
             Assert.Equal("flowgreet.7.data", configuration.Name);
             Assert.Contains("expression=\"'Hello, ' + Name\"", new StreamReader(configuration.Open()).ReadToEnd());

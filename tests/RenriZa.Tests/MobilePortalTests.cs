@@ -69,6 +69,7 @@ namespace RenriZa.Tests
             string item = Site.Text(site.Get("/IPhone/Item.aspx?foldersPath=Public/Reports&entityId=report-03"));
             Assert.Contains("<h2>Report 03</h2>", item);
             Assert.Contains(">Run report</li>", item);
+            Assert.Contains(">Edit memo</li>", item);
             Assert.Contains("<div class=\"details\"><p>Monthly figures 03</p></div>", item);
             Assert.Equal("/IPhone/Folders.aspx", Site.Location(site.Get("/IPhone/Item.aspx?foldersPath=Public/Reports&entityId=nope")));
         }
@@ -87,6 +88,14 @@ namespace RenriZa.Tests
             Assert.Contains("<li data-id=\"report-01\">Report 01</li>", typed);
             Assert.DoesNotContain("report-02", typed);
             Assert.DoesNotContain("<li data-id", Site.Text(site.Get("/IPhone/Search.aspx?searchStr=zzz")));
+
+            const string advanced = "/IPhone/Search.aspx?searchStr=Report%201&type=&createdBy=&modifiedBy=&createdInUnit=Years&modifiedInUnit=Years";
+            string created = Site.Text(site.Get(advanced + "&createdIn=50&modifiedIn="));
+            Assert.Contains("data-id=\"report-10\"", created);
+            Assert.DoesNotContain("data-id=\"report-11\"", created);
+            string modified = Site.Text(site.Get(advanced + "&createdIn=&modifiedIn=50"));
+            Assert.Contains("data-id=\"report-11\"", modified);
+            Assert.DoesNotContain("data-id=\"report-12\"", modified);
         }
     
 

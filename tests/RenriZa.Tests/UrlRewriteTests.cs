@@ -51,6 +51,7 @@ namespace RenriZa.Tests
             var site = Site.SignedIn("user@example.com", "user123");
             AssertArrivesAt(site, "/?FlowId=flow-greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/Public/Greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
+            Assert.Equal("<Result><Result>true</Result></Result>", Site.Text(site.Get("/Public/IsAdult?Age=20")));
             AssertArrivesAt(site, "/?FolderPath=Public", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             Assert.Contains(",elementType=form,action=preview,", Site.Text(site.Get("/?FormId=f1")));
             AssertArrivesAt(site, "/?PageId=p1", "PATH &#39;/HUI/HOME/SHOWPAGE&#39; WAS NOT FOUND.");

@@ -3,7 +3,7 @@
 <html>
 <head runat="server"><title>Action</title>
   <script type="text/javascript">
-    function callViewPage() { if (window.parent && window.parent.ViewPage) window.parent.ViewPage(); }
+    function callViewPage() { window.parent.FboxClose(); }
   </script>
 </head>
 <body>

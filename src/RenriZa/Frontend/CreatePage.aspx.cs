@@ -128,9 +128,9 @@ namespace RenriZa.Frontend
             if (String.IsNullOrEmpty(createPagesStatus))
             {
                 // At this point _sitePath holds the new page's path, because CreatePages replaced
-                // it. For example, "/Site/New/" becomes "~/CMS/Site/New/EditPage.aspx", which is
+                // it. For example, "/Site/New/" becomes "~/sites/Site/New/EditPage.aspx", which is
                 // then made absolute under the application root.
-                var newPath = VirtualPathUtility.ToAbsolute(string.Format("~/CMS/{0}/EditPage.aspx", _sitePath.TrimStart('/').TrimEnd('/')));
+                var newPath = VirtualPathUtility.ToAbsolute(string.Format("~/sites/{0}/EditPage.aspx", _sitePath.TrimStart('/').TrimEnd('/')));
                 txtPageName.Text = newPath;
                 // The path is JavaScript-encoded before it is placed inside the quoted argument of
                 // the parent window's UrlUpdate call.
