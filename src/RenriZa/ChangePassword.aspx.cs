@@ -40,27 +40,30 @@ namespace RenriZa
                 try
                 {
                     AccountServiceClient service = new AccountServiceClient();
-                    if (!service.IsValidPassword(this.txt_NewPassword.Text))
-                    {
-                        this.lbl_error.Visible = true;
-                        this.lbl_error.Text = "The new password does not meet the password rules";
-                        return;
-                    }
                     // With an email in the query string the change goes by username and old
                     // password; without one it uses a credentials context built from the form.
-                    if (this.changePasswordOfEmailAddress)
+                    if (this.changePasswordOfEmailAddress && service.IsValidPassword(this.txt_NewPassword.Text))
                     {
                         service.ChangeUserPassword(this.txt_login_username.Text, this.txt_Password.Text, this.txt_NewPassword.Text);
                     }
                     else
                     {
-                        DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext passwordCredentialsUserContext
-                            = new DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext()
+                        if (service.IsValidPassword(this.txt_NewPassword.Text) == true)
                         {
-                            UserID = this.txt_login_username.Text,
-                            Password = this.txt_Password.Text 
-                        };
-                        service.ChangePassword(passwordCredentialsUserContext, this.txt_Password.Text, this.txt_NewPassword.Text);
+                            DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext passwordCredentialsUserContext
+                                = new DecisionsFramework.ServiceLayer.Utilities.PasswordCredentialsUserContext()
+                            {
+                                UserID = this.txt_login_username.Text,
+                                Password = this.txt_Password.Text 
+                            };
+                            service.ChangePassword(passwordCredentialsUserContext, this.txt_Password.Text, this.txt_NewPassword.Text);
+                        }
+                        else
+                        {
+                            this.lbl_error.Visible = true;
+                            this.lbl_error.Text = "The new password does not meet the password rules";
+                            return;
+                        }
                     }
 
                     this.lbl_error.Visible = true;

@@ -355,14 +355,6 @@ namespace DecisionsFramework.ServiceLayer.Services.APIService
     }
 }
 
-namespace DecisionsFramework.ServiceLayer.Services.LocalDecisionsSystem
-{
-    public partial class LocalDecisionsSystemServiceClient
-    {
-        public string GetDecisionsSystemUrl(AbstractUserContext ctx) { throw StandInServer.NotJoined(); }
-    }
-}
-
 namespace DecisionsFramework.ServiceLayer.Services.Image
 {
     public partial class ImageServiceClient

@@ -212,7 +212,6 @@ namespace DecisionsFramework.Utilities.Data
         }
         public void Add(TKey key, TValue value) { lock (items) items.Add(key, value); }
         public bool ContainsKey(TKey key) { lock (items) return items.ContainsKey(key); }
-        public bool Remove(TKey key) { lock (items) return items.Remove(key); }
         public ICollection<TKey> Keys { get { lock (items) return new List<TKey>(items.Keys); } }
         public int Count { get { lock (items) return items.Count; } }
     }

@@ -30,7 +30,7 @@ namespace DecisionsFramework
 
         private static Folder ToFolder(XElement folder)
         {
-            return new Folder { FolderID = (string)folder.Attribute("id"), EntityName = (string)folder.Attribute("name"), ParentFolderID = (string)folder.Attribute("parent") };
+            return new Folder { FolderID = (string)folder.Attribute("id"), EntityName = (string)folder.Attribute("name") };
         }
 
         internal static FolderForTree[] SubFolders(string parentId)

@@ -152,7 +152,7 @@ namespace DecisionsFramework
         internal static Account ToAccount(string accountId)
         {
             var element = AccountElement(accountId);
-            var account = new Account { AccountID = accountId, EmailAddress = accountId, AuthenticationType = UserAuthenticationType.UsernameandPassword, CanUsePortal = true, IsActive = true, IsConfirmed = true };
+            var account = new Account { EmailAddress = accountId, AuthenticationType = UserAuthenticationType.UsernameandPassword, CanUsePortal = true, IsActive = true, IsConfirmed = true };
             Fill(account, element);
             return account;
         }

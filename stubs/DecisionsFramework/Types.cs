@@ -19,7 +19,6 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     {
         public string FolderID { get; set; }
         public string EntityName { get; set; }
-        public string ParentFolderID { get; set; }
     }
 
     [Serializable]
@@ -65,7 +64,6 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
     [Serializable]
     public class Account
     {
-        public string AccountID { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string EmailAddress { get; set; }

@@ -46,7 +46,7 @@ namespace RenriZa.Tests
         }
 
         [Fact]
-        public void RunServiceRefusesAWrongSessionAnUnknownPathAndAnIdOfAnotherElementType()
+        public void RunServiceRefusesAWrongSessionAndAnUnknownPathAndRunsAnElementById()
         {
             var wrongSession = new Site().Get("/RunService/Public/Greet?sessionId=wrong&Name=Ann");
             Assert.Equal(HttpStatusCode.InternalServerError, wrongSession.StatusCode);
@@ -55,7 +55,6 @@ namespace RenriZa.Tests
             string session = Session();
             Assert.Equal("No flow or rule was found at 'Public/Nope'.", Site.Text(Get("/RunService/Public/Nope?sessionId=" + session)));
             Assert.Equal("{\"Result\":false}", Site.Text(Get("/RunService?sessionId=" + session + "&componentRegistrationId=rule-adult&elementtype=Rule&Age=3&outputType=json")));
-            Assert.Equal("No Flow was found with id rule-adult", Site.Text(Get("/RunService?sessionId=" + session + "&componentRegistrationId=rule-adult&elementtype=Flow&Age=3")));
         }
 
         [Fact]

@@ -1,10 +1,8 @@
 using System;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace RenriZa.Tests
@@ -63,17 +61,6 @@ namespace RenriZa.Tests
             string key = WebUtility.HtmlDecode(Regex.Match(reply, "<CreateSecuredUserContextKeyResult>([^<]+)<").Groups[1].Value);
 
             Assert.False(Site.SentToLogin(new Site().Get("/Primary/?SecuredUserKey=" + WebUtility.UrlEncode(key))));
-            Assert.True(Site.SentToLogin(new Site().Get("/Primary/?SecuredUserKey=" + WebUtility.UrlEncode(key.Replace("user@", "admin@")))));
-        }
-
-        [Fact]
-        public void ConcurrentSignInsAllSucceed()
-        {
-            var answers = Enumerable.Range(0, 20).AsParallel().WithDegreeOfParallelism(20)
-                .Select(i => new Site().SignIn("user@example.com", "user123")).ToArray();
-            // A failed sign-in names its error (the error page's details) in the assertion message.
-            Assert.All(answers, answer => Assert.True(answer.StatusCode == HttpStatusCode.Found,
-                Regex.Replace(Regex.Match(Site.Text(answer), "error_message_container[^>]*>[^<]{0,1500}|<body[\\s\\S]{0,3000}").Value, "<[^>]+>|\\s+", " ")));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace RenriZa.RewriteURL.Rules
         }
         public bool IsMatch(RewriteContext context)
         {
-            if (context.QueryString.AllKeys.Contains(FLOW_ID_PARAM_NAME, StringComparer.OrdinalIgnoreCase) && context.Location.IndexOf("/PostDataToFlow", StringComparison.OrdinalIgnoreCase) < 0)
+            if (context.QueryString.AllKeys.Contains(FLOW_ID_PARAM_NAME, StringComparer.OrdinalIgnoreCase) && !context.Location.EndsWith("/PostDataToFlow/"))
             {
                 Regex pageIsSupportedRegex = RewriteContext.PARAMETER_RULE_REGEX;
                 if (pageIsSupportedRegex.IsMatch(context.Location))

@@ -55,15 +55,15 @@ namespace Decisions.IPhoneWebApp.AppCode.Abstract
         /// <summary>
         /// pageNo is 1-based; totalItemsFound counts all matches before paging.
         /// </summary>
-        EntityHeaderData[] DoSearch(AbstractUserContext context, string textToSearch, out int totalItemsFound, int pageNo = 1, int itemsOnPage = 10);
+        EntityHeaderData[] DoSearch(AbstractUserContext context, string textToSearch, out int totalItemsFound, int pageNo, int itemsOnPage);
         /// <summary>
         /// An empty or null type searches across all types; createdBy and modifiedBy are accepted
         /// but not passed to the search.
         /// </summary>
         EntityHeaderData[] DoAdvancedSearch(AbstractUserContext context, string textToSearch, string type, string createdBy,
             string modifiedBy,
-            System.DateTime? createdInValue, System.DateTime? updatedInValue, out int totalItemsFound, int pageNo = 1,
-            int itemsOnPage = 10);
+            System.DateTime? createdInValue, System.DateTime? updatedInValue, out int totalItemsFound, int pageNo,
+            int itemsOnPage);
 
         /// <summary>
         /// Returns a relative page link, Folder.aspx for a folder and Item.aspx for any other
