@@ -47,11 +47,10 @@ namespace RenriZa
             }
             else
             {
-                // Kept in session because the postback reads these instead of the query string.
-                Session["actionUniqueName"] = actionUniqueName;
-                // An entityId left from an earlier edit in the same session stays in place when
-                // the query has none.
-                if (!string.IsNullOrEmpty(entityId)) Session["entityId"] = entityId;
+                // Kept in the page's view state because the postback reads these instead of the
+                // query string; each editor window keeps its own.
+                ViewState["actionUniqueName"] = actionUniqueName;
+                if (!string.IsNullOrEmpty(entityId)) ViewState["entityId"] = entityId;
 
                 var currentUserContext = UserContextHolder.GetCurrentUserContext();
 
@@ -80,9 +79,9 @@ namespace RenriZa
 
         private void SendContent()
         {
-            string actionUniqueName = (string)Session["actionUniqueName"];
+            string actionUniqueName = (string)ViewState["actionUniqueName"];
             // May be null when no entity was given; it is passed on as it is.
-            string entityId = (string)Session["entityId"];
+            string entityId = (string)ViewState["entityId"];
             
             if (string.IsNullOrEmpty(actionUniqueName))
             {

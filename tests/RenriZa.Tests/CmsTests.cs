@@ -108,5 +108,14 @@ namespace RenriZa.Tests
             Assert.StartsWith("<script type='text/javascript'>window.parent.CancleCloseFacebox();</script>",
                 Site.Text(site.PostBack(Site.Text(site.Get(memo)), memo, "ctl02$textBox", "From the editor", "ctl02$btnOK", "OK")));
         }
+
+        [Fact]
+        public void ActionControllerClosesThePopUpAndReloadsTheEditorAfterAnActionThatRefreshes()
+        {
+            var site = Site.SignedIn();
+            const string dialog = "/Frontend/ActionController.aspx?ActionID=ArchiveAndReload&EntityID=report-03";
+            Assert.StartsWith("<script type='text/javascript'>window.parent.FboxClose();</script>",
+                Site.Text(site.PostBack(Site.Text(site.Get(dialog)), dialog, "ctl02$btnOK", "OK")));
+        }
     }
 }

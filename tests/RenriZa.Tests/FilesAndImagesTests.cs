@@ -112,6 +112,17 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void EditHtmlSendsEachWindowsTextToItsOwnAction()
+        {
+            var site = Site.SignedIn();
+            const string memo = "/EditHtml.aspx?actionUniqueName=EditMemo&entityId=report-04";
+            string first = Site.Text(site.Get(memo));
+            site.Get("/EditHtml.aspx?actionUniqueName=EditNotes&entityId=e1");
+            Assert.Contains("window.close();", Site.Text(site.PostBack(first, memo, "htmlEditor", "From the first window", "Button1", "Save")));
+            Assert.Contains(">From the first window</textarea>", Site.Text(site.Get(memo)));
+        }
+
+        [Fact]
         public void AssemblyResourcesAreServedFromAppResource()
         {
             Assert.StartsWith("/*\n * WebForm.js", Site.Text(Site.SignedIn().Get("/App_Resource/System.Web/webform.js")));

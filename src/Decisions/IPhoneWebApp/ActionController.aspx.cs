@@ -32,10 +32,9 @@ namespace Decisions.IPhoneWebApp
 			if ( string.IsNullOrEmpty( actionID ) )
 				throw new InvalidOperationException( "ActionID parameter is empty" );
 
-			string entityID = Server.UrlDecode( Request[ "EntityID" ] );
+			string entityID = Request[ "EntityID" ];
 			if ( string.IsNullOrEmpty( entityID ) )
 				throw new InvalidOperationException( "EntityID parameter is empty" );
-			entityID = Server.UrlDecode( entityID );
 
 			BaseActionType action = RepositoryFactory.GetInstance().ActionsRepository().GetActionInfo(Request.GetCurrentContext(), Server.UrlDecode( actionID ) );
 			if (action == null)

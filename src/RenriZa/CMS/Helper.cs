@@ -139,7 +139,7 @@ namespace RenriZa.CMS
 			{
 				string newUrl = "";
 				if (HttpContext.Current != null)
-					newUrl = HttpContext.Current.Request.ApplicationPath + "/SLUI" +
+					newUrl = HttpContext.Current.Request.ApplicationPath.TrimEnd('/') + "/SLUI" +
 						originalUrl.Substring(1).Replace("//", "/");
 				else
 					throw new ArgumentException("Invalid URL: Relative URL not allowed.");

@@ -42,15 +42,13 @@ namespace RenriZa.Frontend
 
       ActionFrom actionFrom = ActionFrom.Cms;
 
-      // EntityID is URL-decoded twice, here and again below. A literal '%' in an id would
-      // therefore be decoded a second time.
-      string entityId = Server.UrlDecode(Request["EntityID"]);
+      // EntityID comes already URL-decoded by the request, so a literal '%' or '+' in an id stays.
+      string entityId = Request["EntityID"];
       
       if (string.IsNullOrEmpty(entityId))
       {
         throw new InvalidOperationException("EntityID parameter is empty");
       }
-      entityId = Server.UrlDecode(entityId);
 
 
       BaseActionType action = Decisions.IPhoneWebApp.RepositoryFactory.GetInstance().ActionsRepository().GetActionInfo(RequestHelper.GetCurrentContext(Request), Server.UrlDecode(actionId));

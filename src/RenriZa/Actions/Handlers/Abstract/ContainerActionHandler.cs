@@ -86,12 +86,16 @@ namespace RenriZa.Actions.Handlers.Abstract
                 response.Redirect("~/IPhone/Folders.aspx");
             string viewName = path;
             response.Clear();
-            // A script is written only for the mobile front end. For any other source the response
-            // is left empty and then ended.
+            // Each front end gets its own script: the mobile one goes to the entity's page, the
+            // console closes its popup and reloads the parent window.
             if (_actionFrom == ActionFrom.Iphone)
             {
                 // Hides the modal and reloads the top window so the whole page shows the entity.
                 response.Write(String.Format("<script type='text/javascript'>DECISIONS.dialog_boxes.hideActiveModalBox();top.window.location='{0}IPhone/{1}';</script>", RequestHelper.GetAppAbsoluteRoot(httpContext.Request), System.Web.HttpUtility.JavaScriptStringEncode(viewName)));
+            }
+            else if (_actionFrom == ActionFrom.Cms)
+            {
+                response.Write("<script type='text/javascript'>window.parent.FboxClose();</script>");
             }
             // Ending the response keeps the rest of the page from being rendered after the script.
             response.End();

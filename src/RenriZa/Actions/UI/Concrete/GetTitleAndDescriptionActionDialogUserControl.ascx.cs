@@ -10,8 +10,8 @@ namespace RenriZa.Actions.UI.Concrete
     {
         
         /// <summary>
-        /// The fields are overwritten on every call, including postbacks, so text the user posts
-        /// back is replaced by the values passed in.
+        /// The fields are set on every call, including postbacks; the host pages call this in
+        /// Page_Init, before the posted text is loaded, so the text the user posts back wins.
         /// </summary>
         public void SetupDialog(String title, String strLabel, TitleAndDescription titleAndDescription)
         {
