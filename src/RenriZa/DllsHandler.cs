@@ -27,6 +27,8 @@ namespace RenriZa
             // no Dll name, sent back all of the dll names
             if (String.IsNullOrEmpty(dllName))
             {
+                // The list has one fixed address and changes with the dlls, so it is not kept.
+                context.Response.Cache.SetCacheability(System.Web.HttpCacheability.NoCache);
                 var fileData = DecisionsFramework.ServiceClientFactory.GetInstance().GetServiceFetcherClient().GetDLLList(InstallType.Web);
                 XmlSerializer serializer = new XmlSerializer(typeof(DecisionsFramework.Data.DataTypes.FileInfoData[]));
                 StringWriter sw = new StringWriter();
@@ -44,9 +46,9 @@ namespace RenriZa
                 // get the loaded dlls timespan
                 // the name is partially based upon the timespan, so different users get the right version from the cache
                 var key = String.Format("{0}{1}.comps", dllName, timespan);
-                if (context.Application[key] != null)
+                if (context.Cache[key] != null)
                 {
-                    memStreamSource = context.Application[key] as MemoryStream;
+                    memStreamSource = context.Cache[key] as MemoryStream;
                 }
 
                 if (memStreamSource == null)
@@ -67,10 +69,8 @@ namespace RenriZa
                     }
                 }
 
-                // cache the results
-                context.Application.Lock();
-                context.Application[key] = memStreamSource;
-                context.Application.UnLock();
+                // cache the results (dropped after a day unused)
+                context.Cache.Insert(key, memStreamSource, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.FromDays(1));
 
                 // send it to the UI
                 context.Response.BufferOutput = false;

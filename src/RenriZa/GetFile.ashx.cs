@@ -56,10 +56,11 @@ namespace RenriZa {
                 context.Response.Flush();
                 context.Response.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                context.Response.Write(e.Message);
-                context.Response.Write(e.StackTrace);
+                // The client learns only that the file could not be downloaded, not why.
+                context.Response.StatusCode = 500;
+                context.Response.Write("The file could not be downloaded.");
             }
             finally
             {

@@ -19,6 +19,7 @@ namespace RenriZa
         {
             var request = context.Request;
             var response = context.Response;
+            bool sending = false;
 
             try
             {
@@ -41,6 +42,7 @@ namespace RenriZa
                     int bufferSize = 50000;
                     int offset = 0;
 
+                    response.Clear();
                     if (request.Headers["Range"] != null)
                     {
                         response.StatusCode = 206;
@@ -48,7 +50,6 @@ namespace RenriZa
                         offset = Convert.ToInt32(range[1]);
                     }
 
-                    response.Clear();
                     response.Buffer = false;
                     
                     // Headers
@@ -74,7 +75,7 @@ namespace RenriZa
                     //Check if the file is a know file.
                     //if it is return the file content type so that browsers can display or download accordingly.
                     string extension = System.IO.Path.GetExtension(file.FileName);
-                    if (extension != null)
+                    if (!string.IsNullOrEmpty(extension))
                     {
                         var ext = extension.Substring(1);
                         if (MimeTypesHolder.MimeTypes.ContainsKey(ext))
@@ -104,6 +105,7 @@ namespace RenriZa
                         if (response.IsClientConnected)
                         {
                             //write it
+                            sending = true;
                             response.OutputStream.Write(fileData.Contents, 0, fileData.Contents.Length);
                             response.Flush();
 
@@ -118,10 +120,16 @@ namespace RenriZa
 
                 }
             }
-            catch (Exception excp)
+            catch (Exception)
             {
-                context.Response.Write(excp.Message);
-                context.Response.Write(excp.StackTrace);
+                // The client learns only that the file could not be served, and only before the file
+                // has begun; after that the download just ends short of its length.
+                if (!sending)
+                {
+                    response.ClearHeaders();
+                    response.StatusCode = 500;
+                    response.Write("The file could not be served.");
+                }
             }
             finally
             {

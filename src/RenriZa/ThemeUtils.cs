@@ -496,10 +496,10 @@ namespace RenriZa
                     foreach (var pair in ThemeUtils.GetAliases(fragment))
                     {
                         var key = pair.Value;
-                        // Replace swaps every "C" in the key, not only the first one. For example,
-                        // "C-Accent" becomes "S-Accent", which matches a brush made by
-                        // GetSolidColorBrush from that color.
-                        if (key.StartsWith("C")) key = key.Replace("C", "S");
+                        // Only the leading "C" becomes "S". For example, "C-Accent" becomes
+                        // "S-Accent", which matches a brush made by GetSolidColorBrush from that
+                        // color.
+                        if (key.StartsWith("C")) key = "S" + key.Substring(1);
                         var brushDefinition = brushes.FirstOrDefault(p => ((XAttribute)p.First).Value.Equals(key));
                         if (brushDefinition != null)
                         {
@@ -534,7 +534,7 @@ namespace RenriZa
                     {
                         var key = themeBrush.Color;
                         if (key.StartsWith("C"))
-                            key = key.Replace("C", "S");
+                            key = "S" + key.Substring(1);
 
                         brushDefinition = brushes.FirstOrDefault(p => ((XAttribute)p.First).Value.Equals(key));
                     }

@@ -153,8 +153,8 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         public string GetFlowIdByAlias(AbstractUserContext ctx, string alias) { StandInServer.ResolveAccountId(ctx); return StandInServer.FlowIdByAlias(alias); }
         public ElementType[] GetElementAttributesByDesignerId(AbstractUserContext ctx, string designerId) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementTypesOf(designerId); }
         public ElementRegistration[] FindConfigurationsInFolderByName(AbstractUserContext ctx, string folderId, string name) { StandInServer.ResolveAccountId(ctx); return StandInServer.FindElements(folderId, name); }
-        public ElementRegistration GetByID(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementRegistration(id); }
-        public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementConfiguration(id); }
+        public ElementRegistration GetByID(AbstractUserContext ctx, string id) { return StandInServer.ElementRegistration(id, StandInServer.ResolveAccountId(ctx)); }
+        public byte[] GetAnyConfigurationData(AbstractUserContext ctx, string id) { return StandInServer.ElementConfiguration(id, StandInServer.ResolveAccountId(ctx)); }
         public bool Exists(AbstractUserContext ctx, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.ElementExists(id); }
         public string CreateElement(AbstractUserContext ctx, string folderId, string name, string templateId, ElementType type, string behavior, string id) { StandInServer.ResolveAccountId(ctx); return StandInServer.CreateElement(folderId, name, type, id); }
     }

@@ -115,13 +115,21 @@ namespace DecisionsFramework
             lock (sync) element.SetAttributeValue(name, value);
         }
 
-        internal static ElementRegistration ElementRegistration(string id)
+        internal static ElementRegistration ElementRegistration(string id, string accountId)
         {
-            var element = FindElement(id, null);
+            var element = ReadableElement(id, accountId);
             return new ElementRegistration { ComponentRegistrationId = id, EntityName = (string)element.Attribute("name"), ElementAttribute = TypesOf(element) };
         }
 
         /// <summary>An element's configuration: its definition as stored.</summary>
-        internal static byte[] ElementConfiguration(string id) { return Encoding.UTF8.GetBytes(FindElement(id, null).ToString()); }
+        internal static byte[] ElementConfiguration(string id, string accountId) { return Encoding.UTF8.GetBytes(ReadableElement(id, accountId).ToString()); }
+
+        /// <summary>An element whose "readers" names accounts (separated by ';') is read by those accounts only.</summary>
+        private static XElement ReadableElement(string id, string accountId)
+        {
+            var element = FindElement(id, null);
+            if (element.Attribute("readers") != null && !((string)element.Attribute("readers")).Split(';').Contains(accountId)) throw Fault(30026, "The account may not read " + id);
+            return element;
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the platform's server, continued: the saved themes (the seed's Themes: name, colours,
-// gradient colours, style sheet) that the theme handlers, the splash screen and the host pages read.
+// gradient colours, style sheet, brush mappings) that the theme handlers, the splash screen and the host pages read.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -28,7 +28,8 @@ namespace DecisionsFramework
             {
                 Timestamp = (DateTime)theme.Attribute("modified"),
                 Colors = theme.Elements("Color").Select(c => new ThemeColor { Name = (string)c.Attribute("name"), Color = (string)c.Attribute("value") }).ToArray(),
-                Gradients = new ThemeGradient[0], Fonts = new ThemeFont[0], Images = new ThemeImage[0], Defaults = new ThemeDefault[0], Brushes = new ThemeBrush[0]
+                Gradients = new ThemeGradient[0], Fonts = new ThemeFont[0], Images = new ThemeImage[0], Defaults = new ThemeDefault[0],
+                Brushes = theme.Elements("Brush").Select(b => new ThemeBrush { Category = (string)b.Attribute("category"), Control = (string)b.Attribute("control"), Property = (string)b.Attribute("property"), Color = (string)b.Attribute("color") }).ToArray()
             };
         }
 

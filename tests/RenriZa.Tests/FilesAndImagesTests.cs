@@ -45,6 +45,8 @@ namespace RenriZa.Tests
             AssertPng(site.Get("/SvgImage.axd?svgFile=svg/circle&width=32&height=32"), 32, 32);
             AssertPng(site.Get("/ImageProxy.ashx?image=" + WebUtility.UrlEncode(Site.Url + "/GetLogo.ashx")), 4, 4);
             Assert.Equal(HttpStatusCode.InternalServerError, site.Get("/ImageProxy.ashx?image=ftp://127.0.0.1/x.png").StatusCode);
+            // An address of the server's own network other than the site itself (here the Service Host Manager) is refused.
+            Assert.Contains("BAD REQUEST", Site.Text(site.Get("/ImageProxy.ashx?image=" + WebUtility.UrlEncode(System.Environment.GetEnvironmentVariable("SHM_URL")))));
         }
 
         [Fact]
@@ -67,10 +69,25 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void FilesWithoutExtensionDownloadAndFailedDownloadsNameNoCause()
+        {
+            var site = Site.SignedIn();
+            Assert.Equal("Read me", Site.Text(site.Get("/LargeFileHandler.ashx?fileReferenceId=file-readme")));
+            var large = site.Get("/LargeFileHandler.ashx?fileReferenceId=file-none");
+            Assert.Equal(HttpStatusCode.InternalServerError, large.StatusCode);
+            Assert.Equal("The file could not be served.", Site.Text(large));
+            var file = site.Get("/GetFile.ashx?ActionUniqueName=DownloadFile&EntityID=file-none");
+            Assert.Equal(HttpStatusCode.InternalServerError, file.StatusCode);
+            Assert.Equal("The file could not be downloaded.", Site.Text(file));
+        }
+
+        [Fact]
         public void DllAndElementRegistrationHandlersZipWhatTheyServe()
         {
             var site = Site.SignedIn();
-            Assert.Contains("<FileName>DecisionsFramework.dll</FileName>", Site.Text(site.Get("/DllsHandler.axd")));
+            var list = site.Get("/DllsHandler.axd");
+            Assert.Contains("<FileName>DecisionsFramework.dll</FileName>", Site.Text(list));
+            Assert.True(list.Headers.CacheControl.NoCache);
             var dll = site.Get("/DllsHandler.axd?dllName=DecisionsFramework.dll&timespan=7");
             Assert.Equal("attachment; filename=DecisionsFramework.dll7.comps", dll.Content.Headers.ContentDisposition.ToString());
             Assert.Equal("DecisionsFramework.dll7.comps", SingleEntry(dll).Name);
@@ -82,6 +99,14 @@ namespace RenriZa.Tests
             Assert.Equal("flowgreet.7.data", configuration.Name);
             Assert.Contains("expression=\"'Hello, ' + Name\"", new StreamReader(configuration.Open()).ReadToEnd());
             Assert.Equal(HttpStatusCode.InternalServerError, site.Get("/ElementRegistrationHandler.axd?id=flow-greet").StatusCode);
+        }
+
+        [Fact]
+        public void ElementRegistrationIsServedOnlyToUsersWhoMayReadIt()
+        {
+            const string path = "/ElementRegistrationHandler.axd?id=rule-payroll&timespan=25";
+            Assert.Equal("rulepayroll.25", SingleEntry(Site.SignedIn("admin@example.com", "admin123").Get(path)).Name);
+            Assert.Equal(HttpStatusCode.InternalServerError, Site.SignedIn().Get(path).StatusCode);
         }
 
         [Fact]

@@ -36,6 +36,14 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void AliasesAndSavedBrushMappingsCopyTheBrushOfTheirColor()
+        {
+            string ocean = Site.Text(Site.SignedIn().Get("/SLUI/ThemeHandler.ashx?theme=Ocean&timeSpan=1"));
+            Assert.Contains("x:Key=\"AccentBrush\" Color=\"{StaticResource C-AccentColor}\"", ocean);
+            Assert.Contains("x:Key=\"Form.Button.Background\" Color=\"{StaticResource C-AccentColor}\"", ocean);
+        }
+
+        [Fact]
         public void StyleSheetAndSplashScreenFollowTheThemeCookieOrThePortalTheme()
         {
             var site = Site.SignedIn();

@@ -44,13 +44,13 @@ namespace RenriZa.Code
 
       internal static void RegisterEventListeners()
       {
-         // The flag is set only once a session registers, so calls before then can start more
-         // threads.
+         // The flag is set only once a session registers; until then a call starts a thread only
+         // when no earlier one is still running.
          if (!listenerStarted)
          {
             lock (lockObj)
             {
-               if (!listenerStarted)
+               if (!listenerStarted && (listenerThread == null || !listenerThread.IsAlive))
                {
                   // HttpContext.Current is per thread, so the starting request's context is
                   // captured and restored on the new thread.
@@ -62,6 +62,7 @@ namespace RenriZa.Code
                         ListenEvents();
                   });
                   Thread t = new Thread(ts);
+                  listenerThread = t;
                   t.Start();
                }
             }
@@ -71,6 +72,7 @@ namespace RenriZa.Code
 
 
       static bool listenerStarted = false;
+      static Thread listenerThread;
 
         static void ListenEvents()
         {

@@ -11,8 +11,8 @@ using System.IO;
 namespace RenriZa.Handlers
 {
    /// <summary>
-   /// Serves one configuration element, or its raw data, as a zip, cached in application state per
-   /// id, flag and timespan.
+   /// Serves one configuration element, or its raw data, as a zip, cached per id, flag, timespan and
+   /// user.
    /// </summary>
    public class ElementRegistrationHandler : IHttpHandler
    {
@@ -46,11 +46,12 @@ namespace RenriZa.Handlers
          // Braces and dashes are stripped from the id, e.g. "{ab-cd}" with timespan "42" gives
          // "abcd.42".
          string fileName = id.Replace("{", "").Replace("}", "").Replace("-", "") + "." + timeSpan;
-         string configDataCacheKey = String.Format("{0}.{1}.{2}.comp", id, isConfigData, timeSpan);
+         // The key names the user, so what was fetched under one user's rights is served to that user only.
+         string configDataCacheKey = String.Format("{0}.{1}.{2}.{3}.comp", id, isConfigData, timeSpan, context.User.Identity.Name);
 
-         if (context.Application[configDataCacheKey] != null)
+         if (context.Cache[configDataCacheKey] != null)
          {
-            ms = context.Application[configDataCacheKey] as MemoryStream;
+            ms = context.Cache[configDataCacheKey] as MemoryStream;
          }
          if (ms == null)
          {
@@ -71,8 +72,8 @@ namespace RenriZa.Handlers
                using (ZipFile zip = new ZipFile())
                {
                   zip.CompressionLevel = Ionic.Zlib.CompressionLevel.BestSpeed;
-                  // Encoding.Default is the system ANSI code page on .NET Framework.
-                  zip.AddEntry(fileName, sw.ToString(), System.Text.Encoding.Default);
+                  // UTF-8 keeps every character of the element.
+                  zip.AddEntry(fileName, sw.ToString(), System.Text.Encoding.UTF8);
                   zip.Save(ms);
                }
             }
@@ -91,10 +92,9 @@ namespace RenriZa.Handlers
 
          }
 
-         // The stream is stored under the application lock on every request, including cache hits.
-         context.Application.Lock();
-         context.Application[configDataCacheKey] = ms;
-         context.Application.UnLock();
+         // The stream is stored in the cache on every request, including cache hits; the cache drops it
+         // after a day unused.
+         context.Cache.Insert(configDataCacheKey, ms, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.FromDays(1));
 
          context.Response.BufferOutput = false;
 

@@ -58,8 +58,9 @@ namespace RenriZa.Helpers
          // outside the temp folder.
          if (!IsInsideFolder(GetTempFileDataDirectory(), fullFilePath))
             throw new FileNotFoundException("File not found.", fileName);
-         FileStream fs = File.OpenRead(fullFilePath);
-         byte[] fileContentsArray = StreamToBytes(fs);
+         byte[] fileContentsArray;
+         using (FileStream fs = File.OpenRead(fullFilePath))
+            fileContentsArray = StreamToBytes(fs);
          FileData tempFile = new FileData(fileName, fileContentsArray);
          return tempFile;
       }
