@@ -27,8 +27,6 @@ namespace RenriZa
             // no Dll name, sent back all of the dll names
             if (String.IsNullOrEmpty(dllName))
             {
-                // The list has one fixed address and changes with the dlls, so it is not kept.
-                context.Response.Cache.SetCacheability(System.Web.HttpCacheability.NoCache);
                 var fileData = DecisionsFramework.ServiceClientFactory.GetInstance().GetServiceFetcherClient().GetDLLList(InstallType.Web);
                 XmlSerializer serializer = new XmlSerializer(typeof(DecisionsFramework.Data.DataTypes.FileInfoData[]));
                 StringWriter sw = new StringWriter();

@@ -85,9 +85,7 @@ namespace RenriZa.Tests
         public void DllAndElementRegistrationHandlersZipWhatTheyServe()
         {
             var site = Site.SignedIn();
-            var list = site.Get("/DllsHandler.axd");
-            Assert.Contains("<FileName>DecisionsFramework.dll</FileName>", Site.Text(list));
-            Assert.True(list.Headers.CacheControl.NoCache);
+            Assert.Contains("<FileName>DecisionsFramework.dll</FileName>", Site.Text(site.Get("/DllsHandler.axd")));
             var dll = site.Get("/DllsHandler.axd?dllName=DecisionsFramework.dll&timespan=7");
             Assert.Equal("attachment; filename=DecisionsFramework.dll7.comps", dll.Content.Headers.ContentDisposition.ToString());
             Assert.Equal("DecisionsFramework.dll7.comps", SingleEntry(dll).Name);
