@@ -397,10 +397,9 @@ namespace RenriZa
                             strSb.Append(",");
                         }
                     }
-                    // Removes the comma after the last property. If the object had no properties,
-                    // this removes the separator after the previous input instead.
+                    // Removes the comma after the last property, if the object had any.
                     int lastComma = strSb.ToString().LastIndexOf(',');
-                    if (lastComma >= 0)
+                    if (lastComma >= 0 && lastComma == strSb.Length - 1)
                         strSb.Remove(lastComma, 1);
 
                     strSb.Append(dataDescription.IsList ? "}]," : "},");
@@ -445,10 +444,10 @@ namespace RenriZa
             response.Output.Write(NewLine);
             response.Output.Write("<span style='font-weight:bold'>Xml Serialized:-</span>");
             response.Output.Write(NewLine);
-            response.Output.Write(GetXmlString(tObj));
+            response.Output.Write(GetXmlString(tObj ?? new DataDescription[0]));
             response.Output.Write("<span style='font-weight:bold'>Json serialized:-</span>");
             response.Output.Write(NewLine);
-            response.Output.Write(GetJsonString(tObj));
+            response.Output.Write(GetJsonString(tObj ?? new DataDescription[0]));
         }
 
         private string GetExampleString()

@@ -73,7 +73,6 @@ namespace RenriZa
                 if (String.IsNullOrEmpty(userName) && String.IsNullOrEmpty(password))
                 {
                     userName = Request.QueryString["userName"];
-                    password = Request.QueryString["password"];
                 }
 
                 var path = symbolString.Substring(0, symbolString.LastIndexOf("/", StringComparison.Ordinal));
@@ -148,7 +147,7 @@ namespace RenriZa
                     var nativeType = decisionsType as DecisionsNativeType;
                     if (nativeType != null)
                         type = nativeType.ToNativeType();
-                    if (!type.IsPrimitive && type != typeof(string) && !isComplex)
+                    if ((type == null || !type.IsPrimitive && type != typeof(string)) && !isComplex)
                         isComplex = true;
                 }
             }
@@ -196,7 +195,7 @@ namespace RenriZa
                 var passwordDiv = new HtmlGenericControl("div");
 
                 userNameDiv.InnerHtml = String.Format("<span class='params'>userName:</span> {0}", HttpUtility.HtmlEncode(userName));
-                passwordDiv.InnerHtml = String.Format("<span class='params'>password:</span> {0}", HttpUtility.HtmlEncode(password));
+                passwordDiv.InnerHtml = "<span class='params'>password:</span> User's password";
                 mainDiv.Controls.Add(userNameDiv);
                 mainDiv.Controls.Add(passwordDiv);
 
@@ -206,8 +205,8 @@ namespace RenriZa
             xmlSpan.Attributes.Add("class", "xmlSpan");
             jsonSpan.Attributes.Add("class", "xmlSpan");
 
-            xmlSpan.InnerHtml = GetXml(tObj);
-            jsonSpan.InnerHtml = GetJsonString(tObj);
+            xmlSpan.InnerHtml = GetXml(tObj ?? new DataDescription[0]);
+            jsonSpan.InnerHtml = GetJsonString(tObj ?? new DataDescription[0]);
 
             xml.Controls.Add(xmlSpan);
             json.Controls.Add(jsonSpan);
@@ -303,7 +302,7 @@ namespace RenriZa
                     builder.Append(dataDescription.Name);
                     builder.Append('\"');
                     builder.Append(dataDescription.IsList ? ":[{" : ":{");
-                    var complexProperties = type.GetProperties();
+                    var complexProperties = type != null ? type.GetProperties() : new PropertyInfo[0];
 
                     foreach (var propertyInfo in complexProperties)
                     {
@@ -319,7 +318,7 @@ namespace RenriZa
                     }
 
                     int char2Remove = builder.ToString().LastIndexOf(',');
-                    if (char2Remove >= 0) builder.Remove(char2Remove, 1);
+                    if (char2Remove >= 0 && complexProperties.Length > 0) builder.Remove(char2Remove, 1);
                     builder.Append(dataDescription.IsList ? "}]," : "},");
                     builder.Append("</span>");
                     builder.Append("<span class='cl' ></span>");

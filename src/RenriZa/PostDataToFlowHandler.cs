@@ -36,7 +36,7 @@ namespace RenriZa
             
             if (flowName != null)
             {
-                folderName = flowName.Substring(0, flowName.LastIndexOf("/", StringComparison.Ordinal));
+                folderName = flowName.Substring(0, Math.Max(0, flowName.LastIndexOf("/", StringComparison.Ordinal)));
                 methodName = flowName.Substring(flowName.LastIndexOf("/", StringComparison.Ordinal)+1);
             }
 

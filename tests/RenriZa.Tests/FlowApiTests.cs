@@ -117,12 +117,41 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void RestModuleRunsAMethodWithoutParametersForAnyoneAndTakesAnEmptyXmlBodyAndAFormPostWithACharset()
+        {
+            Assert.Equal("False", Site.Text(new Site().Get("/Primary/REST/SupportService/IsSimulatedOutageActive")));
+
+            string session = Session();
+            var empty = Post("/Primary/REST/AccountService/GetCurrentAccountID?sessionid=" + session + "&outputtype=json", new StringContent("<Parameters></Parameters>", Encoding.UTF8, "text/xml"));
+            Assert.Equal("\"user@example.com\"", Site.Text(empty));
+            var form = Post("/Primary/REST/AccountService/GetCurrentAccountID", new StringContent(
+                WebUtility.UrlEncode("{\"sessionid\":\"" + session + "\",\"outputtype\":\"json\"}"), Encoding.UTF8, "application/x-www-form-urlencoded"));
+            Assert.Equal("\"user@example.com\"", Site.Text(form));
+        }
+
+        [Fact]
         public void ApiModuleHostsTheServiceThenRedirectsAGetAndProxiesAPost()
         {
             Assert.Equal(Site.Url + "/Primary/API/Echo", Site.Location(new Site().Get("/Primary/API/Echo")));
             Assert.Equal(HttpStatusCode.NotFound, new Site().Get("/Primary/API/Nope").StatusCode);
             var proxied = Post("/Primary/API/Echo", new StringContent("<ping>1</ping>", Encoding.UTF8, "text/xml"), "urn:Ping");
             Assert.Equal("<Received service=\"Echo\" action=\"urn:Ping\">&lt;ping&gt;1&lt;/ping&gt;</Received>", Site.Text(proxied));
+        }
+
+        [Fact]
+        public void ApiModuleAnswersAnErrorWhenTheProxiedPostFails()
+        {
+            new Site().Get("/Primary/API/Echo");
+            // The service the stand-in hosts refuses a name in another case (400), which the module takes.
+            var refused = Post("/Primary/API/echo", new StringContent("<ping>1</ping>", Encoding.UTF8, "text/xml"), "urn:Ping");
+            Assert.Equal(HttpStatusCode.NotFound, refused.StatusCode);
+        }
+
+        [Fact]
+        public void DateTimeSurrogateLeavesAMinimumDateWithoutSetterAsItIs()
+        {
+            var value = new { Due = System.DateTime.MinValue };
+            Assert.Same(value, new RenriZa.API.DateTimeSurrogate().GetObjectToSerialize(value, typeof(object)));
         }
 
         [Fact]

@@ -71,7 +71,9 @@ namespace RenriZa.API
                         {
                             System.Threading.Thread.Sleep(100);
                         }
-                        if (service.HostService(serviceName) == HostStatus.ServiceNotFound)
+                        HostStatus hostStatus = service.HostService(serviceName);
+                        ((IClientChannel)service).Close();
+                        if (hostStatus == HostStatus.ServiceNotFound)
                         {
                             context.Response.StatusCode = 404;
                             context.Response.End();
@@ -95,6 +97,8 @@ namespace RenriZa.API
                                 {
                                     CompleteSoapServiceCallAsProxy(fetchUrl);
                                 }
+                                else
+                                    throw;
                             }
                         }
                     }
@@ -122,6 +126,8 @@ namespace RenriZa.API
             factory.Endpoint.Address = new EndpointAddress(new Uri(factory.Endpoint.Address.Uri, instanceName + "/activationservice"));
 
             IActivationService proxy = factory.CreateChannel();
+            // Closing the channel closes its factory (which closes the channel again under Mono, hence the state check).
+            ((IClientChannel)proxy).Closed += delegate { if (factory.State == CommunicationState.Opened) factory.Close(); };
             return proxy;
         }
 
@@ -138,7 +144,9 @@ namespace RenriZa.API
             httpWebRequest.ContentLength = context.Request.ContentLength;
             httpWebRequest.Headers["Accept-Encoding"] = context.Request.Headers["Accept-Encoding"];
             httpWebRequest.Headers["SOAPAction"] = context.Request.Headers["SOAPAction"];
-            System.IO.Stream inputStream = context.Request.GetBufferlessInputStream();
+            // The buffered body, read from its start: the 404 retry sends it again.
+            context.Request.InputStream.Position = 0;
+            System.IO.Stream inputStream = new System.IO.MemoryStream(context.Request.BinaryRead(context.Request.TotalBytes));
             System.IO.Stream serviceCallInputStream = httpWebRequest.GetRequestStream();
             CopyStream(inputStream, serviceCallInputStream);
             inputStream.Close();

@@ -50,7 +50,7 @@ namespace RenriZa.API
             }
             else
             {
-                var dateTimeProps = obj.GetType().GetProperties().Where(p => p.PropertyType == typeof(DateTime) && (DateTime)p.GetValue(obj, null) == DateTime.MinValue);
+                var dateTimeProps = obj.GetType().GetProperties().Where(p => p.PropertyType == typeof(DateTime) && p.CanWrite && (DateTime)p.GetValue(obj, null) == DateTime.MinValue);
                 dateTimeProps.ToList().ForEach(p => p.SetValue(obj, DateTime.MinValue.ToUniversalTime(), null));
                 return obj;
             }

@@ -117,7 +117,7 @@ namespace RenriZa.API
                         {
                             string requestFromPostDataString = sr.ReadToEnd();
 
-                            if (context.Request.ContentType == "application/x-www-form-urlencoded")
+                            if (context.Request.ContentType.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
                             {
                                 string decodedString = context.Server.UrlDecode(requestFromPostDataString);
                                 inputRaw = decodedString;
@@ -141,7 +141,7 @@ namespace RenriZa.API
                         {
                             deserializedObject = xser.Deserialize(reader);
                         }
-                        foreach (Object o in (deserializedObject as IEnumerable))
+                        foreach (Object o in (deserializedObject as IEnumerable) ?? new Object[0])
                         {
                             XmlNode node = o as XmlNode;
 
@@ -224,7 +224,7 @@ namespace RenriZa.API
                             }
 
                             var param = methodInfo.MethodParameters.FirstOrDefault();
-                            if( !acceptableAuthParameterTypes.Contains( param.TypeInfo.NodeInfo.FullTypeName ) )
+                            if( param == null || !acceptableAuthParameterTypes.Contains( param.TypeInfo.NodeInfo.FullTypeName ) )
                             {
                                 (userContext as WebHostWrappedUserContext).WrappedUserContext = new LocalMachineUserContext();
                             }
