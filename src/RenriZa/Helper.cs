@@ -143,7 +143,7 @@ namespace RenriZa
 
         public static ForceMode GetForceMode(RewriteContext context)
         {
-            string urlMatchMode = context.ResolveLocation(@"(?i){0}/?$", "(STUDIOH|STUDIOS|STUDIO|HUI|SL|H|NoSL|T|M)");
+            string urlMatchMode = context.ResolveLocation(@"(?i)/{0}/?$", "(STUDIOH|STUDIOS|STUDIO|HUI|SL|H|NoSL|T|M)");
             ForceMode fm = ForceMode.None;
             Regex url = new Regex(urlMatchMode, RegexOptions.IgnoreCase);
 
@@ -250,7 +250,7 @@ namespace RenriZa
             }
             else
             {
-                if (IsMobileRequest())
+                if (IsMobileRequest() && !IsTabletRequest())
                 {
                     context.AddToQueryString(FORCE_MOBILE_PARAMETER, "true");    
                     context.AddToQueryString(CONTEXT_DISPLAY_TYPE, ((int)DisplayType.Mobile).ToString("d"));
@@ -385,7 +385,7 @@ namespace RenriZa
             bool isContent = false;
             if (HttpContext.Current != null && HttpContext.Current.Request != null)
             {
-                string url = HttpContext.Current.Request.Url.AbsoluteUri;
+                string url = HttpContext.Current.Request.Url.AbsolutePath;
                 if (url.LastIndexOf(".", StringComparison.OrdinalIgnoreCase) > 0)
                 {
                     string typeUrl = url.Substring(url.LastIndexOf('.'), url.Length - url.LastIndexOf('.'));
@@ -409,10 +409,11 @@ namespace RenriZa
         public static string RemoveQueryStringByKey(string url, string key)
         {
             var uri = new Uri(url, UriKind.RelativeOrAbsolute);
-            var newQueryString = HttpUtility.ParseQueryString(uri.Query);
+            // A relative URL has no Query or left part: its text after and before the "?" stands in.
+            var newQueryString = HttpUtility.ParseQueryString(uri.IsAbsoluteUri ? uri.Query : url.Substring(url.Split('?')[0].Length));
             newQueryString.Remove(key);
 
-            var pagePathKey = uri.GetLeftPart(UriPartial.Path);
+            var pagePathKey = uri.IsAbsoluteUri ? uri.GetLeftPart(UriPartial.Path) : url.Split('?')[0];
             return newQueryString.Count > 0 ? string.Format("{0}?{1}", pagePathKey, newQueryString) : pagePathKey;
         }
 

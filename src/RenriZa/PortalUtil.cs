@@ -57,7 +57,8 @@ namespace RenriZa
             Dictionary<string, string> initParams = SetupParams();
             foreach (string Skey in HttpContext.Current.Request.QueryString.Keys)
             {
-                initParams[Skey] = HttpContext.Current.Request.QueryString[Skey];
+                if (!initParams.ContainsKey(Skey))
+                    initParams[Skey] = HttpContext.Current.Request.QueryString[Skey];
             }
             initParams["elementType"] = (string)HttpContext.Current.Items["elementType"];
             initParams["action"] = (string)HttpContext.Current.Items["action"];
@@ -137,7 +138,9 @@ namespace RenriZa
             {
                 if (initString.Length > 0)
                     initString.Append(",");
-                initString.AppendFormat("{0}={1}", item.Key, item.Value);
+                // A comma in a key or value, or an equals sign in a key, is escaped so that each
+                // entry stays one parameter.
+                initString.AppendFormat("{0}={1}", item.Key.Replace(",", "%2C").Replace("=", "%3D"), (item.Value ?? "").Replace(",", "%2C"));
             }
             return initString.ToString();
         }

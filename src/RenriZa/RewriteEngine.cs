@@ -175,7 +175,7 @@ namespace RenriZa
 						break;
 					}
 					if (rule.GetProcessingInstruction(context) == Processing.Restart)
-						i = 0; // start back at the beginning
+						i = -1; // start back at the beginning
 
 				}
 			}

@@ -24,5 +24,11 @@ namespace RenriZa.Tests
             Assert.Equal("/HUI/Home", context.Location);
             Assert.Equal("true", context.QueryString["ForceNoSL"]);
         }
+
+        [Fact]
+        public void RemovingAQueryKeyFromARelativeUrlKeepsTheRest()
+        {
+            Assert.Equal("Register.aspx?x=1", Helper.RemoveQueryStringByKey("Register.aspx?x=1&UserId=a", "UserId"));
+        }
     }
 }

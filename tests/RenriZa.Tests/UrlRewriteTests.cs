@@ -51,6 +51,7 @@ namespace RenriZa.Tests
             var site = Site.SignedIn("user@example.com", "user123");
             AssertArrivesAt(site, "/?FlowId=flow-greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/Public/Greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
+            AssertArrivesAt(site, "/h/Public/Greet", "PATH &#39;/HUI/HOME/RUNFLOW&#39; WAS NOT FOUND.");
             Assert.Equal("<Result><Result>true</Result></Result>", Site.Text(site.Get("/Public/IsAdult?Age=20")));
             AssertArrivesAt(site, "/?FolderPath=Public", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             Assert.Contains(",elementType=form,action=preview,", Site.Text(site.Get("/?FormId=f1")));
@@ -63,6 +64,21 @@ namespace RenriZa.Tests
             string nextStep = Site.Location(site.Get("/?action=PostCustomFormDataToFlow&flowTrackingId=form-flow-1&stepTrackingId=step-1&OutcomePath=Next"));
             Assert.Equal("/Primary?FlowTrackingId=form-flow-1&StepTrackingId=step-2", nextStep);
             Assert.Contains(Site.RootPage, Site.Text(site.Get(nextStep)));
+        }
+
+        [Fact]
+        public void DesignerPageKeepsTheServerParametersAndEachQueryValueWhole()
+        {
+            var site = Site.SignedIn("user@example.com", "user123");
+            string page = Site.Text(site.Get("/?FormId=f1&fetcher=elsewhere&Note=a,context=x"));
+            Assert.DoesNotContain(",fetcher=elsewhere", page);
+            Assert.Contains(",Note=a%2Ccontext=x,", page);
+        }
+
+        [Fact]
+        public void APageWhoseQueryEndsInAFileNameIsStillRewritten()
+        {
+            Assert.Contains("<title>Register</title>", Site.Text(new Site().Get("/?Register=true&logo=a.png")));
         }
 
         [Fact]
@@ -80,6 +96,7 @@ namespace RenriZa.Tests
             AssertArrivesAt(site, "/M", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/H/", "PATH &#39;/HUI/&#39; WAS NOT FOUND.");
             Assert.Contains("silverlightControlHost", Site.Text(site.Get("/SL/Error.aspx")));
+            Assert.Contains("silverlightControlHost", Site.Text(site.Get("/?InstallSilverlight=true")));
             AssertArrivesAt(site, "/Primary/Help/AccountService", "PATH &#39;/PRIMARY/HUI/SERVICEHELP/METHODINFOS&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?ProfileSessionID=1", "PATH &#39;/HUI/PROFILER/PROFILE&#39; WAS NOT FOUND.");
         }
@@ -89,6 +106,7 @@ namespace RenriZa.Tests
         {
             var site = Site.SignedIn("params@example.com", "params123");
             Assert.Equal("/Primary/?Theme=Blue", Site.Location(site.Get("/Primary/")));
+            Assert.Equal("/Primary/MyStudio?Theme=Blue", Site.Location(site.Get("/Primary/MyStudio")));
             Assert.Equal(Site.Url + "/Register.aspx?x=1", Site.Location(site.Get("/Register.aspx?x=1&UserId=a&Password=b")));
             Assert.Equal(Site.Url + "/", Site.Location(site.Get("/?clearsession=true")));
             Assert.Null(site.Cookie(".RENRIZAAUTH"));

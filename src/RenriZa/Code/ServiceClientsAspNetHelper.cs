@@ -52,7 +52,7 @@ namespace RenriZa.Code
                 {
                     names.AddRange(server.InstanceNames);
                 }
-                string namesWithBars = string.Format("({0})", string.Join("|", names.ToArray()));
+                string namesWithBars = string.Format(@"(\b{0}\b)", string.Join(@"\b|\b", names.ToArray()));
                 string appPath = HttpContext.Current.Request.ApplicationPath;
                 // If appPath is simply "/", we can't make it ""
                 //   but, if it's "/path", we need to make it "/path/"

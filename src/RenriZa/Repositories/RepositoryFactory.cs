@@ -31,12 +31,14 @@ namespace RenriZa.Repositories
         }
 
         /// <summary>
-        /// Lazy creation here is not locked, so concurrent first calls can each build a repository.
+        /// Built lazily under the same lock, so concurrent first calls share one repository.
         /// </summary>
         public IFoldersRepository FoldersRepository()
         {
             if(_foldersRepository==null)
-                _foldersRepository = new ServiceFoldersRepository();
+                lock (_syncRoot)
+                    if (_foldersRepository == null)
+                        _foldersRepository = new ServiceFoldersRepository();
             return _foldersRepository;
         }
 

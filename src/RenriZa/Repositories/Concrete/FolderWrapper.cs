@@ -6,7 +6,7 @@ namespace RenriZa.Repositories.Concrete
     /// <summary>
     /// A tree node whose HasSubfolders flag reflects only the children loaded into InnerFolders.
     /// </summary>
-    public class FolderWrapper
+    public partial class FolderWrapper
     {
         public FolderWrapper()
         {

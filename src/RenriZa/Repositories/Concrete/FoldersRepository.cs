@@ -18,11 +18,12 @@ namespace RenriZa.Repositories.Concrete
             var result = new List<FolderWrapper>();
 
             var desiredFolder = FindItemInTree(currentPath, result, tree);
+            if (desiredFolder == null)
+                return result;
             var children = new List<FolderWrapper>();
             Recurse(desiredFolder, children);
 
-            desiredFolder.Children = children.ToArray();
-            result.Add(desiredFolder);
+            result.AddRange(children);
 
             return result;
         }
@@ -88,7 +89,7 @@ namespace RenriZa.Repositories.Concrete
         }
     }
 
-    public class FolderWrapper : SimpleFolderNode
+    public partial class FolderWrapper : SimpleFolderNode
     {
         public bool IsSelected { get; set; }
         public bool IsExpanded { get; set; }

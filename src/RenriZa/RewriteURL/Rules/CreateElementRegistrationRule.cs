@@ -78,9 +78,11 @@ namespace RenriZa.RewriteURL.Rules
                         throw new Exception($"{type} already exists for id '{id}'");
 
                     // Enum.Parse is case-sensitive here, so "flow" throws while "Flow" works. Any
-                    // parsed type other than the five handled in the switch throws after the
-                    // element has already been created.
+                    // parsed type other than the five handled in the switch throws before the
+                    // element is created.
                     ElementType elementType = (ElementType)Enum.Parse(typeof(ElementType), type);
+                    if (!new[] { ElementType.Flow, ElementType.BusinessRule, ElementType.Page, ElementType.Form, ElementType.Report }.Contains(elementType))
+                        throw new Exception("Invalid type passed to create element registration");
                     if (String.IsNullOrEmpty(folderId))
                     {
                         // When neither folderID nor folderPath is supplied, the element goes into

@@ -8,7 +8,7 @@ namespace RenriZa.RewriteURL.Rules {
     /// resolved id as "folderId" or "designerId" in the query string.
     /// </summary>
     public class FolderPathRule: IRewriteRule {
-        static Regex uiSpecifiedRegex = new Regex(string.Format("{0}/(.*)", "(STUDIOH|STUDIOS|STUDIO|HUI|SL|H|NoSL|T|M)"));
+        static Regex uiSpecifiedRegex = new Regex(string.Format("^{0}/(.*)", "(STUDIOH|STUDIOS|STUDIO|HUI|SL|H|NoSL|T|M)"), RegexOptions.IgnoreCase);
         /// <summary>
         /// Group 1 is everything after the application base, so the folder path keeps its leading
         /// slash when one is present.

@@ -8,7 +8,7 @@ namespace RenriZa.RewriteURL.Rules
 	/// Sends the site root to the SLUI folder when InstallSilverlight=true is given, with case
 	/// ignored. Any other value, or no value, does not match.
 	/// </summary>
-	public class InstallSilverlightParameterRule
+	public class InstallSilverlightParameterRule : IRewriteRule
 	{
 		public const string INSTALL_SILVERLIGHT_PARAMETER_NAME = "InstallSilverlight";
 
