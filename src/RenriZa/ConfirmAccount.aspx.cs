@@ -19,8 +19,8 @@ namespace RenriZa
             Account account = client.GetAccountByConfirmationCode(confirmationCode);
             if (account != null)
             {
-                labelName.Text = string.Format("{0} {1}", account.FirstName, account.LastName);
-                labelEmail.Text = account.EmailAddress;
+                labelName.Text = Server.HtmlEncode(string.Format("{0} {1}", account.FirstName, account.LastName));
+                labelEmail.Text = Server.HtmlEncode(account.EmailAddress);
             }
         }
 

@@ -176,12 +176,12 @@ namespace RenriZa
 
         protected void Application_BeginRequest(object sender, EventArgs e)
         {
-            if (Request["UnitTesting"] != null && Request["UnitTesting"] == "1")
+            if (Request.IsLocal && Request["UnitTesting"] != null && Request["UnitTesting"] == "1")
             {
                 IsInUnitTesting = true;
                 TestContextId = Request["TestContextId"];
             }
-            if (Request["UnitTesting"] != null && Request["UnitTesting"] == "0")
+            if (Request.IsLocal && Request["UnitTesting"] != null && Request["UnitTesting"] == "0")
             {
                 IsInUnitTesting = false;
                 TestContextId = null;
@@ -262,7 +262,7 @@ namespace RenriZa
 
                     // Check UserID + Password
                     String userID = HttpContext.Current.Request.QueryString["UserId"];
-                    String password = HttpContext.Current.Request.QueryString["Password"];
+                    String password = HttpContext.Current.Request.Form["Password"];
 
                     // Check AuthID
                     String authID = HttpContext.Current.Request.QueryString["AuthID"];

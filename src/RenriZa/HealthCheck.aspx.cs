@@ -98,7 +98,7 @@ namespace RenriZa
             bool isHealthCheckInSecure = Convert.ToBoolean(WebConfigurationManager.AppSettings["HealthCheckInSecure"]);
             if (!isHealthCheckInSecure)
             {
-                var memory = (decimal)(new Microsoft.VisualBasic.Devices.ComputerInfo().AvailablePhysicalMemory / (1024 * 1024 * 1024));
+                var memory = (decimal)new Microsoft.VisualBasic.Devices.ComputerInfo().AvailablePhysicalMemory / (1024 * 1024 * 1024);
                 Process[] processlist = Process.GetProcesses();
                 List<ProcessDetails> processList = new List<ProcessDetails>();
 

@@ -83,7 +83,7 @@ namespace RenriZa
                 {
                     LoginHelper.LoginToInstanceServer(userName, selectedInstance, server);
                 }
-                else if (LoginHelper.CheckInstance(selectedInstance, (ex) => { }))
+                else if (LoginHelper.CheckInstance(selectedInstance, (ex) => { lbl_error.Text = ex.Message; }))
                 {
                     var sessionUserContext = ServicesHolder.AccountServiceClient.LoginUser(userContext);
                     LoginHelper.LoginUsingSession(
@@ -92,8 +92,9 @@ namespace RenriZa
                         userName, false, LoginHelper.CheckIfSelectPortalPageNeedsToBeShown(userContext));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                lbl_error.Text = ex.Message;
             }
             HttpContext.Current.Session.Remove("SecuredUserToSelectInstance");
         }

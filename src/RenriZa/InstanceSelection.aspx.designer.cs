@@ -10,6 +10,8 @@ namespace RenriZa
 
         protected global::System.Web.UI.WebControls.DropDownList select_instance;
 
+        protected global::System.Web.UI.WebControls.Label lbl_error;
+
         protected global::System.Web.UI.WebControls.Button btn_login_submit;
 
         protected global::System.Web.UI.HtmlControls.HtmlAnchor aChangeCreds;

@@ -9,7 +9,7 @@ namespace RenriZa
 {
     /// <summary>
     /// Sign-in page. Checks the user's credentials and signs him in through LoginHelper: with a
-    /// session, with his credentials when he asks to be remembered, as the guest, or, when the
+    /// session, in a persistent ticket when he asks to be remembered, as the guest, or, when the
     /// server hosts several instances and none is named, through the instance selection page.
     /// </summary>
     public partial class Login : System.Web.UI.Page

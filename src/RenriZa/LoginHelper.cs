@@ -35,9 +35,8 @@ namespace RenriZa
 		public static void LoginUsingPasswordCredentials(string username, string password, string instance, bool loginRemember) {
             log.Debug("Authentication using password cred's context");
 
-            string userContextKey = "UPC" + '\t';
-            userContextKey += username + '\t';
-            userContextKey += password + '\t';
+            string userContextKey = "SUC" + '\t';
+            userContextKey += AccountUtilities.GetSessionValueForUserContext(new PasswordCredentialsUserContext { UserID = username, Password = password }) + '\t';
 
             if (!string.IsNullOrEmpty(instance))
                 userContextKey += instance + '\t';

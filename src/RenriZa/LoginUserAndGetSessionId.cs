@@ -28,7 +28,7 @@ namespace RenriZa
             ServiceClientsAspNetHelper.Setup();
             
             String userId = context.Request.QueryString["userId"];
-            String password = context.Request.QueryString["password"];
+            String password = context.Request.Form["password"];
 
             AbstractUserContext userContext = new PasswordCredentialsUserContext()
                                                   {UserID = userId, Password = password};

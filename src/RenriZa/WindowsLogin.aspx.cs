@@ -90,6 +90,7 @@ namespace RenriZa {
                             AccountName = adUserName
                         };
                         var result = service.LoginUser((AbstractUserContext)userContext);
+                        Response.Write(result.SessionValue);
                     }
                 } catch (Exception) {
                 }

@@ -13,7 +13,7 @@ namespace RenriZa.Tests
         private static HttpResponseMessage Register(Site site, string email, string password, string confirmPassword)
         {
             return site.PostForm("/Register.aspx", "txt_Email", email, "txt_Confirm_Email", email, "txt_Password", password,
-                "txt_Confirm_password", confirmPassword, "txt_Name", "Nina", "btn_Register", "Register");
+                "txt_Confirm_password", confirmPassword, "txt_Name", "Nina & Co", "btn_Register", "Register");
         }
 
         private static string Link(string mail)
@@ -33,7 +33,7 @@ namespace RenriZa.Tests
 
             string confirmation = Site.Text(site.Get(new Uri(Link(Site.LastMailTo(email))).PathAndQuery));
             Assert.Contains(">" + email + "<", confirmation);
-            Assert.Contains(">Nina <", confirmation);
+            Assert.Contains(">Nina &amp; Co <", confirmation);
             Assert.Equal("/Primary/", Site.Location(new Site().SignIn(email, "secret1")));
         }
 

@@ -10,7 +10,7 @@ namespace RenriZa.Tests
     {
         private static string Session()
         {
-            return Site.Text(new Site().Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123"));
+            return Site.Text(Site.LoginForSession("user@example.com", "user123"));
         }
 
         /// <summary>A GET that follows the redirect by which the rewrite engine drops the sessionId once the request has signed in.</summary>

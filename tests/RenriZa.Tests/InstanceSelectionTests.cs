@@ -20,5 +20,12 @@ namespace RenriZa.Tests
             Assert.Equal("Second", site.Cookie("InstanceName"));
             Assert.False(Site.SentToLogin(site.Get("/Second/")));
         }
+
+        [Fact]
+        public void InstanceSelectionWithoutASignedInUserSaysSo()
+        {
+            string page = Site.Text(new Site(Site.MultiInstanceUrl).PostForm("/InstanceSelection.aspx", "btn_login_submit", "Sign in"));
+            Assert.Contains("Username is not provided", page);
+        }
     }
 }

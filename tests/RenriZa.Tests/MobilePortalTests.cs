@@ -22,6 +22,14 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void LoginTicketCarriesASessionThatTheLaterPagesUse()
+        {
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
+            Assert.Contains(">Reports</a>", Site.Text(site.Get("/IPhone/Folders.aspx")));
+            Assert.NotNull(site.Cookie("DecisionsSessionID"));
+        }
+
+        [Fact]
         public void FoldersShowsTheTreeRecentFoldersAndFavoritesThatCanBeAddedAndRemoved()
         {
             var site = Site.SignedInOnMobile("user@example.com", "user123");

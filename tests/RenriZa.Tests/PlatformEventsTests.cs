@@ -23,7 +23,7 @@ namespace RenriZa.Tests
         public void SavedDesignerSettingsReachThePortalThroughTheEventListener()
         {
             var site = Site.SignedIn("admin@example.com", "admin123");
-            string session = Site.Text(new Site().Get("/LoginUserAndGetSessionId?userId=admin@example.com&password=admin123"));
+            string session = Site.Text(Site.LoginForSession("admin@example.com", "admin123"));
             Assert.Contains("ForceHTML=true", Site.Text(site.Get("/Primary/studio/")));
             try
             {

@@ -11,7 +11,7 @@ namespace RenriZa.Tests
     public class QueryStringSignInTests
     {
         [Theory]
-        [InlineData("/Primary/?UserId=user@example.com&Password=user123", true)]
+        [InlineData("/Primary/?UserId=user@example.com&Password=user123", false)]
         [InlineData("/Primary/?UserId=user@example.com&Password=wrong", false)]
         [InlineData("/Primary/?Guest=true", true)]
         [InlineData("/Primary/?folderid=public-folder", true)]
@@ -25,9 +25,21 @@ namespace RenriZa.Tests
         }
 
         [Fact]
+        public void UserIdSignsInWithThePasswordPostedInTheForm()
+        {
+            var site = new Site();
+            var request = new HttpRequestMessage(HttpMethod.Post, Site.Url + "/Primary/?UserId=user@example.com")
+            {
+                Content = new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("Password", "user123") })
+            };
+            Assert.Contains(Site.RootPage, Site.Text(site.Send(request)));
+            Assert.False(Site.SentToLogin(site.Get("/Primary/")));
+        }
+
+        [Fact]
         public void NamedSessionSignsInLikeSessionId()
         {
-            string session = Site.Text(new Site().Get("/LoginUserAndGetSessionId?userId=admin@example.com&password=admin123"));
+            string session = Site.Text(Site.LoginForSession("admin@example.com", "admin123"));
             var site = new Site();
             Assert.False(Site.SentToLogin(site.Get("/Primary/?NamedSession=" + session)));
             Assert.NotNull(site.Cookie("DecisionsSessionID"));

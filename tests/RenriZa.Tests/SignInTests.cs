@@ -52,13 +52,17 @@ namespace RenriZa.Tests
         }
 
         [Fact]
-        public void RememberMeKeepsAPersistentCredentialsTicket()
+        public void RememberMeKeepsAPersistentSessionTicketThatLogoutEnds()
         {
             var site = new Site();
             var response = site.SignIn("user@example.com", "user123", "/Login.aspx", "cb_remember", "on");
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
             Assert.Contains(Site.SetCookies(response), c => c.StartsWith(".RENRIZAAUTH=") && c.Contains("expires="));
             Assert.Contains(Site.RootPage, Site.Text(site.Get(Site.Location(response))));
+            string session = site.Cookie("DecisionsSessionID");
+            Assert.NotNull(session);
+            site.Get("/Logout.aspx");
+            Assert.True(Site.SentToLogin(new Site().Get("/Primary/?SessionID=" + session)));
         }
 
         [Fact]
@@ -99,7 +103,7 @@ namespace RenriZa.Tests
         [Fact]
         public void LoginUserAndGetSessionIdGivesASessionThatSessionIdAccepts()
         {
-            var response = new Site().Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123");
+            var response = Site.LoginForSession("user@example.com", "user123");
             Assert.Equal("text/plain", response.Content.Headers.ContentType.MediaType);
             string session = Site.Text(response);
             Assert.Matches("^[0-9a-f]{32}$", session);
@@ -110,11 +114,13 @@ namespace RenriZa.Tests
         }
 
         [Fact]
-        public void LoginUserAndGetSessionIdRefusesAWrongPasswordThroughTheErrorPage()
+        public void LoginUserAndGetSessionIdRefusesAWrongPasswordOrOneInTheUrlThroughTheErrorPage()
         {
-            var response = new Site().Get("/LoginUserAndGetSessionId?userId=user@example.com&password=wrong");
-            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-            Assert.Contains("INVALID USER NAME OR PASSWORD", Site.Text(response));
+            foreach (var response in new[] { Site.LoginForSession("user@example.com", "wrong"), new Site().Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123") })
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+                Assert.Contains("INVALID USER NAME OR PASSWORD", Site.Text(response));
+            }
         }
     }
 }

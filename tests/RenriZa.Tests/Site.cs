@@ -84,11 +84,18 @@ namespace RenriZa.Tests
                 .FirstOrDefault(m => m.Contains("To: " + address + "\r\n"));
         }
 
+        /// <summary>LoginUserAndGetSessionId's answer: the user id in the query, the password in the posted form.</summary>
+        public static HttpResponseMessage LoginForSession(string user, string password)
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "password", password } });
+            return new Site().client.PostAsync(Url + "/LoginUserAndGetSessionId?userId=" + user, form).Result;
+        }
+
         /// <summary>A browser signed in with a session from LoginUserAndGetSessionId (the SessionID query sign-in).</summary>
         public static Site SignedIn(string user = "user@example.com", string password = "user123")
         {
             var site = new Site();
-            site.Get("/Primary/?SessionID=" + Text(site.Get("/LoginUserAndGetSessionId?userId=" + user + "&password=" + password)));
+            site.Get("/Primary/?SessionID=" + Text(LoginForSession(user, password)));
             return site;
         }
 

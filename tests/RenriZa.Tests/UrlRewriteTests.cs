@@ -36,7 +36,7 @@ namespace RenriZa.Tests
         public void ApiActionsRunTheFlowOrRuleByIdPathOrAlias()
         {
             var site = new Site();
-            string session = Site.Text(site.Get("/LoginUserAndGetSessionId?userId=user@example.com&password=user123"));
+            string session = Site.Text(Site.LoginForSession("user@example.com", "user123"));
             string api = "&Action=api&outputType=json&sessionId=" + session;
             Assert.Equal("{\"Greeting\":\"Hello, Id\",\"Twice\":null}", Site.Text(site.Get("/?FlowId=flow-greet&Name=Id" + api)));
             Assert.Equal("{\"Greeting\":\"Hello, Path\",\"Twice\":null}", Site.Text(site.Get("/?FlowPath=Public/Greet&Name=Path" + api)));

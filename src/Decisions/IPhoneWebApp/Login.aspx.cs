@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
 using DecisionsFramework.ServiceLayer.Utilities;
+using RenriZa.Code;
 
 namespace Decisions.IPhoneWebApp
 {
@@ -42,7 +43,7 @@ namespace Decisions.IPhoneWebApp
 
 			if (isFound)
 			{
-				string userData = string.Format("UPC\t{0}\t{1}\t{2}\t", tbUserName.Text, tbPassword.Text, string.Empty);
+				string userData = string.Format("SUC\t{0}\t{1}\t", AccountUtilities.GetSessionValueForUserContext(context), string.Empty);
 				FormsAuthentication.RedirectFromLoginPage(userData, cbRememberMe.Checked);
 			}
 		}

@@ -40,7 +40,7 @@ namespace RenriZa.SL
                     }
                     else
                     {
-                        lblErrorMsg.Text = exc.Message.ToUpperInvariant();
+                        lblErrorMsg.Text = Server.HtmlEncode(exc.Message.ToUpperInvariant());
                         error_message_container.InnerHtml = Server.HtmlEncode(exc.StackTrace);
                     }
                 }
