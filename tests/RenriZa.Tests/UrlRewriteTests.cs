@@ -59,6 +59,7 @@ namespace RenriZa.Tests
             AssertArrivesAt(site, "/?ReportId=r1", "PATH &#39;/HUI/HOME/RUNREPORT&#39; WAS NOT FOUND.");
             AssertArrivesAt(site, "/?AssignmentId=a1", "PATH &#39;/HUI/HOME/RUNASSIGNMENT&#39; WAS NOT FOUND.");
             Assert.Contains(",entityId=e1,elementType=entity,action=edit", Site.Text(site.Get("/?EntityId=e1")));
+            Assert.Contains(",entityId=e&quot;1,", Site.Text(site.Get("/?EntityId=e%221")));
             AssertArrivesAt(site, "/?DocumentId=d1", "THE FILE &#39;/DOCUMENT/GETDOCUMENT.ASPX&#39; DOES NOT EXIST.");
             AssertArrivesAt(site, "/H/?FlowTrackingId=x&StepTrackingId=y", "PATH &#39;/HUI/HOME/RUNFLOWWITHFLOWTRACKINGID&#39; WAS NOT FOUND.");
             string nextStep = Site.Location(site.Get("/?action=PostCustomFormDataToFlow&flowTrackingId=form-flow-1&stepTrackingId=step-1&OutcomePath=Next"));

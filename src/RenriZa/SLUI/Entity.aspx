@@ -5,7 +5,7 @@
 <body>
   <form id="form1" runat="server">
     <object data="data:application/x-silverlight-2," type="application/x-silverlight-2" width="100%" height="100%">
-      <param name="initParams" value="<asp:Literal ID="initParams" runat="server" />" />
+      <param name="initParams" value="<asp:Literal ID="initParams" runat="server" Mode="Encode" />" />
     </object>
   </form>
 </body>
