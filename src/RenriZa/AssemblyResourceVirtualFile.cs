@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
@@ -40,9 +41,9 @@ namespace RenriZa
 			//                                   |--------------------------
 			string resourceName = pathParts[3];
 
-			// Load the assembly; it's just the name (or short name) of the
-			// assembly, not the FQN.
-			Assembly assembly = Assembly.Load(assemblyName);
+			// Find the assembly among those the application references; it's
+			// just the name (or short name) of the assembly, not the FQN.
+			Assembly assembly = BuildManager.GetReferencedAssemblies().Cast<Assembly>().FirstOrDefault(a => string.Equals(a.GetName().Name, assemblyName, StringComparison.OrdinalIgnoreCase));
 			if (assembly == null)
 			{
 				throw new Exception(string.Format(

@@ -149,6 +149,7 @@ namespace RenriZa.Tests
         public void AssemblyResourcesAreServedFromAppResource()
         {
             Assert.StartsWith("/*\n * WebForm.js", Site.Text(Site.SignedIn().Get("/App_Resource/System.Web/webform.js")));
+            Assert.NotEqual(HttpStatusCode.OK, Site.SignedIn().Get("/App_Resource/System.Windows.Forms/System.Windows.Forms.SplitterNS.cur").StatusCode);
         }
     }
 }

@@ -62,12 +62,24 @@ namespace RenriZa.Tests
             string filtered = Site.Text(site.PostBack(first, "/IPhone/Folder.aspx?foldersPath=Public/Reports", "__EVENTTARGET", filter + "lbApplyFilter",
                 filter + "ddlFilterClassList", "Report", filter + "cbShowHiddenn", "on"));
             Assert.Contains(">Old report</a>", filtered);
+            Assert.Contains("<option selected=\"selected\" value=\"Report\">Report</option>", Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public")));
             site.PostBack(filtered, "/IPhone/Folder.aspx?foldersPath=Public/Reports", "__EVENTTARGET", filter + "lbApplyFilter", filter + "ddlFilterClassList", "Select Type");
 
             string second = Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public/Reports&CurrentPage=2"));
             Assert.Contains(">Report 11</a>", second);
             Assert.DoesNotContain(">Report 01</a>", second);
             Assert.Equal("/IPhone/Folders.aspx", Site.Location(site.Get("/IPhone/Folder.aspx?foldersPath=Nope")));
+        }
+
+        [Fact]
+        public void FolderNamesWithAnAmpersandOrPlusSignKeepTheirLinks()
+        {
+            var site = Site.SignedInOnMobile("user@example.com", "user123");
+            Assert.Contains("IPhone/Folder.aspx?foldersPath=R%26D/C%2b%2b\">C++</a>", Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=R%26D")));
+            var cpp = site.Get("/IPhone/Folder.aspx?foldersPath=R%26D/C%2b%2b");
+            Assert.Null(Site.Location(cpp));
+            Assert.Contains("IPhone/Folder.aspx?foldersPath=R%26D\">&lt;</a>", Site.Text(cpp));
+            Assert.Contains("IPhone/Folder.aspx?foldersPath=R%26D/C%2b%2b\">Back</a>", Site.Text(site.Get("/IPhone/Search.aspx")));
         }
 
         [Fact]
@@ -104,6 +116,8 @@ namespace RenriZa.Tests
             string modified = Site.Text(site.Get(advanced + "&createdIn=&modifiedIn=50"));
             Assert.Contains("data-id=\"report-11\"", modified);
             Assert.DoesNotContain("data-id=\"report-12\"", modified);
+            Assert.Contains("data-id=\"report-10\"", Site.Text(site.Get(advanced.Replace("createdBy=", "createdBy=admin%40example.com") + "&createdIn=&modifiedIn=")));
+            Assert.DoesNotContain("<li data-id", Site.Text(site.Get(advanced.Replace("createdBy=", "createdBy=user%40example.com") + "&createdIn=&modifiedIn=")));
         }
     
 

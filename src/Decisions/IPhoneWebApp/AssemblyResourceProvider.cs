@@ -6,6 +6,8 @@ using System.Web.Hosting;
 using System.Web.Caching;
 using System.IO;
 using System.Reflection;
+using System.Linq;
+using System.Web.Compilation;
 
 namespace Decisions.IPhoneWebApp {
 	public class AssemblyResourceProvider : VirtualPathProvider {
@@ -51,7 +53,8 @@ namespace Decisions.IPhoneWebApp {
 			string resAssemblyname = parts[2];
 			string resName = parts[3];
 
-			Assembly assembly = Assembly.Load(resAssemblyname);
+			// only an assembly the application references, never one the request names from elsewhere
+			Assembly assembly = BuildManager.GetReferencedAssemblies().Cast<Assembly>().FirstOrDefault(a => string.Equals(a.GetName().Name, resAssemblyname, StringComparison.OrdinalIgnoreCase));
 			if (assembly == null) {
 				throw new Exception(string.Format("Can't load assembly by name {0}", resAssemblyname));
 			}

@@ -16,7 +16,7 @@ namespace Decisions.IPhoneWebApp
 		{
 			get
 			{
-				return string.IsNullOrEmpty(Request["foldersPath"]) ? ((string)Session["CurrentPath"] ?? string.Empty) : Server.UrlDecode(Request["foldersPath"]);
+				return string.IsNullOrEmpty(Request["foldersPath"]) ? ((string)Session["CurrentPath"] ?? string.Empty) : Request["foldersPath"];
 			}
 		}
 
@@ -24,7 +24,7 @@ namespace Decisions.IPhoneWebApp
 		{
 			get
 			{
-				return string.IsNullOrEmpty(CurrentPath) ? string.Empty : CurrentPath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Aggregate((line, next) => line + (line.Length == 0 ? Server.UrlEncode(next) : "/" + Server.UrlEncode(next)));
+				return string.IsNullOrEmpty(CurrentPath) ? string.Empty : CurrentPath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Aggregate(string.Empty, (line, next) => line + (line.Length == 0 ? Server.UrlEncode(next) : "/" + Server.UrlEncode(next)));
 			}
 		}
 

@@ -104,7 +104,7 @@ namespace Decisions.IPhoneWebApp
 		{
 			if (Session["CurrentPath"] == null)
 				return string.Format("{0}IPhone/Folders.aspx", MyHelpers.GetAppAbsoluteRoot(((BasePage)Page).Request));
-			return string.Format("{0}IPhone/Folder.aspx?foldersPath={1}", MyHelpers.GetAppAbsoluteRoot(((BasePage)Page).Request), Session["CurrentPath"]);
+			return string.Format("{0}IPhone/Folder.aspx?foldersPath={1}", MyHelpers.GetAppAbsoluteRoot(((BasePage)Page).Request), CurrentPathForUrl);
 		}
 
 		private string SearchUrlString

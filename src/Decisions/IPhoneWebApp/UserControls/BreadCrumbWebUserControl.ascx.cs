@@ -82,7 +82,7 @@ namespace Decisions.IPhoneWebApp.UserControls
                 }
 
                 return string.Format("{0}IPhone/Folder.aspx?foldersPath={1}", MyHelpers.GetAppAbsoluteRoot(page.Request),
-            Server.UrlEncode(path));
+            path);
             }
         }
 

@@ -36,7 +36,7 @@ namespace Decisions.IPhoneWebApp.UserControls
                 if (ViewState["ItemsOnPage"] == null) ItemsOnPage = 10;
                 return (int) ViewState["ItemsOnPage"];
             }
-            set { ViewState["ItemsOnPage"] = 10; }
+            set { ViewState["ItemsOnPage"] = value; }
         }
 
         public string UrlPrefix { get; set; }

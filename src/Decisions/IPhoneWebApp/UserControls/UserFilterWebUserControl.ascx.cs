@@ -36,7 +36,7 @@ namespace Decisions.IPhoneWebApp.UserControls
 
             if (!IsPostBack && CurrentFilter.TypeName.Length > 0)
             {
-                ddlFilterClassList.SelectedIndex = _typesListInFolder.FindIndex(0, f => f.Equals(CurrentFilter.TypeName));
+                ddlFilterClassList.SelectedIndex = ddlFilterClassList.Items.IndexOf(ddlFilterClassList.Items.FindByText(CurrentFilter.TypeName));
                 cbShowHiddenn.Checked = CurrentFilter.ShowHidden;
             }
         }

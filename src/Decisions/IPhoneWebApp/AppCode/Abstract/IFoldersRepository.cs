@@ -57,8 +57,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Abstract
         /// </summary>
         EntityHeaderData[] DoSearch(AbstractUserContext context, string textToSearch, out int totalItemsFound, int pageNo, int itemsOnPage);
         /// <summary>
-        /// An empty or null type searches across all types; createdBy and modifiedBy are accepted
-        /// but not passed to the search.
+        /// An empty or null type searches across all types.
         /// </summary>
         EntityHeaderData[] DoAdvancedSearch(AbstractUserContext context, string textToSearch, string type, string createdBy,
             string modifiedBy,

@@ -109,7 +109,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
                     TypeName = folder.FolderTypeName,
                     CreatedBy = folder.CreatedBy,
                     IsFolder = true,
-                    EntityId = folder.FolderName,
+                    EntityId = folder.FolderID,
                     Hidden = folder.Hidden
                 });
             }
@@ -189,7 +189,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
             // A null type list puts no type restriction on the search, and an empty array is
             // passed in that case.
             var entityTypes = string.IsNullOrEmpty(type) ? null : new[] { type };
-            var foundEntities = _accountServiceClient.SearchEntities(context, textToSearch, (entityTypes ?? new string[0]).Select(t => new EntityTypeInfo { EntityTypeName = t }).ToArray(), true, false, null, createdInValue, false, false, updatedInValue, null, null, null, null);
+            var foundEntities = _accountServiceClient.SearchEntities(context, textToSearch, (entityTypes ?? new string[0]).Select(t => new EntityTypeInfo { EntityTypeName = t }).ToArray(), true, false, createdBy, createdInValue, false, false, updatedInValue, modifiedBy, null, null, null);
             totalItemsFound = foundEntities.Length;
             return foundEntities.OrderBy(f => f.EntityName).Skip((pageNo - 1) * itemsOnPage).Take(itemsOnPage).ToArray();
         }
