@@ -118,6 +118,8 @@ namespace RenriZa.Tests
             Assert.DoesNotContain("data-id=\"report-12\"", modified);
             Assert.Contains("data-id=\"report-10\"", Site.Text(site.Get(advanced.Replace("createdBy=", "createdBy=admin%40example.com") + "&createdIn=&modifiedIn=")));
             Assert.DoesNotContain("<li data-id", Site.Text(site.Get(advanced.Replace("createdBy=", "createdBy=user%40example.com") + "&createdIn=&modifiedIn=")));
+            var posted = site.PostBack(first, "/IPhone/Search.aspx?searchStr=report", Field + "tbAdvancedSearchText", "Report 01", Field + "bAdvancedSearch", "Search");
+            Assert.StartsWith("/IPhone/Search.aspx?searchStr=Report+01&", Site.Location(posted));
         }
     
 

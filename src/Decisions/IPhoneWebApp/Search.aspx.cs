@@ -112,7 +112,7 @@ namespace Decisions.IPhoneWebApp
 			get
 			{
 				string res = string.Format("/IPhone/Search.aspx?searchStr={0}&type={1}&createdBy={2}&modifiedBy={3}&createdIn={4}&createdInUnit={5}&modifiedIn={6}&modifiedInUnit={7}",
-								Server.UrlEncode(tbSearchText.Text),
+								Server.UrlEncode(tbAdvancedSearchText.Text),
 								Server.UrlEncode(ddTypesList.SelectedValue),
 								Server.UrlEncode(tbCreatedBy.Text),
 								Server.UrlEncode(tbModifiedBy.Text),
