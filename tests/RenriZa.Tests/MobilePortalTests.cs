@@ -108,6 +108,10 @@ namespace RenriZa.Tests
             Assert.Contains("<li data-id=\"report-01\">Report 01</li>", typed);
             Assert.DoesNotContain("report-02", typed);
             Assert.DoesNotContain("<li data-id", Site.Text(site.Get("/IPhone/Search.aspx?searchStr=zzz")));
+            Assert.Contains("value=\"C++\"", Site.Text(site.Get("/IPhone/Search.aspx?searchStr=C%2b%2b")));
+            string folder = Site.Text(site.Get("/IPhone/Folder.aspx?foldersPath=Public"));
+            var bar = site.PostBack(folder, "/IPhone/Folder.aspx?foldersPath=Public", Field + "searchBar$tbSearch", "R&D", Field + "searchBar$btnSearch", "Search");
+            Assert.Equal("/IPhone/Search.aspx?searchStr=R%26D", Site.Location(bar));
 
             const string advanced = "/IPhone/Search.aspx?searchStr=Report%201&type=&createdBy=&modifiedBy=&createdInUnit=Years&modifiedInUnit=Years";
             string created = Site.Text(site.Get(advanced + "&createdIn=50&modifiedIn="));

@@ -23,15 +23,15 @@ namespace Decisions.IPhoneWebApp
 		{
 			if (IsPostBack) return;
 
-			tbSearchText.Text = tbAdvancedSearchText.Text = Server.UrlDecode(Request["searchStr"]);
+			tbSearchText.Text = tbAdvancedSearchText.Text = Request["searchStr"];
 
 			ddTypesList.SelectedValue = Server.UrlDecode(Request["type"]);
 
-			tbCreatedBy.Text = Server.UrlDecode(Request["createdBy"]);
+			tbCreatedBy.Text = Request["createdBy"];
 			if (tbCreatedBy.Text.Equals("Empty", StringComparison.InvariantCultureIgnoreCase))
 				tbCreatedBy.Text = string.Empty;
 
-			tbModifiedBy.Text = Server.UrlDecode(Request["modifiedBy"]);
+			tbModifiedBy.Text = Request["modifiedBy"];
 			if (tbModifiedBy.Text.Equals("Empty", StringComparison.InvariantCultureIgnoreCase))
 				tbModifiedBy.Text = string.Empty;
 

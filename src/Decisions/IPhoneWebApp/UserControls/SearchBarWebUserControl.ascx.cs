@@ -17,7 +17,7 @@ namespace Decisions.IPhoneWebApp.UserControls
 
         protected void btnSearch_Click(object sender, EventArgs e)
         {
-            Response.Redirect(string.Format("~/IPhone/Search.aspx?searchStr={0}", Server.UrlEncode(Server.HtmlEncode(tbSearch.Text))));
+            Response.Redirect(string.Format("~/IPhone/Search.aspx?searchStr={0}", Server.UrlEncode(tbSearch.Text)));
         }
     }
 }
