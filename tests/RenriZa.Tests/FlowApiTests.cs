@@ -107,9 +107,11 @@ namespace RenriZa.Tests
 
             Assert.Equal("Name of your first pet?", Site.Text(new Site().Get("/Primary/REST/AccountService/GetSecurityQuestionForAccount?userId=pat@example.com")));
 
-            var refused = new Site().Get("/Primary/REST/AccountService/GetCurrentAccount");
-            Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
-            Assert.Equal("Authentication parameter not passed for this service method.", Site.Text(refused));
+            foreach (var refused in new[] { new Site().Get("/Primary/REST/AccountService/GetCurrentAccount"), new Site().Get("/Primary/REST/AccountService/GetCurrentAccount?userid=user@example.com&password=user123") })
+            {
+                Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+                Assert.Equal("Authentication parameter not passed for this service method.", Site.Text(refused));
+            }
 
             var unknown = new Site().Get("/Primary/REST/AccountService/NoSuchMethod?sessionid=" + Session());
             Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);

@@ -104,7 +104,8 @@ namespace RenriZa.API
 
                     String sessionId = context.Request.QueryString["sessionid"];
                     String userId = context.Request.QueryString["userid"];
-                    String password = context.Request.QueryString["password"];
+                    // The password is taken from the posted body only, never from the URL.
+                    String password = null;
                     String outputType = context.Request.QueryString["outputtype"];
                     String authId = context.Request.QueryString["authid"];
                     String componentRegistrationId = context.Request.QueryString["componentRegistrationId"];
