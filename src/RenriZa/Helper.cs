@@ -410,10 +410,11 @@ namespace RenriZa
         {
             var uri = new Uri(url, UriKind.RelativeOrAbsolute);
             // A relative URL has no Query or left part: its text after and before the "?" stands in.
-            var newQueryString = HttpUtility.ParseQueryString(uri.IsAbsoluteUri ? uri.Query : url.Substring(url.Split('?')[0].Length));
+            var relativePath = url.Split('?')[0];
+            var newQueryString = HttpUtility.ParseQueryString(uri.IsAbsoluteUri ? uri.Query : url.Substring(relativePath.Length));
             newQueryString.Remove(key);
 
-            var pagePathKey = uri.IsAbsoluteUri ? uri.GetLeftPart(UriPartial.Path) : url.Split('?')[0];
+            var pagePathKey = uri.IsAbsoluteUri ? uri.GetLeftPart(UriPartial.Path) : relativePath;
             return newQueryString.Count > 0 ? string.Format("{0}?{1}", pagePathKey, newQueryString) : pagePathKey;
         }
 

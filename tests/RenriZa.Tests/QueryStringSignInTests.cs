@@ -28,11 +28,7 @@ namespace RenriZa.Tests
         public void UserIdSignsInWithThePasswordPostedInTheForm()
         {
             var site = new Site();
-            var request = new HttpRequestMessage(HttpMethod.Post, Site.Url + "/Primary/?UserId=user@example.com")
-            {
-                Content = new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("Password", "user123") })
-            };
-            Assert.Contains(Site.RootPage, Site.Text(site.Send(request)));
+            Assert.Contains(Site.RootPage, Site.Text(site.PostBack("", "/Primary/?UserId=user@example.com", "Password", "user123")));
             Assert.False(Site.SentToLogin(site.Get("/Primary/")));
         }
 

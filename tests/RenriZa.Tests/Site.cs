@@ -87,8 +87,7 @@ namespace RenriZa.Tests
         /// <summary>LoginUserAndGetSessionId's answer: the user id in the query, the password in the posted form.</summary>
         public static HttpResponseMessage LoginForSession(string user, string password)
         {
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "password", password } });
-            return new Site().client.PostAsync(Url + "/LoginUserAndGetSessionId?userId=" + user, form).Result;
+            return new Site().PostBack("", "/LoginUserAndGetSessionId?userId=" + user, "password", password);
         }
 
         /// <summary>A browser signed in with a session from LoginUserAndGetSessionId (the SessionID query sign-in).</summary>
