@@ -8,8 +8,8 @@ namespace RenriZa.Actions.UI.Abstract
     public partial class ShowInformationDialogUserControl : System.Web.UI.UserControl
     {
 
-        protected string lblTitle;
-        protected string label;
+        protected string _title;
+        protected string _description;
 
         protected void Page_Load(object sender, EventArgs args)
         {
@@ -27,8 +27,8 @@ namespace RenriZa.Actions.UI.Abstract
         }
         public void SetupDialog(string title, string label, string CloseButtonText)
         {
-            this.lblTitle = title;
-            this.label = label;
+            this._title = title;
+            this._description = label;
             btnClose.Text = CloseButtonText;
         }
         public delegate void DialogStateDelegate();

@@ -1,6 +1,6 @@
 <%@ Control Language="C#" AutoEventWireup="true" LinePragmas="false" Inherits="RenriZa.Actions.UI.Concrete.EntityBrowseActionDialogUserControl" %>
 <div class="dialog">
-  <h3><%= lblTitle %></h3>
+  <h3><%= _title %></h3>
   <table>
     <asp:Repeater ID="rpEntity" runat="server">
       <HeaderTemplate><tr><asp:Repeater ID="rpHeader" runat="server"><ItemTemplate><th><%# Server.HtmlEncode(Convert.ToString(Container.DataItem)) %></th></ItemTemplate></asp:Repeater></tr></HeaderTemplate>
