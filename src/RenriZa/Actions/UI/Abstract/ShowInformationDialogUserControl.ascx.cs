@@ -33,12 +33,12 @@ namespace RenriZa.Actions.UI.Abstract
         }
         public delegate void DialogStateDelegate();
 
-        // Accept
+        // Close
         public event DialogStateDelegate OnClose;
         /// <summary>
-        /// Despite its name, this raises OnClose once BeforeClose allows it.
+        /// Raises OnClose once BeforeClose allows it.
         /// </summary>
-        private void DoAccept()
+        private void DoClose()
         {
            
             if (BeforeClose() == false)
@@ -53,7 +53,7 @@ namespace RenriZa.Actions.UI.Abstract
         }
         protected void btnClose_Click(object sender, EventArgs e)
         {
-            DoAccept();
+            DoClose();
         }
 
 
