@@ -17,10 +17,10 @@ namespace RenriZa.Actions.Handlers.Abstract
         protected override void AfterInit()
         {
             // Close is treated like OK: there is no cancel path.
-            _dialog.OnClose += okCancelDialogUserControl_OnAccept;
+            _dialog.OnClose += dialog_OnClose;
         }
 
-        void okCancelDialogUserControl_OnAccept()
+        void dialog_OnClose()
         {
             DoNavigate();
         }
