@@ -31,7 +31,7 @@ namespace RenriZa.Actions.UI.Concrete
 		/// The ActionFrom argument is accepted but ignored. The dialog is set up like a plain
 		/// OK/Cancel dialog.
 		/// </summary>
-		public void SetupDialog(string title, string label, string OKButtonText, string CancelButtonText, ActionFrom Action)
+		public void SetupDialog(string title, string label, string OKButtonText, string CancelButtonText, ActionFrom actionFrom)
 		{
 			SetupDialog(title, label, OKButtonText, CancelButtonText);
 		}

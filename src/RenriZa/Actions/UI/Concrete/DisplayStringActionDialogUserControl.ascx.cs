@@ -32,12 +32,12 @@ namespace RenriZa.Actions.UI.Concrete
 	    /// </summary>
 	    protected string _message;
 
-        public void SetupDialog(string title, string label1, string closeButtonText, string text)
+        public void SetupDialog(string title, string label, string closeButtonText, string text)
 		{
 		    // The message must be set before the base setup runs.
 		    _message = text;
 
-            SetupDialog(title, label1, closeButtonText);
+            SetupDialog(title, label, closeButtonText);
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace RenriZa.Actions.UI.Concrete
         /// <summary>
         /// Ignores its arguments and only sets the title and the default buttons.
         /// </summary>
-        public void SetUpDialog(String subject, String to, String body, FileData attchment)
+        public void SetUpDialog(String subject, String to, String body, FileData attachment)
         {
             SetupDialog("Send Email", "");
         }
