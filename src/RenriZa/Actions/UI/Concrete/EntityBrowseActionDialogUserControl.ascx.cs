@@ -12,7 +12,7 @@ namespace RenriZa.Actions.UI.Concrete
 	{
         private ResultData resultData;
         private AbstractUserContext userContext;
-        private EntityBrowseAction entityListAction;
+        private EntityBrowseAction entityBrowseAction;
         private string entityID;
         protected Repeater rpEntity;
 
@@ -24,7 +24,7 @@ namespace RenriZa.Actions.UI.Concrete
         {
             this.resultData = entityBrowseData;
             this.userContext = userContext;
-            this.entityListAction = entityBrowseAction;
+            this.entityBrowseAction = entityBrowseAction;
             this.entityID = entityID;
 
             InitEntityGrid();
