@@ -14,9 +14,9 @@ namespace RenriZa.Actions.Handlers.Concrete
         protected override void BeforeShowDialog(DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, DeleteEntityActionDialogUserControl dialog, DeleteEntityAction action)
         {
             // Only the entity ID is shown, so the prompt stays the same for every entity type.
-            string s = string.Format("Entity ID  : {0}", _entityId);
+            string label = string.Format("Entity ID  : {0}", _entityId);
 
-            dialog.SetupDialog("Delete this entity?", s, "Yes", "No");
+            dialog.SetupDialog("Delete this entity?", label, "Yes", "No");
         }
 
         protected override void AfterAcceptDialog(DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, DeleteEntityActionDialogUserControl dialog, DeleteEntityAction action)

@@ -20,10 +20,10 @@ namespace RenriZa.Actions.Handlers.Concrete
         protected override void AfterAcceptDialog(DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, MakeMultiSelectionActionDialogUserControl dialog, MakeMultiSelectionAction action)
         {
             // The selected values are sent as an array. An empty array means nothing was chosen.
-            string[] idOfSelection = dialog.GetSelectedValues();
+            string[] selectedValues = dialog.GetSelectedValues();
 
             // The whole array is sent in one call, so the back end gets the full set at once.
-            RepositoryFactory.GetInstance().ActionsRepository().ProcessMakeMultiSelectionAction(this._userContext, this._entityAction.ActionUniqueName, _entityId, idOfSelection);
+            RepositoryFactory.GetInstance().ActionsRepository().ProcessMakeMultiSelectionAction(this._userContext, this._entityAction.ActionUniqueName, _entityId, selectedValues);
         }
         
     }

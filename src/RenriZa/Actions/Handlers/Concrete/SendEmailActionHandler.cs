@@ -34,9 +34,9 @@ namespace RenriZa.Actions.Handlers.Concrete
             // attachment is null.
             email.Attachments = new FileData[] { action.Attachment };
 
-            CommonActionServiceClient sc = new CommonActionServiceClient();
+            CommonActionServiceClient serviceClient = new CommonActionServiceClient();
             // Uses the userContext and entityID parameters rather than the stored fields.
-            sc.ProcessSendEmailAction(userContext, _entityAction.ActionUniqueName, entityID, email);
+            serviceClient.ProcessSendEmailAction(userContext, _entityAction.ActionUniqueName, entityID, email);
         }
     }
 }
