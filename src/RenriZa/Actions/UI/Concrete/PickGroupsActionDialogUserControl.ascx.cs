@@ -19,21 +19,21 @@ namespace RenriZa.Actions.UI.Concrete
         /// </summary>
         public void SetupDialog(Group[] groups)
         {
-            GroupServiceClient typeService = new GroupServiceClient();
-            allGroups = typeService.GetAll(RequestHelper.GetCurrentContext(Request));
+            GroupServiceClient groupService = new GroupServiceClient();
+            allGroups = groupService.GetAll(RequestHelper.GetCurrentContext(Request));
             cbGroupsTree.DataSource = allGroups;
             cbGroupsTree.DataTextField = "EntityName";
             cbGroupsTree.DataValueField = "GroupId";
             cbGroupsTree.DataBind();
-            foreach (ListItem liStep in cbGroupsTree.Items)
+            foreach (ListItem liGroup in cbGroupsTree.Items)
             {
                 foreach (Group group in groups)
                 {
                     // Preselection matches by name, so every group that shares a name with a
                     // passed group is checked.
-                    if (liStep.Text == group.EntityName)
+                    if (liGroup.Text == group.EntityName)
                     {
-                        liStep.Selected = true;
+                        liGroup.Selected = true;
                     }
                 }
             }
@@ -43,18 +43,18 @@ namespace RenriZa.Actions.UI.Concrete
 
         public Group[] GetGroups()
         {
-            ArrayList GroupIdData = new ArrayList();
-            foreach (ListItem liStep in cbGroupsTree.Items)
+            ArrayList selectedGroupIds = new ArrayList();
+            foreach (ListItem liGroup in cbGroupsTree.Items)
             {
-                if (liStep.Selected)
+                if (liGroup.Selected)
                 {
-                    GroupIdData.Add(liStep.Value);
+                    selectedGroupIds.Add(liGroup.Value);
                 }
             }
 
             // Returns null, not an empty array, when no groups were loaded. A group that is not
             // checked is left out.
-            return ((allGroups != null) && (allGroups.Length > 0)) ? allGroups.Where(g => GroupIdData.Contains(g.GroupId)).ToArray() : null;
+            return ((allGroups != null) && (allGroups.Length > 0)) ? allGroups.Where(g => selectedGroupIds.Contains(g.GroupId)).ToArray() : null;
         }
     }
 }
