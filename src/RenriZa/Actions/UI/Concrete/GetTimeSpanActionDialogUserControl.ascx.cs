@@ -14,10 +14,10 @@ namespace RenriZa.Actions.UI.Concrete
         /// </summary>
         public void SetupDialog(String title, String label, TimeSpan currentAnswer)
         {
-            ccvalDays.ServerValidate += new ServerValidateEventHandler(ccvalDays_ServerValidate);
-            ccvalHours.ServerValidate += new ServerValidateEventHandler(ccvalDays_ServerValidate);
-            ccvalMinutes.ServerValidate += new ServerValidateEventHandler(ccvalDays_ServerValidate);
-            ccvalSeconds.ServerValidate += new ServerValidateEventHandler(ccvalDays_ServerValidate);
+            ccvalDays.ServerValidate += new ServerValidateEventHandler(ccvalWholeNumber_ServerValidate);
+            ccvalHours.ServerValidate += new ServerValidateEventHandler(ccvalWholeNumber_ServerValidate);
+            ccvalMinutes.ServerValidate += new ServerValidateEventHandler(ccvalWholeNumber_ServerValidate);
+            ccvalSeconds.ServerValidate += new ServerValidateEventHandler(ccvalWholeNumber_ServerValidate);
             // Each field shows only its own component; for 1 day 2:03:04 the fields read 1, 2, 3
             // and 4.
             if(!Page.IsPostBack)
@@ -30,7 +30,7 @@ namespace RenriZa.Actions.UI.Concrete
             base.SetupDialog(title, label);
         }
 
-        private void ccvalDays_ServerValidate(object source, ServerValidateEventArgs args)
+        private void ccvalWholeNumber_ServerValidate(object source, ServerValidateEventArgs args)
         {
             try
             {
