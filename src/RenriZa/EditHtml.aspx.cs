@@ -55,10 +55,10 @@ namespace RenriZa
                 var currentUserContext = UserContextHolder.GetCurrentUserContext();
 
                 log.LogDebug(null, "creating Common Actions clients");
-                var commonActionsClient = new FolderServiceClient();
+                var folderServiceClient = new FolderServiceClient();
 
                 log.LogDebug(null, "getting html");
-                var getAction = commonActionsClient.GetActionByUniqueName(currentUserContext, actionUniqueName);
+                var getAction = folderServiceClient.GetActionByUniqueName(currentUserContext, actionUniqueName);
                 // Only GetStringAction carries the Title, Label and CurrentAnswer shown in the
                 // editor.
                 if (getAction == null || !(getAction is GetStringAction))
