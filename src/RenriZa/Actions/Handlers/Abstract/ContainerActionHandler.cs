@@ -84,14 +84,13 @@ namespace RenriZa.Actions.Handlers.Abstract
             // Redirect ends the response, so the steps below are skipped when the path is empty.
             if (String.IsNullOrEmpty(path))
                 response.Redirect("~/IPhone/Folders.aspx");
-            string viewName = path;
             response.Clear();
             // Each front end gets its own script: the mobile one goes to the entity's page, the
             // console closes its popup and reloads the parent window.
             if (_actionFrom == ActionFrom.Iphone)
             {
                 // Hides the modal and reloads the top window so the whole page shows the entity.
-                response.Write(String.Format("<script type='text/javascript'>DECISIONS.dialog_boxes.hideActiveModalBox();top.window.location='{0}IPhone/{1}';</script>", RequestHelper.GetAppAbsoluteRoot(httpContext.Request), System.Web.HttpUtility.JavaScriptStringEncode(viewName)));
+                response.Write(String.Format("<script type='text/javascript'>DECISIONS.dialog_boxes.hideActiveModalBox();top.window.location='{0}IPhone/{1}';</script>", RequestHelper.GetAppAbsoluteRoot(httpContext.Request), System.Web.HttpUtility.JavaScriptStringEncode(path)));
             }
             else if (_actionFrom == ActionFrom.Cms)
             {
