@@ -106,9 +106,9 @@ namespace RenriZa
                 string elementName = symbol.Substring(symbol.LastIndexOf("/", StringComparison.Ordinal) + 1);
                 FolderServiceClient folderService = new FolderServiceClient();
                 ConfigurationStorageServiceClient configurationService = new ConfigurationStorageServiceClient();
-                SessionUserContext context1 = new SessionUserContext {SessionValue = sessionId};
-                Folder folder = folderService.GetFolderByPath(context1, folderName);
-                ElementRegistration[] elementRegistrations = configurationService.FindConfigurationsInFolderByName(context1, folder.FolderID, elementName);
+                SessionUserContext userContext = new SessionUserContext {SessionValue = sessionId};
+                Folder folder = folderService.GetFolderByPath(userContext, folderName);
+                ElementRegistration[] elementRegistrations = configurationService.FindConfigurationsInFolderByName(userContext, folder.FolderID, elementName);
                 // Only the first element registered under that name in the folder is described;
                 // when none match, the response stays empty.
                 ElementRegistration elementRegistration = elementRegistrations.FirstOrDefault();
@@ -123,13 +123,13 @@ namespace RenriZa
                         {
                             case ElementType.Flow:
                                 FlowExecutionServiceClient flowService = new FlowExecutionServiceClient();
-                                DataDescription[] tOBjectFlow = flowService.GetFlowInputs(context1, elementRegistration.ComponentRegistrationId);
-                                OutputResponse(tOBjectFlow, context.Response);
+                                DataDescription[] flowInputs = flowService.GetFlowInputs(userContext, elementRegistration.ComponentRegistrationId);
+                                OutputResponse(flowInputs, context.Response);
                                 break;
                             case ElementType.Rule:
                                 RuleExecutionServiceClient ruleService = new RuleExecutionServiceClient();
-                                DataDescription[] tOBjectRule = ruleService.GetRuleInputs(context1, elementRegistration.ComponentRegistrationId);
-                                OutputResponse(tOBjectRule, context.Response);
+                                DataDescription[] ruleInputs = ruleService.GetRuleInputs(userContext, elementRegistration.ComponentRegistrationId);
+                                OutputResponse(ruleInputs, context.Response);
                                 break;
                         }
                     }
