@@ -79,10 +79,10 @@ namespace RenriZa
                         string[] values = value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string val in values)
                         {
-                            string webVar = context.Server.UrlDecode(val);
+                            string decodedValue = context.Server.UrlDecode(val);
                             if (key == "sessionId")
                             {
-                                sessionId = webVar;
+                                sessionId = decodedValue;
                             }
                         }
                     }
