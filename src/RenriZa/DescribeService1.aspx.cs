@@ -104,23 +104,23 @@ namespace RenriZa
 
                 if (config != null)
                 {
-                    var condition = config.ElementAttribute.FirstOrDefault(s => s == ElementType.Flow || s == ElementType.Rule);
+                    var elementType = config.ElementAttribute.FirstOrDefault(s => s == ElementType.Flow || s == ElementType.Rule);
 
                     heading.InnerText = config.EntityName;
 
-                    if (condition == ElementType.Flow || condition == ElementType.Rule)
+                    if (elementType == ElementType.Flow || elementType == ElementType.Rule)
                     {
-                        switch (condition)
+                        switch (elementType)
                         {
                             case ElementType.Flow:
                                 var flowExecServiceClient = new FlowExecutionServiceClient();
-                                var description = flowExecServiceClient.GetFlowInputs(abstractUserContext, config.ComponentRegistrationId);
-                                OutputResponse(description);
+                                var flowInputs = flowExecServiceClient.GetFlowInputs(abstractUserContext, config.ComponentRegistrationId);
+                                OutputResponse(flowInputs);
                                 break;
                             case ElementType.Rule:
                                 var ruleExecServiceClient = new RuleExecutionServiceClient();
-                                var description1 = ruleExecServiceClient.GetRuleInputs(abstractUserContext, config.ComponentRegistrationId);
-                                OutputResponse(description1);
+                                var ruleInputs = ruleExecServiceClient.GetRuleInputs(abstractUserContext, config.ComponentRegistrationId);
+                                OutputResponse(ruleInputs);
                                 break;
                         }
                     }
