@@ -245,7 +245,7 @@ namespace RenriZa
                 
             }
 
-            var sessionId = !isPost ? "?sessionId='valid user session id'&outputType='json OR xml'" : "";
+            var sampleQuery = !isPost ? "?sessionId='valid user session id'&outputType='json OR xml'" : "";
 
             HttpRequest httpRequest = HttpContext.Current.Request;
 
@@ -253,7 +253,7 @@ namespace RenriZa
                 return string.Format("{0}://{1}{2}/{3}/{4}{5}{6}", httpRequest.Url.Scheme,
                                                          httpRequest.Url.Authority,
                                                          httpRequest.ApplicationPath.TrimEnd('/'), "RunService",
-                                                         path, sessionId, result);
+                                                         path, sampleQuery, result);
             return string.Empty;
         }
 
