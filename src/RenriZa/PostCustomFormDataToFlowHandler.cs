@@ -52,13 +52,13 @@ namespace RenriZa
 
             List<DataPair> formData = new List<DataPair>();
 
-            foreach (string Skey in context.Request.QueryString.AllKeys)
+            foreach (string key in context.Request.QueryString.AllKeys)
             {
-                formData.Add(new DataPair(Skey, context.Request.QueryString[Skey]));
+                formData.Add(new DataPair(key, context.Request.QueryString[key]));
             }
-            foreach (string Skey in context.Request.Form.AllKeys)
+            foreach (string key in context.Request.Form.AllKeys)
             {
-                formData.Add(new DataPair(Skey, context.Request.Form[Skey]));
+                formData.Add(new DataPair(key, context.Request.Form[key]));
             }
 
             CustomFormBaseServiceClient formService = new CustomFormBaseServiceClient();

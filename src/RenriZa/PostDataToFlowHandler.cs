@@ -58,13 +58,13 @@ namespace RenriZa
             bool multiInstanceMode = serverConfiguration.IsMultiInstances;
 
             List<DataPair> list = new List<DataPair>();
-            foreach (string Skey in context.Request.QueryString.AllKeys)
+            foreach (string key in context.Request.QueryString.AllKeys)
             {
-                if (multiInstanceMode && string.Equals(Skey, "InstanceName", StringComparison.InvariantCultureIgnoreCase))
+                if (multiInstanceMode && string.Equals(key, "InstanceName", StringComparison.InvariantCultureIgnoreCase))
                 {
                     continue;
                 }
-                list.Add(new DataPair(Skey, context.Request.QueryString[Skey]));
+                list.Add(new DataPair(key, context.Request.QueryString[key]));
             }
 
             postData.QueryString = list.ToArray();
