@@ -28,16 +28,16 @@ namespace RenriZa
         {
             ServiceClientsAspNetHelper.Setup();
 
-            string flowName = RouteData.Values["symbol"]?.ToString(); //Path: Folder/FlowName
+            string flowPath = RouteData.Values["symbol"]?.ToString(); //Path: Folder/FlowName
             string folderName = null;
-            string methodName = null;
+            string flowName = null;
             string flowID = null;
             string flowAlias = null;
             
-            if (flowName != null)
+            if (flowPath != null)
             {
-                folderName = flowName.Substring(0, Math.Max(0, flowName.LastIndexOf("/", StringComparison.Ordinal)));
-                methodName = flowName.Substring(flowName.LastIndexOf("/", StringComparison.Ordinal)+1);
+                folderName = flowPath.Substring(0, Math.Max(0, flowPath.LastIndexOf("/", StringComparison.Ordinal)));
+                flowName = flowPath.Substring(flowPath.LastIndexOf("/", StringComparison.Ordinal)+1);
             }
 
             if(context.Request.QueryString["FlowId"] != null)
@@ -84,7 +84,7 @@ namespace RenriZa
             }
             else
             {
-                instruction = ServicesHolder.FlowExecutionServiceClient.StartFlowWithPostData(folderName, methodName, postData);
+                instruction = ServicesHolder.FlowExecutionServiceClient.StartFlowWithPostData(folderName, flowName, postData);
             }
 
             if (instruction is FlowCompletedInstruction)
