@@ -87,7 +87,7 @@ namespace RenriZa
             }
             else if (instruction is EndFormInstruction)
             {
-                string str = string.Empty;
+                string instructionJson = string.Empty;
                 using (var memoryStream = new MemoryStream())
                 {
                     var serializer = new DataContractJsonSerializer(typeof(FlowExecutionStateInstruction));
@@ -95,7 +95,7 @@ namespace RenriZa
                     memoryStream.Position = 0;
 
                     var sr = new StreamReader(memoryStream);
-                    str = sr.ReadToEnd();
+                    instructionJson = sr.ReadToEnd();
                 }
 
                 string redirectUrl = Helper.GetBaseUri();
@@ -109,7 +109,7 @@ namespace RenriZa
                 //Note: Not able to use jquery ajax call to post as it won't save a cookie with the same site policy. 
                 //Do a regular post using a hidden form instead to save the right type of cookie.
                 stringWriter.WriteLine("<form method='post' action='{0}' id='myform'>", redirectUrl);
-                stringWriter.WriteLine("<input type='hidden' name='instruction' value='{0}'/>", HttpUtility.HtmlAttributeEncode(str));
+                stringWriter.WriteLine("<input type='hidden' name='instruction' value='{0}'/>", HttpUtility.HtmlAttributeEncode(instructionJson));
                 stringWriter.WriteLine("<div style='display:none'><input type='submit' id='submit' name='submit' value='Redirecting ....'/></div>");
                 stringWriter.WriteLine("</form>");
                 stringWriter.WriteLine("<script>");
@@ -147,10 +147,10 @@ namespace RenriZa
             System.Text.StringBuilder result = new System.Text.StringBuilder();
             using (System.IO.StringWriter myWriter = new System.IO.StringWriter())
             {
-                System.Xml.Serialization.XmlSerializer Serializer = new System.Xml.Serialization.XmlSerializer(instruction.GetType());
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(instruction.GetType());
                 System.CodeDom.Compiler.IndentedTextWriter writer;
                 writer = new System.CodeDom.Compiler.IndentedTextWriter(myWriter);
-                Serializer.Serialize(writer, instruction);
+                serializer.Serialize(writer, instruction);
                 result.Append(myWriter.GetStringBuilder().ToString());
             }
 
