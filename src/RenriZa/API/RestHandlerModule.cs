@@ -120,8 +120,7 @@ namespace RenriZa.API
 
                             if (context.Request.ContentType.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
                             {
-                                string decodedString = context.Server.UrlDecode(requestFromPostDataString);
-                                inputRaw = decodedString;
+                                inputRaw = context.Server.UrlDecode(requestFromPostDataString);
                             }
                             else
                             {
