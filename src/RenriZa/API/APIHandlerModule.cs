@@ -46,13 +46,13 @@ namespace RenriZa.API
                 if (appPath != "/")
                     appPath += "/";
                 string urlRegex = @"^" + appPath + namesWithBars + @"/API/(.*)$";
-                var regMatchedString = new Regex(urlRegex, RegexOptions.IgnoreCase);
-                if (regMatchedString.IsMatch(rawUrl))
+                var regex = new Regex(urlRegex, RegexOptions.IgnoreCase);
+                if (regex.IsMatch(rawUrl))
                 {
                     log.Info("Handling Service API Request for {0}", rawUrl);
                     string fetchUrl = string.Format("{0}://{1}:{2}{3}", context.Request.Url.Scheme, context.Request.Url.Host, context.Request.Url.Port, rawUrl);
                     string localFetchUrl= string.Format("{0}://{1}:{2}{3}", context.Request.Url.Scheme, server.LocallyAddressableIISWebsiteIPOrDNSName, context.Request.Url.Port, rawUrl);
-                    Match matched = regMatchedString.Match(rawUrl);
+                    Match matched = regex.Match(rawUrl);
                     string instanceName = matched.Groups[1].Value;
                     string serviceName = matched.Groups[2].Value;
 
