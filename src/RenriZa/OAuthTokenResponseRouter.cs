@@ -15,8 +15,7 @@ namespace RenriZa
   {
     public IHttpHandler GetHttpHandler(RequestContext requestContext)
     {
-      OAuthTokenResponseHandler handler = new OAuthTokenResponseHandler();
-      return handler;
+      return new OAuthTokenResponseHandler();
     }
   }
 
