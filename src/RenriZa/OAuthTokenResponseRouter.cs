@@ -28,7 +28,6 @@ namespace RenriZa
 			// prepare webservice client
 			ServiceClientsAspNetHelper.Setup();
       OAuthTokenServiceClient client = new OAuthTokenServiceClient();
-      Dictionary<object, object> responseDictionary = new Dictionary<object, object>();
       
       string urlOfResponse = context.Request.Url.AbsoluteUri;
 
