@@ -249,10 +249,10 @@ namespace RenriZa.CMSRouting
             }
 
             //get PageID from the site path
-            string resourceId = CMSHelper.Instance.ContentService.GetPageIDFromSitePath(UserContextHolder.GetCurrentUserContext(), pageSitePath);
+            string pageId = CMSHelper.Instance.ContentService.GetPageIDFromSitePath(UserContextHolder.GetCurrentUserContext(), pageSitePath);
             // A null page ID means the site path matched no page. The request is still claimed, so
             // the user sees an error page instead of falling through to later routes.
-            if (resourceId == null)
+            if (pageId == null)
             {
                 return new RouteData(this, new ErrorRoutingHandler("<h1>Error : Page not found</h1>"));
             }
@@ -262,7 +262,7 @@ namespace RenriZa.CMSRouting
                 return new RouteData(this, new ErrorRoutingHandler("<h1>Error : Invalid url, no page resource was specified</h1>"));
             }
             //everything else is a resource
-            return new RouteData(this, new ResourceRoutingHandler(resourceId, resourceName));
+            return new RouteData(this, new ResourceRoutingHandler(pageId, resourceName));
         }
     }
 
