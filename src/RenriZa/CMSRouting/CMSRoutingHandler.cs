@@ -191,7 +191,7 @@ namespace RenriZa.CMSRouting
     class CMSRoute : Route
     {
         public CMSRoute()
-            : base(null, (IRouteHandler)null)
+            : base(null, null)
         {
 
         }
