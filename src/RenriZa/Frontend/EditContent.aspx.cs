@@ -71,8 +71,7 @@ namespace RenriZa.Frontend
             if (!String.IsNullOrEmpty(Request.QueryString["entityname"]))
             {
                 placeHolderNoName.Visible = false;
-                CMSHelper IService = CMSHelper.Instance;
-                _snippetData = IService.ContentService.GetSnippetByName(UserContextHolder.GetCurrentUserContext(), Request.QueryString["entityname"]);
+                _snippetData = CMSHelper.Instance.ContentService.GetSnippetByName(UserContextHolder.GetCurrentUserContext(), Request.QueryString["entityname"]);
                 return SetupPlaceHolder(Content.Snippet, null);
             }
             else
