@@ -16,7 +16,7 @@ namespace RenriZa.CMS
 	{
 		private Helper helper;
 		private string pagePath;
-		private string path;
+		private string currentPath;
 		private string virtualRoot = "/";
 		DecisionsFramework.Log log = new DecisionsFramework.Log(typeof(ImagesProvider));
 
@@ -34,8 +34,8 @@ namespace RenriZa.CMS
 			// A single trailing '/' is forced so that MakeRelativePath resolves against the page's
 			// folder.
 			pagePath = pagePath.TrimEnd(new char[] { '/' }) + "/";
-			path = context.Session["currentPath"] != null ? context.Session["currentPath"].ToString() : null;
-			if (path == null)
+			currentPath = context.Session["currentPath"] != null ? context.Session["currentPath"].ToString() : null;
+			if (currentPath == null)
 				throw new System.Exception("currentPath has not been set");
 
 		}
@@ -233,7 +233,7 @@ namespace RenriZa.CMS
 				{
 					fullPath += elems[x] + "/";
 				}
-				item.Path = item.Url = this.path + fullPath + doc.DocumentName + "." + ext;
+				item.Path = item.Url = this.currentPath + fullPath + doc.DocumentName + "." + ext;
 				res.Add(item);
 			}
 			return res.ToArray();
