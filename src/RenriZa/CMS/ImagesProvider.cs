@@ -249,8 +249,7 @@ namespace RenriZa.CMS
 		{
 			// Editor file URLs are written relative to the page being edited, so they still work
 			// where the site is published.
-			string res = helper.MakeRelativePath(filepath, this.pagePath).TrimStart(new char[] { '/' });
-			return res;
+			return helper.MakeRelativePath(filepath, this.pagePath).TrimStart(new char[] { '/' });
 		}
 
 		public override string GetParentDirectory(string dirpath)
@@ -262,8 +261,7 @@ namespace RenriZa.CMS
 			try
 			{
 				// The parent is taken from the raw dirpath, not the resolved path.
-				string res = System.IO.Path.GetDirectoryName(dirpath).Replace("\\", "/");
-				return res;
+				return System.IO.Path.GetDirectoryName(dirpath).Replace("\\", "/");
 			}
 			catch (System.Exception ex)
 			{
