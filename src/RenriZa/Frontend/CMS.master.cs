@@ -93,13 +93,13 @@ namespace RenriZa.Frontend
             PlaceHolderSubPages.Controls.Add(pReferenceList);
             foreach(var pReference in SubPages)
             {
-                var list = new HtmlGenericControl("li");
-                pReferenceList.Controls.Add(list);
+                var listItem = new HtmlGenericControl("li");
+                pReferenceList.Controls.Add(listItem);
                 // Every other item gets an empty class attribute.
-                list.Attributes.Add("class", SubPages.Length == pageIndex ? "last" : "");
+                listItem.Attributes.Add("class", SubPages.Length == pageIndex ? "last" : "");
 
                 var aNode = new HtmlGenericControl("a");
-                list.Controls.Add(aNode);
+                listItem.Controls.Add(aNode);
                 aNode.Attributes.Add("href", pReference.Url);
                 aNode.InnerText = pReference.Name;
                 pageIndex++;
