@@ -43,15 +43,15 @@ namespace RenriZa.Frontend
             uploadedFile.Contents = FileUpload1.FileBytes;
             // The title is the file name without its last extension, with inner dots kept. For
             // example, "a.b.pdf" gives "a.b". A name with no dot is used whole.
-            String[] nametoshow = FileUpload1.FileName.Split('.'); 
-            for (int i = 0; i < nametoshow.Length - 1; i++)
+            String[] nameParts = FileUpload1.FileName.Split('.'); 
+            for (int i = 0; i < nameParts.Length - 1; i++)
             {
                 if (i != 0)
                     document.Title = document.Title + ".";
-                document.Title = document.Title + nametoshow[i];
+                document.Title = document.Title + nameParts[i];
             }
-            if (nametoshow.Length == 1)
-                document.Title = nametoshow[0];
+            if (nameParts.Length == 1)
+                document.Title = nameParts[0];
             document.File = uploadedFile;
             uploadedFile.FileName = FileUpload1.FileName;
             document.Description = txtDescription.Text;
