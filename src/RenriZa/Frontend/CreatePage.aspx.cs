@@ -35,7 +35,7 @@ namespace RenriZa.Frontend
         {
             errorlog.Visible = false;
             // This must run before lblPathLength is set, because it fills _path.
-            UpCreatePage();
+            SetupCreatePage();
             _templates = new ContentServiceClient().GetAllTemplates(UserContextHolder.GetCurrentUserContext());
             // Items are added on the first request only; postbacks get them back from view state.
             if (!IsPostBack)
@@ -51,7 +51,7 @@ namespace RenriZa.Frontend
 
         }
 
-        public void UpCreatePage()
+        public void SetupCreatePage()
         {
             // The site path comes only from the query string. If the lookup yields no page id, the
             // response is closed.
