@@ -184,9 +184,9 @@ namespace RenriZa.Frontend
 
 
             // parse the keywords into a list.
-            var qKeywords = new List<string>();
+            var keywordList = new List<string>();
 
-            (keywords ?? "").Split(',').ToList().ForEach(s => qKeywords.Add(s.Trim()));
+            (keywords ?? "").Split(',').ToList().ForEach(s => keywordList.Add(s.Trim()));
 
             // create page and get pageId
             string newPageId=string.Empty;
@@ -195,7 +195,7 @@ namespace RenriZa.Frontend
             {
                 // Any exception from the service is turned into a returned message, so the button
                 // handler never sees it.
-                newPageId = CMSHelper.Instance.ContentService.CreatePage(UserContextHolder.GetCurrentUserContext(), parentId, name, description, templateId, qKeywords.ToArray());
+                newPageId = CMSHelper.Instance.ContentService.CreatePage(UserContextHolder.GetCurrentUserContext(), parentId, name, description, templateId, keywordList.ToArray());
             }
             catch (Exception ex)
             {
