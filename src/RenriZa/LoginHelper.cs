@@ -455,7 +455,7 @@ namespace RenriZa
                 return false;
 
             PortalSettingsServiceClient client = new PortalSettingsServiceClient();
-            PortalSettings settings = client.GetPortalSettings((AbstractUserContext)new LocalMachineUserContext());
+            PortalSettings settings = client.GetPortalSettings(new LocalMachineUserContext());
 
             return settings.UseMobilePortalonTablet;
         }

@@ -75,7 +75,7 @@ namespace RenriZa {
 
             AccountServiceClient service = new AccountServiceClient();
             try {
-                var result = service.LoginUser((AbstractUserContext)userContext);
+                var result = service.LoginUser(userContext);
                 Response.Write(result.SessionValue);
             }
             catch (Exception) {
@@ -89,7 +89,7 @@ namespace RenriZa {
                         userContext = new DecisionsFramework.ServiceLayer.Utilities.WindowsLoginUserContext {
                             AccountName = adUserName
                         };
-                        var result = service.LoginUser((AbstractUserContext)userContext);
+                        var result = service.LoginUser(userContext);
                         Response.Write(result.SessionValue);
                     }
                 } catch (Exception) {
@@ -174,7 +174,7 @@ namespace RenriZa {
                     // check user context
                     if (!CheckUserContext(userContext, instanceName)) return string.Empty;
                 }
-                var result = service.LoginUser((AbstractUserContext)userContext);
+                var result = service.LoginUser(userContext);
                 return result.SessionValue;
             }
             catch (Exception) {

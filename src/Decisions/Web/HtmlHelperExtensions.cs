@@ -61,7 +61,7 @@ namespace Decisions.Web
 
         public static void SetRouteData( this HtmlHelper html, string data ,string routeKeyName)
         {
-            RouteValueDictionary routeValue = (RouteValueDictionary)html.ViewContext.RouteData.Values;
+            RouteValueDictionary routeValue = html.ViewContext.RouteData.Values;
             if (data != null )
                 routeValue[routeKeyName] = data;
         }
