@@ -127,8 +127,7 @@ namespace RenriZa
             bool isHealthCheckInSecure = Convert.ToBoolean(WebConfigurationManager.AppSettings["HealthCheckInSecure"]);
             if (!isHealthCheckInSecure)
             {
-                var databaseHealth = ServicesHolder.SupportService.GetDBHealth()?.TableData ?? new DatabaseHealthTableData[0];
-                return databaseHealth;
+                return ServicesHolder.SupportService.GetDBHealth()?.TableData ?? new DatabaseHealthTableData[0];
             }
             else
             {
@@ -144,8 +143,7 @@ namespace RenriZa
             if (!isHealthCheckInSecure)
             {
                 var fileSystemHealthCheck = ServicesHolder.SupportService.GetFSHealth();
-                var fileSystemHealth = fileSystemHealthCheck?.FSHealth ?? new FSUnitHealth[0];
-                return fileSystemHealth;
+                return fileSystemHealthCheck?.FSHealth ?? new FSUnitHealth[0];
             }
             else
             {

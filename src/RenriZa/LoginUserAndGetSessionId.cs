@@ -14,8 +14,7 @@ namespace RenriZa
 
         public IHttpHandler GetHttpHandler(RequestContext requestContext)
         {
-            var handler = Activator.CreateInstance(typeof(LoginUserAndGetSessionId)) as IHttpHandler;
-            return handler;
+            return Activator.CreateInstance(typeof(LoginUserAndGetSessionId)) as IHttpHandler;
         }
 
         #endregion

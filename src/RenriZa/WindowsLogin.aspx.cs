@@ -38,9 +38,6 @@ namespace RenriZa {
         protected void Page_Load(object sender, EventArgs e) {
             if(!Page.IsPostBack) {
                 string adUserName = Context.User.Identity.Name;
-                var userContext = new DecisionsFramework.ServiceLayer.Utilities.WindowsLoginUserContext {
-                    AccountName = adUserName
-                };
 
                 Response.Clear();
                 Response.ContentType = "text/xml";

@@ -52,10 +52,8 @@ namespace RenriZa.Code
       
       public static Account GetCurrentAccount(AbstractUserContext userContext)
       {
-         Account account = null;
          AccountServiceClient accountService = new AccountServiceClient();
-         account = accountService.GetCurrentAccount(userContext);
-         return account;
+         return accountService.GetCurrentAccount(userContext);
       }
 
    }
