@@ -156,7 +156,7 @@ namespace RenriZa
             WindowsLogWriter.LogAll = pushAllBool;
             WindowsLogWriter.LogErrors = pushErrorsBool;
 
-            new Log("Web Application").LogInitialize("Started 5.20.1.61570");
+            new Log("Web Application").LogInitialize("Started " + Decisions.Version.VERSION);
         }
 
         void RegisterRoutes(RouteCollection routes)
