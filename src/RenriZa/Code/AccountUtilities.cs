@@ -19,20 +19,20 @@ namespace RenriZa.Code
          try
          {
             AccountServiceClient accountService = new AccountServiceClient();
-            SessionUserContext newContxt = null;
+            SessionUserContext sessionContext = null;
             if (userContext is ImpersonateUserContext)
             {
                // If the real user context is not a session context, this is null and reading
                // SessionValue throws.
-               newContxt = (userContext as ImpersonateUserContext).RealUserContext as SessionUserContext;
+               sessionContext = (userContext as ImpersonateUserContext).RealUserContext as SessionUserContext;
             }
             else if (userContext is PasswordCredentialsUserContext || userContext is GuestUserContext)
             {
-               newContxt = accountService.LoginUserWithIP(userContext, System.Web.HttpContext.Current.Request?.UserHostAddress);
+               sessionContext = accountService.LoginUserWithIP(userContext, System.Web.HttpContext.Current.Request?.UserHostAddress);
             }
             else
-               newContxt = (SessionUserContext)userContext;
-            return newContxt.SessionValue;
+               sessionContext = (SessionUserContext)userContext;
+            return sessionContext.SessionValue;
          }
          catch (Exception e)
          {
