@@ -42,15 +42,15 @@ namespace RenriZa
 
             if (Request.Url.PathAndQuery.Contains("?"))
             {
-                var reuqestQueryString = Request.Url.PathAndQuery;
-                query = reuqestQueryString.Substring(reuqestQueryString.IndexOf("?", StringComparison.OrdinalIgnoreCase));
+                var pathAndQuery = Request.Url.PathAndQuery;
+                query = pathAndQuery.Substring(pathAndQuery.IndexOf("?", StringComparison.OrdinalIgnoreCase));
             }
 
             if (!string.IsNullOrEmpty(query))
             {
                 var customUrl = string.Format("http://dummyurl/{0}", query);
-                var removeInstanNameFromQueryString = RemoveQueryStringByKey(customUrl, "instancename");
-                query = new Uri(removeInstanNameFromQueryString).Query;
+                var urlWithoutInstanceName = RemoveQueryStringByKey(customUrl, "instancename");
+                query = new Uri(urlWithoutInstanceName).Query;
             }
 
             string currentInstanceName = Helper.GetCurrentInstanceName();
@@ -79,8 +79,8 @@ namespace RenriZa
             var newQueryString = HttpUtility.ParseQueryString(uri.Query);
             newQueryString.Remove(key);
 
-            var pagePathKey = uri.GetLeftPart(UriPartial.Path);
-            return newQueryString.Count > 0 ? String.Format("{0}?{1}", pagePathKey, newQueryString) : pagePathKey;
+            var pagePath = uri.GetLeftPart(UriPartial.Path);
+            return newQueryString.Count > 0 ? String.Format("{0}?{1}", pagePath, newQueryString) : pagePath;
         }
     }
 }
