@@ -62,15 +62,15 @@ namespace RenriZa
 				return string.Empty;
 			}
 			index++;
-			int ind2 = html.IndexOf("</body>", index, StringComparison.OrdinalIgnoreCase);
-			if (ind2==-1)
+			int bodyEnd = html.IndexOf("</body>", index, StringComparison.OrdinalIgnoreCase);
+			if (bodyEnd==-1)
 			{
-				ind2 = index;
+				bodyEnd = index;
 			}
-			return html.Substring(index, ind2 - index);
+			return html.Substring(index, bodyEnd - index);
 		}
 
-		bool _response = false;
+		bool _signInAfterRegistration = false;
 		protected void btn_Register_Click(object sender, EventArgs e)
 		{
 			if (this.Page.IsValid)
@@ -116,7 +116,7 @@ namespace RenriZa
 					}
 					else
 					{
-						_response = true;
+						_signInAfterRegistration = true;
 					}
 				}
 				catch (Exception ex)
@@ -126,7 +126,7 @@ namespace RenriZa
 				}
 				finally
 				{
-					if (_response)
+					if (_signInAfterRegistration)
 					{
 						PasswordCredentialsUserContext credCtx = new PasswordCredentialsUserContext { UserID = this.txt_Email.Text, Password = this.txt_Password.Text };
 
