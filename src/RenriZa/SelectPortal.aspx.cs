@@ -89,12 +89,12 @@ namespace RenriZa
             // An existing PortalChoice cookie, of either value, is never overwritten here.
             if (Request.Cookies["PortalChoice"] == null && cb_choice_remember.Checked)
             {
-                HttpCookie portalSettingsCookie = new HttpCookie("PortalChoice", "UserPortal");
+                HttpCookie userPortalPref = new HttpCookie("PortalChoice", "UserPortal");
                 // Whether the cookie is secure-only follows the portal settings, read under the
                 // local machine context rather than the signed-in user.
-                portalSettingsCookie.Secure = Helper.GetPortalSettingsServiceClient().GetPortalSettings(new LocalMachineUserContext()).AddSecureCookie; 
-                portalSettingsCookie.Expires = DateTime.Now.AddDays(365);
-                Response.Cookies.Add(portalSettingsCookie);
+                userPortalPref.Secure = Helper.GetPortalSettingsServiceClient().GetPortalSettings(new LocalMachineUserContext()).AddSecureCookie; 
+                userPortalPref.Expires = DateTime.Now.AddDays(365);
+                Response.Cookies.Add(userPortalPref);
             }
             string hostServer = Helper.GetBaseUri();
             string instanceName = ServiceClientsAspNetHelper.GetCurrentInstanceName();
