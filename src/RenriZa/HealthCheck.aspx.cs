@@ -99,10 +99,10 @@ namespace RenriZa
             if (!isHealthCheckInSecure)
             {
                 var memory = (decimal)new Microsoft.VisualBasic.Devices.ComputerInfo().AvailablePhysicalMemory / (1024 * 1024 * 1024);
-                Process[] processlist = Process.GetProcesses();
+                Process[] processes = Process.GetProcesses();
                 List<ProcessDetails> processList = new List<ProcessDetails>();
 
-                foreach (Process process in processlist)
+                foreach (Process process in processes)
                 {
                     decimal memoryusage = process.PrivateMemorySize64 / (1024 * 1024);
                     if (memoryusage > 500)
