@@ -25,9 +25,9 @@ namespace RenriZa
 			} else {
         		string sessionId = null;
                 // Try to use cookie for session id
-                HttpCookie c = Request.Cookies["DecisionsSessionID"];
-				if (c != null) {
-					sessionId = c.Value;
+                HttpCookie sessionCookie = Request.Cookies["DecisionsSessionID"];
+				if (sessionCookie != null) {
+					sessionId = sessionCookie.Value;
 				} else {
 					// If cookie is missing, try to use request
 					sessionId = Request.QueryString["SessionID"];
@@ -55,12 +55,12 @@ namespace RenriZa
 				var returnUrl = Request["ReturnUrl"];
 				if (!String.IsNullOrEmpty(returnUrl)) { 
 					StringBuilder stb = new StringBuilder();
-					foreach (string queryString in Request.QueryString.AllKeys)
+					foreach (string key in Request.QueryString.AllKeys)
 					{
-						if (queryString != null && 
-							!queryString.Equals("ReturnUrl", StringComparison.OrdinalIgnoreCase) &&
-							!queryString.Equals("userid", StringComparison.OrdinalIgnoreCase))
-							stb.AppendFormat("&{0}={1}", queryString, Request.QueryString[queryString]);
+						if (key != null && 
+							!key.Equals("ReturnUrl", StringComparison.OrdinalIgnoreCase) &&
+							!key.Equals("userid", StringComparison.OrdinalIgnoreCase))
+							stb.AppendFormat("&{0}={1}", key, Request.QueryString[key]);
 					}
 					var userid = Request["userid"];
 					var addUserID = string.Empty;
