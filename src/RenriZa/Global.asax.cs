@@ -44,7 +44,7 @@ namespace RenriZa
             }
 
             this.PreSendRequestHeaders += this.OnPreSendRequestHeaders;
-            this.PreRequestHandlerExecute += Global_PostAuthenticateRequest;
+            this.PreRequestHandlerExecute += Global_PreRequestHandlerExecute;
         }
 
         private void OnPreSendRequestHeaders(object sender, EventArgs e)
@@ -52,7 +52,7 @@ namespace RenriZa
             this.Response.Cache.SetCacheability(HttpCacheability.NoCache);
         }
 
-        void Global_PostAuthenticateRequest(object sender, EventArgs e)
+        void Global_PreRequestHandlerExecute(object sender, EventArgs e)
         {
             if (Context.Handler is IRequiresSessionState || Context.Handler is IReadOnlySessionState)
             {

@@ -39,13 +39,13 @@ namespace Decisions.Web
                 RouteTable.Routes.Add("flowvanityurlroute", new FlowVanityUrlRoute());
 
             PreSendRequestHeaders += new EventHandler(OnPreSendRequestHeaders);
-            PreRequestHandlerExecute += new EventHandler(Global_PostAuthenticateRequest);
+            PreRequestHandlerExecute += new EventHandler(Global_PreRequestHandlerExecute);
 
 
         }
 
 
-        void Global_PostAuthenticateRequest(object sender, EventArgs e)
+        void Global_PreRequestHandlerExecute(object sender, EventArgs e)
         {
             if (Context.Handler is System.Web.SessionState.IRequiresSessionState || Context.Handler is System.Web.SessionState.IReadOnlySessionState)
             {
