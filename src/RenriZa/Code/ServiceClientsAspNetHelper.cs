@@ -43,14 +43,14 @@ namespace RenriZa.Code
         public static string GetInstanceNameFromRawURL(string rawUrl)
         {
             string instanceName = null;
-            var server = ServerConfigurationClient.GetServerConfiguration(false, false);
-            if (server != null)
+            var config = ServerConfigurationClient.GetServerConfiguration(false, false);
+            if (config != null)
             {
                 var names = new System.Collections.Generic.List<string>();
-                names.Add(server.DefaultInstanceName);
-                if (server.IsMultiInstances)
+                names.Add(config.DefaultInstanceName);
+                if (config.IsMultiInstances)
                 {
-                    names.AddRange(server.InstanceNames);
+                    names.AddRange(config.InstanceNames);
                 }
                 string namesWithBars = string.Format(@"(\b{0}\b)", string.Join(@"\b|\b", names.ToArray()));
                 string appPath = HttpContext.Current.Request.ApplicationPath;
@@ -61,10 +61,10 @@ namespace RenriZa.Code
                     appPath += "/";
                 }
                 string urlRegex = @"^" + appPath + namesWithBars + @"(.*)?$";
-                var regMatchedString = new Regex(urlRegex, RegexOptions.IgnoreCase);
-                if (regMatchedString.IsMatch(rawUrl))
+                var urlMatcher = new Regex(urlRegex, RegexOptions.IgnoreCase);
+                if (urlMatcher.IsMatch(rawUrl))
                 {
-                    var match = regMatchedString.Match(rawUrl);
+                    var match = urlMatcher.Match(rawUrl);
                     instanceName = match.Groups[1].Value;
                 }
             }
