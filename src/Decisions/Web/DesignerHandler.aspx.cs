@@ -106,12 +106,12 @@ namespace Decisions.Web
             // Counts path segments below the application root; "a/b/Page.aspx" has 3 segments and
             // returns "../../".
             String path = this.Request.AppRelativeCurrentExecutionFilePath.Remove(0, "~/".Length).TrimStart('/').TrimEnd('/');
-            String tester = "";
+            String relativePath = "";
             for (int i = 0; i < path.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Length - 1; i++)
             {
-                tester += "../";
+                relativePath += "../";
             }
-            return tester;
+            return relativePath;
         }
 
         protected Literal initParams;
