@@ -20,11 +20,11 @@ namespace RenriZa {
         protected void Page_Load(object sender, EventArgs e) {
             if (!Page.IsPostBack) {
                 // Keep the query strings around from the referring page
-                string params_ = string.Empty;
+                string returnQuery = string.Empty;
                 // The params value arrives URL-encoded and is decoded once before being appended
                 // as the query string of the return address.
                 if (Request["params"] != null) {
-                    params_ = string.Format("?{0}", HttpUtility.UrlDecode(Request["params"]));
+                    returnQuery = string.Format("?{0}", HttpUtility.UrlDecode(Request["params"]));
                 }
                 if (Request.UrlReferrer != null) {
                     var browser = Request.Browser;
@@ -36,13 +36,13 @@ namespace RenriZa {
                         // otherwise referalURL stays empty and OnClick falls back to Default.aspx.
                         if ((browser.Browser == "Chrome" && browser.MajorVersion > 44) ||
                             (browser.Browser == "Firefox" && browser.MajorVersion >= 52)) {
-                            referalURL.Value = string.Format("{0}/H/{1}", baseUri, params_);
+                            referalURL.Value = string.Format("{0}/H/{1}", baseUri, returnQuery);
                         }
                     }
                     else if (Request.UrlReferrer.AbsoluteUri.IndexOf("/studio", StringComparison.OrdinalIgnoreCase) > -1) {
                         if ((browser.Browser == "Chrome" && browser.MajorVersion > 44) ||
                             (browser.Browser == "Firefox" && browser.MajorVersion >= 52)) {
-                            referalURL.Value = string.Format("{0}/H/{1}", baseUri, params_);
+                            referalURL.Value = string.Format("{0}/H/{1}", baseUri, returnQuery);
                         }
                     }
                     else {
