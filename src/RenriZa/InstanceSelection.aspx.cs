@@ -126,10 +126,10 @@ namespace RenriZa
             ServerConfiguration.ServerConfiguration serverConfiguration = ServerClient.GetServerConfiguration(true, true);
             if (serverConfiguration.IsMultiInstances)
             {
-                var returnURl = Request.QueryString["ReturnUrl"];
-                if (!string.IsNullOrWhiteSpace(returnURl))
+                var returnUrl = Request.QueryString["ReturnUrl"];
+                if (!string.IsNullOrWhiteSpace(returnUrl))
                 {
-                    instanceName = ServiceClientsAspNetHelper.GetInstanceNameFromRawURL(returnURl);
+                    instanceName = ServiceClientsAspNetHelper.GetInstanceNameFromRawURL(returnUrl);
                 }
             }
             return instanceName;

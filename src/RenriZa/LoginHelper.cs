@@ -67,7 +67,7 @@ namespace RenriZa
             if (showSelectPortalPage)
             {
                 FormsAuthentication.SetAuthCookie(userContextKey, loginRemember);
-                var BaseUri = Helper.GetBaseUri();
+                var baseUri = Helper.GetBaseUri();
                 if (String.IsNullOrEmpty(instance))
                     instance = ServerConfigurationClient.GetServerConfiguration().DefaultInstanceName;
                 //Redirect to the provided PortalOption
@@ -76,11 +76,11 @@ namespace RenriZa
                     var portalOption = HttpContext.Current.Request.Cookies["PortalChoice"].Value.ToString();
                     if (portalOption.Equals("DesignerPortal"))
                     {
-                        HttpContext.Current.Response.Redirect($"{BaseUri}/{instance}/studio/");
+                        HttpContext.Current.Response.Redirect($"{baseUri}/{instance}/studio/");
                     }
                     else
                     {
-                        HttpContext.Current.Response.Redirect($"{BaseUri}/{instance}/h/");
+                        HttpContext.Current.Response.Redirect($"{baseUri}/{instance}/h/");
                     }
                 }
                 else

@@ -116,17 +116,17 @@ namespace Decisions.Web
             string[] validExtensions = { ".png", ".jpg", ".css", ".js", ".gif", ".bmp" };
 
             string currentURL = Request.Url.AbsoluteUri;
-            bool RunSetupFactory = true;
+            bool runSetupFactory = true;
             if (currentURL.LastIndexOf(".") > 0)
             {
                 string ext = currentURL.Substring(currentURL.LastIndexOf('.'), currentURL.Length - currentURL.LastIndexOf('.'));
                 if (!string.IsNullOrEmpty(ext) && validExtensions.Contains(ext.ToLower()))
                 {
-                    RunSetupFactory = false;
+                    runSetupFactory = false;
                 }
             }
 
-            return RunSetupFactory;
+            return runSetupFactory;
         }
 
         protected void Application_BeginRequest(Object sender, EventArgs e)
