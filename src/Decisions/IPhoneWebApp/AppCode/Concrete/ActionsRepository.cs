@@ -8,15 +8,15 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
 {
     public class ActionsRepository : IActionsRepository
     {
-        private readonly FolderServiceClient _accountServiceClient;
+        private readonly FolderServiceClient _folderServiceClient;
         public ActionsRepository()
         {
-            _accountServiceClient = new FolderServiceClient();
+            _folderServiceClient = new FolderServiceClient();
         }
 
         public BaseActionType GetActionInfo(AbstractUserContext context, string actionUniqueId)
         {
-            return _accountServiceClient.GetActionByUniqueName(context, actionUniqueId);
+            return _folderServiceClient.GetActionByUniqueName(context, actionUniqueId);
         }
 
     }

@@ -27,20 +27,20 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
     /// </summary>
     public class ServiceFoldersRepository : IFoldersRepository
     {
-        private readonly FolderServiceClient _accountServiceClient;
+        private readonly FolderServiceClient _folderServiceClient;
         private readonly DataStructureServiceClient _dataStructureServiceClient;
 
         public ServiceFoldersRepository()
         {
-            _accountServiceClient = new FolderServiceClient();
+            _folderServiceClient = new FolderServiceClient();
             _dataStructureServiceClient = new DataStructureServiceClient();
         }
 
         public List<FolderWrapper> GetFolderTree(AbstractUserContext context, string currentPath)
         {
-            var favoritesList = _accountServiceClient.GetMyFavorites(context);
+            var favoritesList = _folderServiceClient.GetMyFavorites(context);
             // Roots are sorted by name so the tree order is stable between requests.
-            IList<FolderForTree> rootFoldersForTree = _accountServiceClient.GetMyRootFoldersForTree(context).OrderBy(f => f.FolderName).ToList();
+            IList<FolderForTree> rootFoldersForTree = _folderServiceClient.GetMyRootFoldersForTree(context).OrderBy(f => f.FolderName).ToList();
 
             var result = new List<FolderWrapper>();
             foreach (var folder in rootFoldersForTree)
@@ -53,7 +53,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
         public List<FolderWrapper> GetRecentFolders(AbstractUserContext context)
         {
             var favoritesList = GetFavoritesFolders(context);
-            List<FolderForTree> recentFolders = _accountServiceClient.GetMyRecentFoldersForTree(context).OrderBy(f => f.FolderName).ToList();
+            List<FolderForTree> recentFolders = _folderServiceClient.GetMyRecentFoldersForTree(context).OrderBy(f => f.FolderName).ToList();
 
             var result = new List<FolderWrapper>();
             foreach (var folder in recentFolders)
@@ -70,22 +70,22 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
 
         public List<Folder> GetFavoritesFolders(AbstractUserContext context)
         {
-            return _accountServiceClient.GetMyFavorites(context).OrderBy(f => f.EntityName).ToList();
+            return _folderServiceClient.GetMyFavorites(context).OrderBy(f => f.EntityName).ToList();
         }
 
         public void AddFolderToFavoriteList(AbstractUserContext context, string folderId)
         {
-            _accountServiceClient.AddFolderToFavorites(context, folderId);
+            _folderServiceClient.AddFolderToFavorites(context, folderId);
         }
 
         public void RemoveFolderFromFavoriteList(AbstractUserContext context, string folderId)
         {
-            _accountServiceClient.RemoveFolderFromFavorites(context, folderId);
+            _folderServiceClient.RemoveFolderFromFavorites(context, folderId);
         }
 
         public bool IsTheEntityIsFolder(AbstractUserContext context, string entityId)
         {
-            var entity = _accountServiceClient.GetEntityByID(context, entityId);
+            var entity = _folderServiceClient.GetEntityByID(context, entityId);
             if (entity == null)
                 throw new InvalidOperationException(String.Format("Can't find the entity with id '{0}'", entityId));
             // Any type whose short name contains "Folder", in any case, counts as a folder.
@@ -97,7 +97,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
             // Subfolders come first, sorted by name, so the name check below drops entities that
             // share a subfolder's name.
             List<FolderForTree> subFoldersForTree = 
-                _accountServiceClient.GetSubFoldersForTree(context, folderId).OrderBy(f => f.FolderName).ToList();
+                _folderServiceClient.GetSubFoldersForTree(context, folderId).OrderBy(f => f.FolderName).ToList();
             List<FolderContentItem> associatedEntities = new List<FolderContentItem>();
 
 
@@ -114,7 +114,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
                 });
             }
 
-            List<EntityHeaderData> entities = _accountServiceClient.GetAllEntities(context, folderId).OrderBy(f => f.EntityName).ToList();
+            List<EntityHeaderData> entities = _folderServiceClient.GetAllEntities(context, folderId).OrderBy(f => f.EntityName).ToList();
             foreach (var entity in entities)
             {
                 // An entity whose name matches an item already added is skipped, so the first one
@@ -176,7 +176,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
 
         public EntityHeaderData[] DoSearch(AbstractUserContext context, string textToSearch, out int totalItemsFound, int pageNo, int itemsOnPage)
         {
-            var foundEntities = _accountServiceClient.SearchEntities(context, textToSearch, null, true, false, null, null, false,
+            var foundEntities = _folderServiceClient.SearchEntities(context, textToSearch, null, true, false, null, null, false,
                 false, null, null, null, null, null);
             totalItemsFound = foundEntities.Length;
             // Everything is fetched and then paged locally; totalItemsFound is the count before
@@ -189,14 +189,14 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
             // A null type list puts no type restriction on the search, and an empty array is
             // passed in that case.
             var entityTypes = string.IsNullOrEmpty(type) ? null : new[] { type };
-            var foundEntities = _accountServiceClient.SearchEntities(context, textToSearch, (entityTypes ?? new string[0]).Select(t => new EntityTypeInfo { EntityTypeName = t }).ToArray(), true, false, createdBy, createdInValue, false, false, updatedInValue, modifiedBy, null, null, null);
+            var foundEntities = _folderServiceClient.SearchEntities(context, textToSearch, (entityTypes ?? new string[0]).Select(t => new EntityTypeInfo { EntityTypeName = t }).ToArray(), true, false, createdBy, createdInValue, false, false, updatedInValue, modifiedBy, null, null, null);
             totalItemsFound = foundEntities.Length;
             return foundEntities.OrderBy(f => f.EntityName).Skip((pageNo - 1) * itemsOnPage).Take(itemsOnPage).ToArray();
         }
 
         public string GetPathOfEntity(AbstractUserContext userContext, string entityId)
         {
-            var entity = _accountServiceClient.GetEntityByID(userContext, entityId);
+            var entity = _folderServiceClient.GetEntityByID(userContext, entityId);
             // For a folder, entity is set to null so the walk starts at the folder itself and a
             // Folder.aspx link is returned.
             if (RepositoryFactory.GetInstance().FoldersRepository().IsTheEntityIsFolder(userContext, entityId))
@@ -207,7 +207,7 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
             // no parent.
             while (!string.IsNullOrEmpty(folderId))
             {
-                var folderEntity = _accountServiceClient.GetEntityByID(userContext, folderId);
+                var folderEntity = _folderServiceClient.GetEntityByID(userContext, folderId);
                 path = folderEntity.EntityName + "/" + path;
                 folderId = folderEntity.FolderID;
             }
@@ -220,13 +220,13 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
 
         public Folder GetCurrentFolder(AbstractUserContext context, string path)
         {
-            var result = _accountServiceClient.GetFolderByPath(context, path);
+            var result = _folderServiceClient.GetFolderByPath(context, path);
 
             try
             {
                 // The result is thrown away; the call only checks view access, and any failure is
                 // ignored so the folder still comes back.
-                _accountServiceClient.GetFolderViewData(context, result.FolderID, new[] { EntityActionType.Add, EntityActionType.Delete, EntityActionType.Edit });
+                _folderServiceClient.GetFolderViewData(context, result.FolderID, new[] { EntityActionType.Add, EntityActionType.Delete, EntityActionType.Edit });
             }
             catch
             {
@@ -238,12 +238,12 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
         public List<BaseActionType> GetEntityActions(AbstractUserContext context, string entityType, string entityId, int page,
             int itemsOnPage, out int totalItems)
         {
-            List<BaseActionType> result = new List<BaseActionType>(_accountServiceClient.GetGlobalActions(context, new[] { EntityActionType.Add }));
+            List<BaseActionType> result = new List<BaseActionType>(_folderServiceClient.GetGlobalActions(context, new[] { EntityActionType.Add }));
             try
             {
                 // Entity-specific actions are optional; if they fail, only the global Add actions
                 // are listed.
-                result.AddRange(_accountServiceClient.GetActionsForAnyEntity(context, new[] {EntityActionType.Add}, entityType, entityId));
+                result.AddRange(_folderServiceClient.GetActionsForAnyEntity(context, new[] {EntityActionType.Add}, entityType, entityId));
             }
             catch { }
             // Sorted by category so that pages stay in a stable order.
@@ -255,17 +255,17 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
 
         public string GetFolderDescription(AbstractUserContext context, string folderId)
         {
-            return _accountServiceClient.GetDescriptionForAnyEntity(context, typeof(Folder).FullName, folderId);
+            return _folderServiceClient.GetDescriptionForAnyEntity(context, typeof(Folder).FullName, folderId);
         }
 
         public EntityHeaderData GetEntity(AbstractUserContext context, string entityId)
         {
-            return _accountServiceClient.GetEntityByID(context, entityId);
+            return _folderServiceClient.GetEntityByID(context, entityId);
         }
 
         public string GetEntityDescription(AbstractUserContext context, EntityHeaderData entity)
         {
-            return _accountServiceClient.GetDescriptionForAnyEntity(context, entity.TypeName, entity.Id);
+            return _folderServiceClient.GetDescriptionForAnyEntity(context, entity.TypeName, entity.Id);
         }
 
         public string[] GetAllTypesNames(AbstractUserContext context)
@@ -298,10 +298,10 @@ namespace Decisions.IPhoneWebApp.AppCode.Concrete
 
             // Recurses through every level, making one service call per folder, so large trees
             // cost many round trips.
-            if (_accountServiceClient.HasSubFoldersInTree(currentContext, folderToPrepare.FolderID))
+            if (_folderServiceClient.HasSubFoldersInTree(currentContext, folderToPrepare.FolderID))
             {
                 List<FolderForTree> subFoldersForTree =
-                    _accountServiceClient.GetSubFoldersForTree(currentContext, folderToPrepare.FolderID).OrderBy(f => f.FolderName).ToList();
+                    _folderServiceClient.GetSubFoldersForTree(currentContext, folderToPrepare.FolderID).OrderBy(f => f.FolderName).ToList();
 
                 foreach (var subFolder in subFoldersForTree)
                 {
