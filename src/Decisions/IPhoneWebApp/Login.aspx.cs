@@ -23,10 +23,9 @@ namespace Decisions.IPhoneWebApp
 		protected void btnLogin_Click(object sender, EventArgs e) {
 			if (!IsValid) return;
 
-			PasswordCredentialsUserContext user_context = new PasswordCredentialsUserContext();
-			user_context.UserID = tbUserName.Text;
-			user_context.Password = tbPassword.Text;
-			PasswordCredentialsUserContext context = user_context;
+			PasswordCredentialsUserContext context = new PasswordCredentialsUserContext();
+			context.UserID = tbUserName.Text;
+			context.Password = tbPassword.Text;
 
 			bool isFound = false;
 			try
