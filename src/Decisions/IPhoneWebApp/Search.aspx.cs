@@ -103,8 +103,8 @@ namespace Decisions.IPhoneWebApp
 		protected string GetBackPath()
 		{
 			if (Session["CurrentPath"] == null)
-				return string.Format("{0}IPhone/Folders.aspx", MyHelpers.GetAppAbsoluteRoot(((BasePage)Page).Request));
-			return string.Format("{0}IPhone/Folder.aspx?foldersPath={1}", MyHelpers.GetAppAbsoluteRoot(((BasePage)Page).Request), CurrentPathForUrl);
+				return string.Format("{0}IPhone/Folders.aspx", MyHelpers.GetAppAbsoluteRoot(Request));
+			return string.Format("{0}IPhone/Folder.aspx?foldersPath={1}", MyHelpers.GetAppAbsoluteRoot(Request), CurrentPathForUrl);
 		}
 
 		private string SearchUrlString

@@ -58,7 +58,7 @@ namespace Decisions.IPhoneWebApp.UserControls
             if (page == CurrentPage) return string.Empty;
 
             return string.Format("href=\"{0}{1}&{2}={3}\"",
-                MyHelpers.GetAppAbsoluteRoot(((BasePage)Page).Request), UrlPrefix.TrimStart('/'),CurrentPageContextKey, page);
+                MyHelpers.GetAppAbsoluteRoot(Request), UrlPrefix.TrimStart('/'),CurrentPageContextKey, page);
         }
 
 
