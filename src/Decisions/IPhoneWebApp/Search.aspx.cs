@@ -55,15 +55,15 @@ namespace Decisions.IPhoneWebApp
         return;
 			int totalItemsCount;
 
-			string strTofind = tbAdvancedSearchText.Text;
-			if (String.IsNullOrEmpty(strTofind)) return; //nothing to find
+			string textToFind = tbAdvancedSearchText.Text;
+			if (String.IsNullOrEmpty(textToFind)) return; //nothing to find
 
 			string createdBy = tbCreatedBy.Text.Trim();
 			string modifiedBy = tbModifiedBy.Text.Trim();
 			DateTime? createdDate = CalculateDateValue(tbCreatedInNumber.Text, ddCreatedInUnit.SelectedValue);
 			DateTime? modifiedDate = CalculateDateValue(tbModifiedInNumber.Text, ddModifiedInUnit.SelectedValue);
 
-			var items = RepositoryFactory.GetInstance().FoldersRepository().DoAdvancedSearch(Request.GetCurrentContext(), strTofind, ddTypesList.SelectedItem.Value,
+			var items = RepositoryFactory.GetInstance().FoldersRepository().DoAdvancedSearch(Request.GetCurrentContext(), textToFind, ddTypesList.SelectedItem.Value,
 																															 createdBy, modifiedBy, createdDate, modifiedDate,
 																															 out totalItemsCount, pager.CurrentPage, pager.ItemsOnPage);
 			pager.TotalItems = totalItemsCount;
