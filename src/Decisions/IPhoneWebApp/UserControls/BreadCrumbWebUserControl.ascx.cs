@@ -40,18 +40,18 @@ namespace Decisions.IPhoneWebApp.UserControls
             while (currentPath.Length > 42)
             {
                 string[] paths = currentPath.Split('/');
-                bool flag = false;
+                bool shortened = false;
                 for (int i = 0; i < paths.Length; i++)
                 {
                     string currentValue = paths[i];
                     if (currentValue.Length > 13)
                     {
                         paths[i] = currentValue.Substring(0, 10) + "...";
-                        flag = true;
+                        shortened = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!shortened)
                     paths = paths.Skip(1).ToList().ToArray();
                 currentPath = paths.Aggregate((current, next) => current.Length == 0 ? next : current + "/" + next);
             }
