@@ -66,9 +66,9 @@ namespace Decisions.IPhoneWebApp.UserControls
 
         protected bool ElipsisAreNeeded(int page)
         {
-            var rt =  _previousPage > 0 && page != _previousPage + 1;
+            var needed =  _previousPage > 0 && page != _previousPage + 1;
             _previousPage = page;
-            return rt;
+            return needed;
         }
 
         protected void Page_PreRender(object sender, EventArgs e)
