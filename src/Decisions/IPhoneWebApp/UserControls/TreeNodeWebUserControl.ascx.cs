@@ -51,9 +51,9 @@ namespace Decisions.IPhoneWebApp.UserControls
 
             foreach (FolderWrapper innerWrapper in FolderWrapper.InnerFolders)
             {
-                var c = (TreeNodeWebUserControl)LoadControl("~/IPhone/UserControls/TreeNodeWebUserControl.ascx");
-                c.FolderWrapper = innerWrapper;
-                phChildNodes.Controls.Add(c);
+                var childNode = (TreeNodeWebUserControl)LoadControl("~/IPhone/UserControls/TreeNodeWebUserControl.ascx");
+                childNode.FolderWrapper = innerWrapper;
+                phChildNodes.Controls.Add(childNode);
             }
         }
     }
