@@ -37,10 +37,10 @@ namespace Decisions.IPhoneWebApp.UserControls
             var action = Request.QueryString["action"];
             if (action != null)
             {
-                var entityTypes = (EntityReportAction[])HttpContext.Current.Session["reportTextOutput"];
+                var reportActions = (EntityReportAction[])HttpContext.Current.Session["reportTextOutput"];
                 var actions =
                     ServicesHolder.FolderServiceClient.GetActionsForAnyEntity(Request.GetCurrentContext(),
-                        new EntityActionType[] {EntityActionType.Execute}, entityTypes[0].EntityTypeName, entityTypes[0].EntityID);
+                        new EntityActionType[] {EntityActionType.Execute}, reportActions[0].EntityTypeName, reportActions[0].EntityID);
 
                 if (actions.Length != 0)
                 {
