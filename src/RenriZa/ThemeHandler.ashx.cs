@@ -173,7 +173,7 @@ namespace RenriZa {
                 {
                     // Only error code 30003 signs the user out. Faults with any other code, or
                     // with no detail, are not rethrown.
-                    if (fault.Detail.ErrorCode == 30003)
+                    if (fault.Detail.ErrorCode == Decisions.Web.Constants.ERROR_INVALID_USER_SESSION)
                     {
                         log.Debug("It is an invalid session, we are signing it out");
                         context.Response.Redirect("Logout.aspx");
