@@ -88,9 +88,9 @@ namespace RenriZa
                     if (bufferSize > file.Size)
                         bufferSize = file.Size;
 
-                    int start = file.Size;
+                    int end = file.Size;
 
-                    for (int i = offset; i < start; i += bufferSize)
+                    for (int i = offset; i < end; i += bufferSize)
                     {
                         //get only what is left
                         if (remaining < bufferSize)
