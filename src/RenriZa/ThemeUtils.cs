@@ -598,9 +598,9 @@ namespace RenriZa
                 element.Add(font.Second);
             }
 
-            foreach (var attr in resources)
+            foreach (var resource in resources)
             {
-                element.Add(attr.Second);
+                element.Add(resource.Second);
             }
 
             foreach (var desktopSetting in desktopDefaults)
