@@ -1385,7 +1385,7 @@ namespace RenriZa
         /// Copies every attribute of the second element onto the first, overwriting attributes with
         /// the same name.
         /// </summary>
-        private static void MergeElementsAttributesAttributes(XElement first, XElement second)
+        private static void MergeElementsAttributes(XElement first, XElement second)
         {
             foreach (var attribute in second.Attributes())
             {
