@@ -13,7 +13,7 @@ namespace RenriZa
     /// </summary>
     public class CssHandler : IHttpHandler, IRequiresSessionState
     {
-        const string ThemeName = "Decisions";
+        const string DefaultThemeName = "Decisions";
         public void ProcessRequest(HttpContext context)
         {
             string themeName = null;
@@ -35,7 +35,7 @@ namespace RenriZa
                 }
                 catch
                 {
-                    themeName = ThemeName;
+                    themeName = DefaultThemeName;
                 }
             }
             ThemeCss themeCss = null;
@@ -43,7 +43,7 @@ namespace RenriZa
             //pass a null or string.empty --- no problem
             if (string.IsNullOrEmpty(themeName))
             {
-                themeName = ThemeName;
+                themeName = DefaultThemeName;
             }
             ThemeServiceClient themeServiceClient = new ThemeServiceClient();
             themeCss = themeServiceClient.GetThemeCss(themeName);

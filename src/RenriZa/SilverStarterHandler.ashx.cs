@@ -15,7 +15,7 @@ namespace RenriZa
     /// </summary>
     public class SilverStarterHandler : IHttpHandler
     {
-        const string ThemeName = "Default";
+        const string DefaultThemeName = "Default";
         public void ProcessRequest(HttpContext context)
         {
             string themeName = null;
@@ -37,14 +37,14 @@ namespace RenriZa
                 }
                 catch
                 {
-                    themeName = ThemeName;
+                    themeName = DefaultThemeName;
                 }
             }
 
             //pass a null or string.empty --- no problem
             if (string.IsNullOrEmpty(themeName))
             {
-                themeName = ThemeName;
+                themeName = DefaultThemeName;
             }
             ThemeServiceClient themeServiceClient = new ThemeServiceClient();
             string content = themeServiceClient.GetSplashScreenSource(themeName);
