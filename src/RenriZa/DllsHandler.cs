@@ -59,11 +59,11 @@ namespace RenriZa
                     serializer.Serialize(writer, fileData);
 
                     memStreamSource = new MemoryStream();
-                    using (ZipFile zip1 = new ZipFile())
+                    using (ZipFile zip = new ZipFile())
                     {
-                        zip1.CompressionLevel = CompressionLevel.BestSpeed;
-                        zip1.AddEntry(key, sw.ToString(), Encoding.Default);
-                        zip1.Save(memStreamSource);
+                        zip.CompressionLevel = CompressionLevel.BestSpeed;
+                        zip.AddEntry(key, sw.ToString(), Encoding.Default);
+                        zip.Save(memStreamSource);
                     }
                 }
 
