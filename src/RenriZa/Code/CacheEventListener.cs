@@ -112,11 +112,11 @@ namespace RenriZa.Code
                             DataPair[] events = ws.WaitForEvents(context, context.ClientEventSessionId, additionalEvents: new string[] { }, eventIds, waitTimeSecs: 45);
                             if (events != null)
                             {
-                                foreach (var eventouts in events)
+                                foreach (var eventPair in events)
                                 {
-                                    if (eventsDictionary.ContainsKey(eventouts.Name))
+                                    if (eventsDictionary.ContainsKey(eventPair.Name))
                                     {
-                                        eventsDictionary[eventouts.Name].Invoke(eventouts.OutputValue);
+                                        eventsDictionary[eventPair.Name].Invoke(eventPair.OutputValue);
                                     }
                                 }
                             }
