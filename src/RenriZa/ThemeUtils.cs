@@ -133,9 +133,7 @@ namespace RenriZa
 
             var themes = ThemeUtils.GetThemes(path);
 
-            var returnTheme = themes.FirstOrDefault(t => t.IsDefault);
-
-            return returnTheme;
+            return themes.FirstOrDefault(t => t.IsDefault);
         }
 
         /// <summary>
@@ -1400,9 +1398,8 @@ namespace RenriZa
             var mappingKeyString = String.Format("{0}.{1}.{2}", themeBrush.Category, themeBrush.Control, themeBrush.Property);
             // Gradient wins unless it is blank, in which case Color is used.
             var brushValueString = String.IsNullOrWhiteSpace(themeBrush.Gradient) ? themeBrush.Color : themeBrush.Gradient;
-            var brushElement = new XElement(RootNamespace + "Brush"
+            return new XElement(RootNamespace + "Brush"
                         , new XAttribute(KEY_ATTRIBUTE, mappingKeyString), new XAttribute(VALUE_ATTRIBUTE, brushValueString), null);
-            return brushElement;
         }
 
         private static XElement[] GenerateFontElements(XElement fontElement)

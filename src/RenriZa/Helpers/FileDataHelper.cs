@@ -61,8 +61,7 @@ namespace RenriZa.Helpers
          byte[] fileContentsArray;
          using (FileStream fs = File.OpenRead(fullFilePath))
             fileContentsArray = StreamToBytes(fs);
-         FileData tempFile = new FileData(fileName, fileContentsArray);
-         return tempFile;
+         return new FileData(fileName, fileContentsArray);
       }
 
       internal static String GetTempFileDataDirectory()
