@@ -443,7 +443,7 @@ namespace RenriZa
                 // "HeaderFont.FontSize". A later font with the same resource key replaces the
                 // earlier value.
                 XElement[] fontValues = GenerateFontElements(baseFontElement);
-                XElement fontStyle = GetFontStyle((XElement)baseFontPair.Second);
+                XElement fontStyle = GetFontStyle(baseFontElement);
                 foreach (XElement resource in fontValues)
                 {
                     var key = resource.Attribute(KeyNamespace + KEY_ATTRIBUTE).Value;
