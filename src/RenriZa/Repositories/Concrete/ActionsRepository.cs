@@ -16,26 +16,26 @@ namespace RenriZa.Repositories.Concrete
     {
         private static Log log = new Log("ActionsRepository");
 
-        private readonly FolderServiceClient _accountServiceClient;
+        private readonly FolderServiceClient _folderServiceClient;
         private readonly CommonActionServiceClient _actionServiceClient;
 
         public ActionsRepository()
         {
-            _accountServiceClient = new FolderServiceClient();
+            _folderServiceClient = new FolderServiceClient();
             _actionServiceClient = new CommonActionServiceClient();
         }
 
         public BaseActionType GetActionInfo(AbstractUserContext context, string actionUniqueId)
         {
 
-            return _accountServiceClient.GetActionByUniqueName(context, actionUniqueId);
+            return _folderServiceClient.GetActionByUniqueName(context, actionUniqueId);
 
         }
         public string GetPathOfEntity(AbstractUserContext context, string entityId)
         {
 
             // An unknown id yields the folder list page instead of a path.
-            var entity = _accountServiceClient.GetEntityByID(context, entityId);
+            var entity = _folderServiceClient.GetEntityByID(context, entityId);
             if (entity == null)
                 return "Folders.aspx";
 
@@ -51,7 +51,7 @@ namespace RenriZa.Repositories.Concrete
             // walk starts at F and gives "R/F/", which is trimmed to "R/F".
             while (!String.IsNullOrEmpty(pathEntityId))
             {
-                EntityHeaderData tmp_entity = _accountServiceClient.GetEntityByID(context, pathEntityId);
+                EntityHeaderData tmp_entity = _folderServiceClient.GetEntityByID(context, pathEntityId);
                 path = tmp_entity.EntityName + "/" + path;
                 pathEntityId = tmp_entity.FolderID;
             }
@@ -176,7 +176,7 @@ namespace RenriZa.Repositories.Concrete
             // The selected entity's id, name and type are copied into the pick data sent to the
             // service.
             FolderEntityData pickEntityData = new FolderEntityData();
-            var selectedEntity = _accountServiceClient.GetEntityByID(userContext, selectedEntityID);
+            var selectedEntity = _folderServiceClient.GetEntityByID(userContext, selectedEntityID);
             pickEntityData.PickEntityID = selectedEntity.Id;
             pickEntityData.PickEntityName = selectedEntity.EntityName;
             pickEntityData.PickEntityType = selectedEntity.TypeName;
@@ -194,7 +194,7 @@ namespace RenriZa.Repositories.Concrete
             int numberPerPage = 5;
 
             
-            EntityHeaderData[] entities = _accountServiceClient.SearchEntities(context, textToSearch, null,
+            EntityHeaderData[] entities = _folderServiceClient.SearchEntities(context, textToSearch, null,
                 true, false, null, null, false, false, null, null, null, null, null);
                 
             totalItemsFound = entities.Length;

@@ -11,11 +11,11 @@ namespace RenriZa.Repositories.Concrete
 {
     public class ServiceFoldersRepository : IFoldersRepository
     {
-        private readonly FolderServiceClient _accountServiceClient;
+        private readonly FolderServiceClient _folderServiceClient;
 
         public ServiceFoldersRepository()
         {
-            _accountServiceClient = new FolderServiceClient();
+            _folderServiceClient = new FolderServiceClient();
         }
 
 
@@ -26,8 +26,8 @@ namespace RenriZa.Repositories.Concrete
         /// </summary>
         public List<FolderWrapper> GetFolderTree(AbstractUserContext context, string currentPath)
         {
-            Folder[] favoritesList = _accountServiceClient.GetMyFavorites(context);
-            IList<FolderForTree> rootFolders = _accountServiceClient.GetMyRootFoldersForTree(context)
+            Folder[] favoritesList = _folderServiceClient.GetMyFavorites(context);
+            IList<FolderForTree> rootFolders = _folderServiceClient.GetMyRootFoldersForTree(context)
                 .OrderBy(f => f.FolderName).ToList();
 
             var folderWrappers = new List<FolderWrapper>();
@@ -46,7 +46,7 @@ namespace RenriZa.Repositories.Concrete
         public bool IsTheEntityIsFolder(AbstractUserContext context, string entityId)
         {
 
-            var entity = _accountServiceClient.GetEntityByID(context, entityId);
+            var entity = _folderServiceClient.GetEntityByID(context, entityId);
 
             if (entity == null)
                 throw new InvalidOperationException(String.Format("Can't find the entity with id '{0}'", entityId));
@@ -72,9 +72,9 @@ namespace RenriZa.Repositories.Concrete
 
             string[] pathSplit = currentPath.Split('/');
             List<FolderForTree> hasSubfolders;
-            if (_accountServiceClient.HasSubFoldersInTree(currentContext, folderToPrepare.FolderID))
+            if (_folderServiceClient.HasSubFoldersInTree(currentContext, folderToPrepare.FolderID))
             {
-                hasSubfolders = _accountServiceClient.GetSubFoldersForTree(currentContext, folderToPrepare.FolderID)
+                hasSubfolders = _folderServiceClient.GetSubFoldersForTree(currentContext, folderToPrepare.FolderID)
                     .OrderBy(f => f.FolderName).ToList();
 
                 foreach (var subfolder in hasSubfolders)
