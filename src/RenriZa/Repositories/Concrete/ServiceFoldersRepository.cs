@@ -71,13 +71,13 @@ namespace RenriZa.Repositories.Concrete
 
 
             string[] pathSplit = currentPath.Split('/');
-            List<FolderForTree> hasSubfolders;
+            List<FolderForTree> subfolders;
             if (_folderServiceClient.HasSubFoldersInTree(currentContext, folderToPrepare.FolderID))
             {
-                hasSubfolders = _folderServiceClient.GetSubFoldersForTree(currentContext, folderToPrepare.FolderID)
+                subfolders = _folderServiceClient.GetSubFoldersForTree(currentContext, folderToPrepare.FolderID)
                     .OrderBy(f => f.FolderName).ToList();
 
-                foreach (var subfolder in hasSubfolders)
+                foreach (var subfolder in subfolders)
                 {
                     folderWrapper.InnerFolders.Add(PrepareFolders(subfolder, folderWrapper, currentContext, currentPath, favoritesList));
                 }
