@@ -30,14 +30,14 @@ namespace RenriZa.RewriteURL.Rules
             if (context.QueryString.AllKeys.Contains(FORM_PATH_PARAM_NAME,StringComparer.OrdinalIgnoreCase)) {
                 Regex parameterRuleRegex = RewriteContext.PARAMETER_RULE_REGEX;
                 if (parameterRuleRegex.IsMatch(context.Location)) {
-                    string containerPath = context.QueryString[FORM_PATH_PARAM_NAME];
+                    string formPath = context.QueryString[FORM_PATH_PARAM_NAME];
 
-                    string location = Helper.GetElementRegistrationID(containerPath);
+                    string formId = Helper.GetElementRegistrationID(formPath);
                     // An unresolved path leaves the query string unchanged.
-                    if (!String.IsNullOrEmpty(location))
+                    if (!String.IsNullOrEmpty(formId))
                     {
                         context.RemoveInQueryString(FORM_PATH_PARAM_NAME);
-                        context.AddToQueryString("FormId", location);
+                        context.AddToQueryString("FormId", formId);
                     }
                 }
             }
