@@ -12,7 +12,7 @@ namespace RenriZa.RewriteURL.Rules
     /// </summary>
     public class ServiceHelpURLRule : IRewriteRule
     {
-        private static Regex flowRegex = new Regex("/HUI", RegexOptions.IgnoreCase);
+        private static Regex huiRegex = new Regex("/HUI", RegexOptions.IgnoreCase);
         public string Name
         {
             get { return "Service Help Rule"; }
@@ -32,7 +32,7 @@ namespace RenriZa.RewriteURL.Rules
         {
             string raw_url = context.RawUrl;
             // Turns it into the equivalent of hybrid UI mode
-            if (raw_url.Contains("/Help/") && !flowRegex.IsMatch(context.Location))
+            if (raw_url.Contains("/Help/") && !huiRegex.IsMatch(context.Location))
             {
                 //Go get the ServerConfiguration
                 ServerConfiguration.ServerConfiguration conf = ServerConfigurationClient.GetServerConfiguration(false, false);
@@ -56,12 +56,12 @@ namespace RenriZa.RewriteURL.Rules
                     if (regex.IsMatch(raw_url))
                     {
                         Match match = regex.Match(raw_url);
-                        string pre = match.Groups[2].Value;
+                        string instanceName = match.Groups[2].Value;
                         string serviceName = match.Groups[3].Value;
                         string methodName = match.Groups[4].Value;
                         context.QueryString.Add("serviceName", serviceName);
                         context.QueryString.Add("methodName", methodName);
-                        context.Location = context.ResolveLocation("~/{0}/{1}/ServiceHelp/MethodInfo", pre, "HUI");
+                        context.Location = context.ResolveLocation("~/{0}/{1}/ServiceHelp/MethodInfo", instanceName, "HUI");
                         return true;
                     }
                     // Reached only when no second segment exists. The whole remainder after /Help/
@@ -71,10 +71,10 @@ namespace RenriZa.RewriteURL.Rules
                     if (regex.IsMatch(raw_url))
                     {
                         Match match = regex.Match(raw_url);
-                        string pre = match.Groups[2].Value;
+                        string instanceName = match.Groups[2].Value;
                         string serviceName = match.Groups[3].Value;
                         context.QueryString.Add("serviceName", serviceName);
-                        context.Location = context.ResolveLocation("~/{0}/{1}/ServiceHelp/MethodInfos", pre, "HUI");
+                        context.Location = context.ResolveLocation("~/{0}/{1}/ServiceHelp/MethodInfos", instanceName, "HUI");
                         return true;
                     }
                 }
