@@ -72,9 +72,9 @@ namespace RenriZa.RewriteURL.Rules
                                 // the rule id, so the test can read the message after the throw.
                                 if (Global.IsInUnitTesting)
                                 {
-                                    FrameworkUnitTestServiceClient fs = new FrameworkUnitTestServiceClient();
+                                    FrameworkUnitTestServiceClient testService = new FrameworkUnitTestServiceClient();
                                     string token_name = string.Format("Rule_Action_{0}", id);
-                                    fs.AddToken(new LocalMachineUserContext(), Global.TestContextId, token_name, 
+                                    testService.AddToken(new LocalMachineUserContext(), Global.TestContextId, token_name, 
                                         String.Format("\"{0}\" is not a valid action for the Rule", action));
                                 }
                                 // An unknown action fails the whole request instead of falling
