@@ -69,8 +69,8 @@ namespace RenriZa.RewriteURL.Rules {
                 else {
                     // Only the first "/name/" is replaced, with the name escaped, so later path
                     // segments with the same text are kept.
-                    var tmp = new Regex(Regex.Escape(string.Format("/{0}/", instanceName)));
-                    context.Location = tmp.Replace(context.Location, "/", 1);
+                    var instanceSegmentRegex = new Regex(Regex.Escape(string.Format("/{0}/", instanceName)));
+                    context.Location = instanceSegmentRegex.Replace(context.Location, "/", 1);
                 }
 
                 return true;
