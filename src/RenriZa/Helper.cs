@@ -368,8 +368,7 @@ namespace RenriZa
         public static ElementType[] GetElementTypesForDesignerId(string designerId)
         {
             ConfigurationStorageServiceClient client = GetConfigurationStorageService();
-            ElementType[] rActions = client.GetElementAttributesByDesignerId(new LocalMachineUserContext(), designerId);
-            return rActions;
+            return client.GetElementAttributesByDesignerId(new LocalMachineUserContext(), designerId);
         }
 
         public static FolderServiceClient GetFolderServiceClient()
