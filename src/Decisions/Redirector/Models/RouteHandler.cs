@@ -10,8 +10,7 @@ namespace Decisions.Redirector.Models
     {
         public IHttpHandler GetHttpHandler(RequestContext requestContext)
         {
-            var handler = System.Activator.CreateInstance(typeof(RouteHandler)) as IHttpHandler;
-            return handler;
+            return new RouteHandler();
         }
     }
 
